@@ -1,0 +1,20 @@
+namespace Assets.Scripts.Simulation {
+	using Assets.Scripts.Simulation.Abstract;
+	using UnityEngine;
+	using Utils.GameEvents;
+
+	/// <summary>
+	/// Inherits the PVP statistics, battle log and analyzer; only the start music differs, which
+	/// here is always the clan war track.
+	/// </summary>
+	public class BattleClanWarMediator : BattlePVPMediator {
+		public BattleClanWarMediator(GameController controller, GameGUI gui, CommandMonoBehaviour listener, BattleSimulationData data, IArmyManager army) : base(controller, gui, listener, data, army) {
+		}
+
+		public override void OnSimulatorStart(AbstractSimulation simulation) {
+			base.OnSimulatorStart(simulation);
+
+			Singleton<AudioManager>.Instance.PlayClanWarFightMusicRepeatedly();
+		}
+	}
+}

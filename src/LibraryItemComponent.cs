@@ -1,0 +1,36 @@
+using UnityEngine;
+using System.Xml;
+
+/// <summary>
+/// Base for parsed sub-blocks of an item, with attribute helpers that never throw.
+/// </summary>
+public class LibraryItemComponent
+{
+	public LibraryItemComponent (LibraryItem libraryItem)
+	{
+		this.libraryItem = libraryItem;
+	}
+
+	public LibraryItem libraryItem { get; private set; }
+
+	/// <summary>
+	/// Missing or unparsable values, such as "abc" or "1.5", yield the default instead of an error.
+	/// </summary>
+	protected int GetIntFromAttributes(XmlAttributeCollection attributes, string name, int defaultValue){
+		int value = 0;
+		if (attributes [name] != null && int.TryParse (attributes[name].Value, out value)) {
+			return value;
+		}
+		return defaultValue;
+	}
+
+	protected float GetFloatFromAttributes(XmlAttributeCollection attributes, string name, float defaultValue){
+		float value = 0f;
+		// Parses with the current culture, so the decimal separator depends on the machine's
+		// locale.
+		if (attributes [name] != null && float.TryParse (attributes[name].Value, out value)) {
+			return value;
+		}
+		return defaultValue;
+	}
+}

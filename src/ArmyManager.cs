@@ -905,9 +905,9 @@ public class ArmyManager : Singleton<ArmyManager>, IArmyManager, IArmyController
         for (int i = 0; i < units.Count; ++i) 
         {
             baseUnit = units[i];
-            // A unit counts as unlocked only when its hire permit is exactly Permits.Base.
+            // A unit counts as unlocked only when its hire permit is exactly Permits.UnitHire.Allow.
             container = PermitsChecker.Instance.GetUnitForHireActiveSimContainer(baseUnit.id);
-            if (container.Permit == Permits.Base)
+            if (container.Permit == Permits.UnitHire.Allow)
             {
                 result.Add(baseUnit);
             }

@@ -1,5 +1,5 @@
+using Effects;
 using Library;
-using ZalsaLia;
 using System.Collections;
 using UnityEngine;
 

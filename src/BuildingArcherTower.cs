@@ -81,7 +81,7 @@ public class BuildingArcherTower : BuildingTower
     {
         if (_unit != null && _unit.gameObject.activeSelf) 
         {
-            if (_state == BuildingState.Idle && defendState == DefendState.Normal) 
+            if (_state == BuildingState.Idle && defendState == DefendState.WaitForTarget) 
             {
                 if (_idleFramesCounter <= 0) 
                 {

@@ -65,7 +65,7 @@ public class BuildingDefenseCannon : BuildingTower
 
         if (_state == BuildingState.Idle) 
         {
-            if (defendState == DefendState.Normal) 
+            if (defendState == DefendState.WaitForTarget) 
             {
                 _idleFramesCounter++;
                 if (_idleFramesCounter < _idleFrames) 

@@ -95,7 +95,7 @@ public class FieldGUIPopupButtonData {
         return buttonData;
     }
 
-    public static FieldGUIPopupButtonData UpgradeButtonData(int objectId, Price[] price, Discounts.Discount dsc)
+    public static FieldGUIPopupButtonData UpgradeButtonData(int objectId, Price[] price, Discounts.Discount dsc = null)
     {
         FieldGUIPopupButtonData buttonData = new FieldGUIPopupButtonData();
         buttonData.oid = objectId;

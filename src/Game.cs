@@ -7,12 +7,10 @@ using Effects;
 using Assets.Scripts.Simulation;
 using Assets.Scripts.Simulation.Home;
 using Assets.Scripts.Utils;
-using C2DM;
 using Common;
 using Data;
 using Facebook.Unity;
 using GUI;
-using Prime31;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Utils.GameEvents;
@@ -564,7 +562,7 @@ public class Game : Singleton<Game>
     /// The check runs across all prices before anything is deducted, so a failed purchase removes
     /// nothing. When check is true, the method only tests affordability.
     /// </summary>
-    public bool WithdrawPrices(Price[] prices, bool check, bool interactive)
+    public bool WithdrawPrices(Price[] prices, bool check = false, bool interactive = false)
     {
         InventoryItem inventoryItem = null;
         // Two prices with the same productId are each checked against the full balance. Their
@@ -595,7 +593,7 @@ public class Game : Singleton<Game>
     /// <summary>
     /// This is the single-price form of WithdrawPrices, with the same check and interactive rules.
     /// </summary>
-    public bool WithdrawPrice(Price price, bool check, bool interactive)
+    public bool WithdrawPrice(Price price, bool check = false, bool interactive = false)
     {
         InventoryItem inventoryItem = null;
         inventoryItem = _inventory.GetItemById(price.productId);

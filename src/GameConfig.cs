@@ -12,7 +12,6 @@ using Analytics;
 using Effects;
 using Network.Packets;
 using GUI.Preloader;
-using GlowEffect;
 using GUI.PopUps.Gems;
 using Utils.NTP;
 using Visitors;

@@ -73,7 +73,7 @@ public class GameController {
 	/// <summary>
 	/// discountId is added as a field even when it is null.
 	/// </summary>
-	public void OnUpgradeFieldObject( string libItemId, int oid, BuildingState state, int time, string discountId ) {
+	public void OnUpgradeFieldObject( string libItemId, int oid, BuildingState state, int time, string discountId = null ) {
 		GameNetworkPacket packet = new GameNetworkPacket( "upgrade" );
 		packet.AddField( "libid", libItemId );
 		packet.AddField( "oid", oid );

@@ -183,7 +183,7 @@ public class GameGUI : MonoBehaviour {
         _messageBox.ShowError(message);
     }
 
-    public void MessageBox(string message, System.Action callback) {
+    public void MessageBox(string message, System.Action callback = null) {
         _messageBox.ShowMessage(message, callback);
     }
 

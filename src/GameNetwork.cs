@@ -53,7 +53,7 @@ public class GameNetwork : Singleton<GameNetwork>
 		_delayBetweenUpdates = delay;
 	}
 	
-	public void SendPacket(GameNetworkPacket packet, Action<GameNetworkPacket, LitJson.JsonData> handler)
+	public void SendPacket(GameNetworkPacket packet, Action<GameNetworkPacket, LitJson.JsonData> handler = null)
 	{
 		if (!string.IsNullOrEmpty(_sessionId))
 		{

@@ -4,8 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using Assets.Scripts.Utils;
 using UnityEngine.EventSystems;
-using SimpleWIFI;
-using Heroes_and_Castles_3.Scripts.Game.Server.Data;
 
 /// <summary>
 /// Lists the army's unit types one page at a time, padding the last row of a page with empty cells,

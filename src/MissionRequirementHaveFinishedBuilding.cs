@@ -28,7 +28,7 @@ public class MissionRequirementHaveFinishedBuilding : MissionRequirement
     {
         if (OnFinishedBuildingsChanged())
         {
-            Game.missions.MarkMissionModified(this.mission, needUpdateOnServer: false);
+            Game.missions.MarkMissionModified(this.mission, onServer: false);
         }
     }
 

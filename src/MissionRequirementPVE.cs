@@ -49,7 +49,7 @@ public class MissionRequirementPVE : MissionRequirement
 
         if (CheckLocationFinished())
         {
-            Game.missions.MarkMissionModified(this.mission, needUpdateOnServer: true);
+            Game.missions.MarkMissionModified(this.mission, onServer: true);
             Game.missions.UpdateOnServer();
         }
     }

@@ -20,7 +20,7 @@ public class MissionRequirementUpgradeUnitById : MissionRequirementHireUnitById
         LibraryItem actualUnit = HomeSimulation.GetActualLibraryItem(this.unit.mostParent);
         if (actualUnit != null && OnUnitUpgradeComplete(actualUnit.id))
         {
-            Game.missions.MarkMissionModified(this.mission, needUpdateOnServer: false);
+            Game.missions.MarkMissionModified(this.mission, onServer: false);
         }
     }
 }

@@ -1,3 +1,4 @@
+using Effects;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

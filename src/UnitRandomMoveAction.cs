@@ -71,7 +71,7 @@ public class UnitRandomMoveAction : BaseUnitMoveAction
                         _direction = null;
                     }
                 }
-                else if (unit.npcType == BaseUnit.NPCType.Enemy)
+                else if (unit.npcType == BaseUnit.NPCType.NotNPC)
                 {
                     var building = _field.GetBuildingAt(pos.x, pos.y);
 

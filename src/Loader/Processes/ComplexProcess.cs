@@ -42,7 +42,7 @@ namespace Loader.Processes
 			}
 			// A child is started and updated in the same tick, so a child that finishes right away
 			// is dequeued without an extra frame.
-			if (CurrentProcess.State == ProcessState.Ready)
+			if (CurrentProcess.State == ProcessState.Initial)
 			{
 				CurrentProcess.Start();
 			}

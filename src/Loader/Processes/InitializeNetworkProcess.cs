@@ -40,7 +40,7 @@ namespace Loader.Processes
 			{
 				Debug.LogError("Initialize network error: " + errorMessage);
 				// Sets the process timer to 3 seconds before reporting the error.
-				_timer = 3f;
+				m_ProcessListenerResposeDelay = 3f;
 				Error();
 			});
 		}

@@ -321,9 +321,9 @@ public class TutorialBattle1Mediator : Assets.Scripts.Simulation.Abstract.Abstra
             {
                 var stars = this._statistics.stars;
 
-                // Any win that is not 3 stars is recorded as the 2-star state, including a 1-star
+                // Any win that is not 3 stars is recorded as Completed, including a 1-star
                 // win.
-                var state = stars == 3 ? WorldMapItem.State.PveBattleStars3 : WorldMapItem.State.PveBattleStars2;
+                var state = stars == 3 ? WorldMapItem.State.CompletedFinal : WorldMapItem.State.Completed;
 
                 WorldMap.instance.ChangeLocationState(this._data.mapItem.id, state, stars, this._statistics.attackerCoins, this._statistics.attackerFood);
             }

@@ -37,9 +37,9 @@ namespace Assets.Scripts.Simulation {
 				return;
 			}
 
-			// The order matters: any win gives CompletedOpen, a loss gives Opened, and three stars
+			// The order matters: any win gives Completed, a loss gives Opened, and three stars
 			// override both with CompletedFinal.
-			var newState = WorldMapItem.State.CompletedOpen;
+			var newState = WorldMapItem.State.Completed;
 			if (!_statistics.battleWin) {
 				newState = WorldMapItem.State.Opened;
 			}

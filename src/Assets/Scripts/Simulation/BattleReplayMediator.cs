@@ -299,8 +299,8 @@ namespace Assets.Scripts.Simulation
 			attackerFood = _data.message.food;
 			attackerOpals = _data.message.opals;
 
-			// Victory or defeat still comes from the replayed statistics, not from the message.
-			FinishBattlePanel.TypeOfPanel finishBattlePanelType = ( _statistics.battleWin ? FinishBattlePanel.TypeOfPanel.VictoryForReplay : FinishBattlePanel.TypeOfPanel.DefeatForReplay );
+			// A replay always opens the replay panel, whatever the replayed statistics say.
+			FinishBattlePanel.TypeOfPanel finishBattlePanelType = FinishBattlePanel.TypeOfPanel.Replay;
 			_gui.ShowFinishBattlePanel ( finishBattlePanelType, _data.profileDefender.title, _data.profileAttacker.title, currentLevel, battleLevel, (int)attackProgress, (int)stars, _armyHolder, attackerMoraleDelta, attackerCoins, attackerFood, attackerOpals, true );
 		}
 

@@ -809,7 +809,7 @@ namespace Assets.Scripts.Simulation
          foreach (BaseBuilding building in _defendBuildings)
          {
             BuildingTower tower = building as BuildingTower;
-            if (tower != null && !tower.isDead && tower.defendState == BuildingTower.DefendState.Active)
+            if (tower != null && !tower.isDead && tower.defendState == BuildingTower.DefendState.WaitForTarget)
             {
                BaseUnit target = FindTargetForTower(tower);
                tower.target = target;

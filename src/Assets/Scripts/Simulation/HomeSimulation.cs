@@ -5,7 +5,6 @@ using Game.Signals;
 using Assets.Scripts.Simulation.Interfaces;
 using Assets.Scripts.Components.GUI;
 using Assets.Scripts.Utils.GameEvents;
-using Ads;
 using Shields;
 using Discounts;
 using System.Collections.Generic;

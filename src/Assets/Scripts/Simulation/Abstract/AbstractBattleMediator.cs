@@ -510,7 +510,7 @@ namespace Assets.Scripts.Simulation.Abstract
 			_preparingToShowFinish = false;
 
 			var typeOfPanel = _statistics.battleWin ?
-								FinishBattlePanel.TypeOfPanel.BattleWin : FinishBattlePanel.TypeOfPanel.BattleLoose;
+								FinishBattlePanel.TypeOfPanel.Victory : FinishBattlePanel.TypeOfPanel.Defeat;
 
 			_gui.ShowFinishBattlePanel(
 				typeOfPanel,

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Simulation.Field;
-using BitBenderGames;
 using Data.Messages;
 using GameMechanics.Alerts;
 using UnityEngine;
@@ -637,7 +636,7 @@ namespace Assets.Scripts.Simulation.Abstract
             var upgradeUnitPermit = _permits.GetUnitForUpgrade(libraryItem.id);
             Permits.UnitUpgrade upgradePermitStatus = upgradeUnitPermit == null ? Permits.UnitUpgrade.Error : upgradeUnitPermit.Permit;
             
-            if (upgradePermitStatus == Permits.UnitUpgrade.Success)
+            if (upgradePermitStatus == Permits.UnitUpgrade.Allow)
             {
                 bool isUpgradesSuccess = _simulation.TryToUpgradeUnit(libraryItem);
                 

@@ -163,9 +163,9 @@ namespace Assets.Scripts.Simulation.Tutorial
                 {
                     var stars = this._statistics.stars;
 
-                    // As in the first battle, any win below 3 stars is recorded as the 2-star
+                    // As in the first battle, any win below 3 stars is recorded as Completed
                     // state.
-                    var state = stars == 3 ? WorldMapItem.State.PveBattleStars3 : WorldMapItem.State.PveBattleStars2;
+                    var state = stars == 3 ? WorldMapItem.State.CompletedFinal : WorldMapItem.State.Completed;
 
                     WorldMap.instance.ChangeLocationState(this._data.mapItem.id, state, stars, this._statistics.attackerCoins, this._statistics.attackerFood);
                 }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Library;
-using Pathfinder;
 
 /// <summary>
 /// Moves a unit by _vector over _duration frames through offsetIso, then snaps it to the rounded

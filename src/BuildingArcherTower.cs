@@ -71,7 +71,7 @@ public class BuildingArcherTower : BuildingTower
         }
     }
 
-    public override void SetState(Library.BuildingState state, int time)
+    public override void SetState(BuildingState state, int time)
     {
         base.SetState(state, time);
         CheckUnitVisibleByState();

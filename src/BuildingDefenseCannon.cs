@@ -38,7 +38,7 @@ public class BuildingDefenseCannon : BuildingTower
         _shotStartPositions = new Dictionary<int, Vector3>();
     }
 
-    public override void SetState(Library.BuildingState state, int time)
+    public override void SetState(BuildingState state, int time)
     {
         base.SetState(state, time);
         if (_state == BuildingState.Idle) 

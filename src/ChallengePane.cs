@@ -1,4 +1,3 @@
-using Data.ResourcesManagement;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -87,7 +87,7 @@ public class ClanChatPane : ClanPanelPane
     {
         if (webSocket == null)
         {
-            string url = "wss://chat.example/?network=" + Singleton<Social.SocialManager>.Instance.networkId + "&session=" + Singleton<GameNetwork>.Instance.sessionId;
+            string url = GlobalParams.URL_CHAT + "?network=" + Singleton<Social.SocialManager>.Instance.networkId + "&session=" + Singleton<GameNetwork>.Instance.sessionId;
             webSocket = new WebSocket(url);
             webSocket.OnMessage += OnWebSocketMessage;
             webSocket.OnClose += OnWebSocketClose;

@@ -1,6 +1,5 @@
 using Clans;
 using Data;
-using Data.ResourcesManagement;
 using Data.Messages;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Utils.GameEvents;
-using BuildingTimeUtil;
 
 /// <summary>
 /// Keeps one holder per field object id, each carrying at most one popup of every kind, and pools

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Utils.GameEvents;
-using Assets.Scripts.Code;
 
 
 public class FieldGUIPopupBubble: MonoBehaviour {

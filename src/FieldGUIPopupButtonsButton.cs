@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Assets.Scripts.Code;
 
 
 public class FieldGUIPopupButtonsButton: MonoBehaviour {

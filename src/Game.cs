@@ -5,9 +5,7 @@ using Loader;
 using UnityEngine;
 using Effects;
 using Assets.Scripts.Simulation;
-using Assets.Scripts.Simulation.Home;
 using Assets.Scripts.Utils;
-using Common;
 using Data;
 using Facebook.Unity;
 using GUI;
@@ -15,7 +13,6 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Utils.GameEvents;
 using Library;
-using Assets.Scripts.Utils.Logging;
 using Inventory;
 using Network.Packets;
 using Discounts;
@@ -25,7 +22,6 @@ using Data.Messages;
 using Social;
 using Clans;
 using Interfaces;
-using LibraryData = Assets.Scripts.Simulation.Home.LibraryData;
 using Analytics;
 using Proposals;
 
@@ -34,6 +30,7 @@ using Proposals;
 [RequireComponent(typeof(GameNetwork))]
 [RequireComponent(typeof(GameGUI))]
 [RequireComponent(typeof(ProcessQueue))]
+[RequireComponent(typeof(InputManager))]
 public class Game : Singleton<Game>
 {
     public LibraryContainer Library { get; private set; }

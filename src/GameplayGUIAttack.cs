@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Utils.Events;
 
 /// <summary>
 /// Battle screen HUD: player and rival resource counters, army panel, timer, progress and

@@ -193,6 +193,7 @@ public class GlobalParams
     public const string URL_API_DEV = "https://dev-api.example/ef/apidev/api.php";
     public const string URL_API_FB_DEV = "https://dev-api.example/ef/apifb/api.php";
     public const string URL_API_FB_PROD = "https://api.example/ef/apifb/api.php";
+    public static string URL_CHAT = "wss://chat.example/";
 
     public const bool CLANS_ENABLED = true;
     public const long CLAN_CREATE_PRICE = 60000;

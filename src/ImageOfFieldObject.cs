@@ -1,9 +1,6 @@
 using UnityEngine;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.GameEvents;
-using Assets.Scripts.Game.GUI;
-using Assets.Scripts.Game.GUI.Cells;
-using Assets.Scripts.Game.Mechanics;
 using UnityEngine.UI;
 
 /// <summary>

@@ -1,14 +1,11 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
-using Scripts.Utils;
 using UnityEngine.EventSystems;
 using Data.Messages;
 using Assets.Scripts.Utils.GameEvents;
 using UnityEngine.Events;
-using Assets.Scripts.Utils.JSON;
 using Network.Packets;
-using Assets.Scripts.Game.Clans;
 
 /// <summary>
 /// Mail window with replay, clan and gift tabs, built once from the message groups when it is

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using Data.Messages;
-using Assets.Scripts.Game.Clans;
 
 /// <summary>
 /// One clan membership entry: a leave, a join request with an invite button, or a new member

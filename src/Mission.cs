@@ -1,5 +1,4 @@
 using Clans;
-using Logic;
 using System.Collections.Generic;
 using UnityEngine;
 

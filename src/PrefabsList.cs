@@ -4,9 +4,7 @@ using GUI.UnitHirePanel;
 
 using GUI.Missions;
 
-using GUI.Debug;
 
-using Gui.Clans;
 using Gui.SendMana;
 using GUI.Billing;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Pathfinding.NS;
 using UnityEngine;
-using Logic;
 
 /// <summary>
 /// Класс действия "Работа юнита на строящемся здании"

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Assets.Scripts.Game.Mechanics;
 using UnityEngine.UI;
 
 namespace GUI

@@ -22,7 +22,19 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => _params[name] = value;
         public void SetFloat(string name, float value) => _params[name] = value;
         // With no state machine here, a trigger stays set until reset.
-        public void SetTrigger(string name) => _params[name] = true;
+        // The clips are not here: the end event of the clip a trigger starts ("On<Trigger>Complete" on this object or
+        // a parent) comes a short while later.
+        public void SetTrigger(string name)
+        {
+            _params[name] = true;
+            for (Transform t = transform; t != null; t = t.parent)
+                foreach (Component c in t.gameObject.m_Components)
+                    if (c is MonoBehaviour mb && mb.GetType().GetMethod("On" + name + "Complete", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, System.Type.EmptyTypes, null) != null)
+                    {
+                        mb.Invoke("On" + name + "Complete", 0.25f);
+                        return;
+                    }
+        }
         public void ResetTrigger(string name) => _params[name] = false;
         public bool GetBool(string name) => Get<bool>(name);
         public int GetInteger(string name) => Get<int>(name);

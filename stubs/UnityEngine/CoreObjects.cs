@@ -80,6 +80,7 @@ namespace UnityEngine
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_Active = true;
         internal bool m_IsAsset; // a prefab asset (Resources.Load): never part of the running scene
+        internal bool m_Blank;   // a blank placeholder for a missing prefab or scene object: it has whatever component is asked of it
         private readonly Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
@@ -133,7 +134,7 @@ namespace UnityEngine
         {
             foreach (Component c in m_Components)
                 if (!c.m_Destroyed && type.IsInstanceOfType(c)) return c;
-            return null;
+            return m_Blank && !type.IsAbstract && typeof(Component).IsAssignableFrom(type) ? AddComponent(type) : null;
         }
 
         // As in Unity: depth first, only on active GameObjects.
@@ -197,7 +198,7 @@ namespace UnityEngine
                 || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || s_Chain.Contains(t)) return null;
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
-                var go = new GameObject(name);
+                var go = new GameObject(name) { m_Blank = true };
                 go.transform.SetParent(owner.transform, false);
                 if (t == typeof(GameObject)) return go;
                 return go.AddComponent(t);
@@ -263,7 +264,7 @@ namespace UnityEngine
 
         private static GameObject Shell(GameObject src, Dictionary<object, object> map, List<KeyValuePair<Component, Component>> pairs)
         {
-            var go = new GameObject(src.name) { m_Active = src.m_Active, layer = src.layer };
+            var go = new GameObject(src.name) { m_Active = src.m_Active, layer = src.layer, m_Blank = src.m_Blank };
             map[src] = go;
             map[src.transform] = go.transform;
             go.transform.CopyFrom(src.transform);

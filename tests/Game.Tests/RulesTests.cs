@@ -1,7 +1,7 @@
 using Assets.Scripts.Utils;
 using Xunit;
 
-namespace Game.Tests
+namespace GameTests
 {
     // Rules of first-commit helpers that the jobs' timers and sorting rest on.
     public class RulesTests

@@ -6,8 +6,6 @@ using System.Collections.Generic;
 using LitJson;
 
 using Library;
-using Network.Messages;
-using Network.Messages.DataStructs;
 using Network.Packets;
 using Clans;
 using Data;

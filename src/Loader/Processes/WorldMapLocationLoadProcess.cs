@@ -2,7 +2,6 @@ using System;
 
 using Library;
 using Network.Packets;
-using Network.Messages;
 using LitJson;
 using Utils.JSON;
 

@@ -2,7 +2,6 @@ using System;
 using LitJson;
 using System.Collections.Generic;
 using Clans;
-using Constants;
 using UnityEngine;
 using Utils.JSON;
 

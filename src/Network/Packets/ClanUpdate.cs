@@ -1,5 +1,4 @@
 using LitJson;
-using Constants;
 using Data;
 
 namespace Network.Packets

@@ -1,7 +1,7 @@
 namespace Assets.Scripts.Simulation {
 	using Assets.Scripts.Simulation.Abstract;
 	using UnityEngine;
-	using Utils.GameEvents;
+	using global::Utils.GameEvents;
 
 	/// <summary>
 	/// Inherits the PVP statistics, battle log and analyzer; only the start music differs, which

@@ -2,7 +2,7 @@ namespace Assets.Scripts.Simulation {
 	using Assets.Scripts.Simulation.Abstract;
 	using UnityEngine;
 	using UnityEngine.Analytics;
-	using Utils.GameEvents;
+	using global::Utils.GameEvents;
 
 	public class BattleMissionMediator : AbstractBattleMediator, IAnotherMediator {
 		public event System.Action OnRequestReturnHome;

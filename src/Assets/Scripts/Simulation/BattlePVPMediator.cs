@@ -2,7 +2,7 @@ namespace Assets.Scripts.Simulation {
 	using LitJson;
 	using Assets.Scripts.Simulation.Abstract;
 	using UnityEngine;
-	using Utils.GameEvents;
+	using global::Utils.GameEvents;
 
 	public class BattlePVPMediator : AbstractBattleMediator, IAnotherMediator {
 		public event System.Action OnRequestReturnHome;

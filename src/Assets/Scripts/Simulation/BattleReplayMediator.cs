@@ -1,16 +1,8 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Data;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Gui.Gameplay;
-using Assets.Scripts.Objects.Buildings;
-using Assets.Scripts.Objects.Units;
-using Assets.Scripts.Input;
-using Assets.Scripts.Rendering;
-using Assets.Scripts.Objects.Spells;
 using Assets.Scripts.Simulation.Abstract;
-using Utils.Gui;
 
 namespace Assets.Scripts.Simulation
 {

@@ -1,7 +1,7 @@
 namespace Assets.Scripts.Simulation {
 	using Assets.Scripts.Simulation.Abstract;
 	using UnityEngine;
-	using Utils.GameEvents;
+	using global::Utils.GameEvents;
 
 	public class BattleRevengeMediator : BattlePVPMediator {
 		public BattleRevengeMediator(GameController controller, GameGUI gui, CommandMonoBehaviour listener, BattleSimulationData data, IArmyManager army) : base(controller, gui, listener, data, army) {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Pathfinding.NS;
 using Assets.Scripts.Simulation.Abstract;
 using Effects;
-using Logic;
 using UnityEngine;
 
 

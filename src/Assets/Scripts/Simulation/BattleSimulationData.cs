@@ -1,4 +1,4 @@
-using Assets.Scripts.Data.Messages;
+using Data.Messages;
 
 namespace Assets.Scripts.Simulation {
   /// <summary>

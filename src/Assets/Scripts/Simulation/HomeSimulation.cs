@@ -1,9 +1,6 @@
 using Data;
 using UnityEngine;
 using Assets.Scripts.Simulation.Abstract;
-using Game.Signals;
-using Assets.Scripts.Simulation.Interfaces;
-using Assets.Scripts.Components.GUI;
 using Assets.Scripts.Utils.GameEvents;
 using Shields;
 using Discounts;

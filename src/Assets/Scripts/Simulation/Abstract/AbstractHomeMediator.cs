@@ -1,21 +1,14 @@
 using System;
 using System.Collections.Generic;
-using Assets.Scripts.Simulation.Field;
 using Data.Messages;
-using GameMechanics.Alerts;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Utils.GameEvents;
 using Utils.GameEvents;
 using GUI;
-using GUI.MissionsPanel;
-using Assets.Scripts.Utils.NotificationHandlers;
-using Data.Serialization;
 using Discounts;
-using GameMechanics;
 using Shields;
 using StorePermits;
-using Buildings;
 
 namespace Assets.Scripts.Simulation.Abstract
 {

@@ -1,9 +1,4 @@
-using Assets.Scripts.Data;
-using Assets.Scripts.Gui.Gameplay;
-using Assets.Scripts.Objects.Buildings;
-using Assets.Scripts.Objects.Units;
 using UnityEngine;
-using Utils.Gui;
 
 namespace Assets.Scripts.Simulation.Abstract
 {

@@ -1,11 +1,5 @@
 using UnityEngine;
-using Assets.Scripts.Objects.Projectiles;
-using Assets.Scripts.Objects.Units;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Objects.Buildings;
-using Assets.Scripts.Data;
-using Assets.Scripts.View;
-using Assets.Scripts.Input;
 
 namespace Assets.Scripts.Simulation.Abstract
 {

@@ -1,9 +1,5 @@
 using System;
 using Assets.Scripts.Simulation.Abstract;
-using Assets.Scripts.Simulation.GameObjects;
-using Assets.Scripts.Simulation.ResurceScripts;
-using Assets.Scripts.Simulation.Units;
-using Assets.Scripts.UI.Panels;
 using Assets.Scripts.Utils.GameEvents;
 using Library;
 using Simulation.Tutorial;

@@ -1,0 +1,18 @@
+/// <summary>
+/// Builds the Direction instances. Called at game start; the Direction type also calls it on
+/// first use, and later calls change nothing.
+/// </summary>
+public static class Directions
+{
+    private static bool _initialized;
+
+    public static void Init()
+    {
+        if (_initialized)
+        {
+            return;
+        }
+        _initialized = true;
+        Direction.Build();
+    }
+}

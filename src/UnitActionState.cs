@@ -1,0 +1,7 @@
+public enum UnitActionState
+{
+    New,
+    Active,
+    Finished,
+    Killed
+}

@@ -63,6 +63,7 @@ public class EffectFactoryItem : MonoBehaviour
     /// </summary>
     internal float timeToLive
     {
+        get { return _timeToLive; }
         set { _timeToLive = value; }
     }
 

@@ -317,10 +317,9 @@ namespace Effects
                 GameObject instance = Instantiate(prefab);
                 item = instance.GetComponent<T>();
                 if (item == null)
-                {
                     item = instance.AddComponent<T>();
+                if (item.timeToLive <= 0f)
                     item.timeToLive = timeToLive;
-                }
                 item.OnCreate(prefab, ReturnToPool);
             }
 

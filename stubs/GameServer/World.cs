@@ -97,11 +97,19 @@ namespace GameServer
             }
         }
 
+        /// <summary>When set, a new player starts at the tutorial (no title, no location won); else past it.</summary>
+        public bool NewPlayersInTutorial;
+
         public PlayerState NewPlayer()
         {
-            var p = new PlayerState { Id = (_nextPlayer++).ToString(), Title = "Village" };
+            var p = new PlayerState { Id = (_nextPlayer++).ToString(), Title = NewPlayersInTutorial ? "" : "Village" };
             p.Auth = "a" + Guid.NewGuid().ToString("N").Substring(0, 16);
             Villages.MakeHome(p, Now, 0);
+            if (!NewPlayersInTutorial)
+            {
+                p.Locations["1"] = p.Locations["2"] = "3|0|0|0|0";
+                p.Locations["3"] = "0|0|0|0|0";
+            }
             Players[p.Id] = p;
             return p;
         }

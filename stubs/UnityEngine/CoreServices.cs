@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Runtime.InteropServices;
 using UnityEngine.StandIn;
 
@@ -84,7 +85,14 @@ namespace UnityEngine
         }
 
         // No sprite sheets or folders of assets exist here.
-        public static T[] LoadAll<T>(string path) where T : Object => new T[0];
+        // The art is not here: a sprite sheet is its slice names, one a line in <path>.meta, each a blank sprite.
+        public static T[] LoadAll<T>(string path) where T : Object
+        {
+            string meta = Path.Combine(AppContext.BaseDirectory, "Assets", "Resources", path + ".meta");
+            if (typeof(T) != typeof(Sprite) || !File.Exists(meta)) return new T[0];
+            var names = File.ReadAllLines(meta).Where(l => l.Length > 0).ToArray();
+            return names.Select(n => (T)(Object)new Sprite { name = n }).ToArray();
+        }
 
         internal static void ClearCache() => s_Cache.Clear();
 

@@ -81,6 +81,7 @@ namespace UnityEngine
         internal bool m_Active = true;
         internal bool m_IsAsset; // a prefab asset (Resources.Load): never part of the running scene
         internal bool m_Blank;   // a blank placeholder for a missing prefab or scene object: it has whatever component is asked of it
+        internal bool m_Loaded;  // a prefab file (Resources.Load) or its copy: what its fields point at are other prefabs
         private readonly Transform m_Transform;
 
         public GameObject() : this("New Game Object") { }
@@ -170,7 +171,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class SerializeField : Attribute { }
 
-    // Where a scene or prefab would have filled a serialized field, a blank object of the field's type goes in.
+    // Where a scene or prefab would have filled a serialized field, a blank object of the field's type goes in: a child
+    // of the filled object, or, on a prefab file's component, a prefab of its own outside the running scene.
     internal static class Placeholders
     {
         private static readonly List<Type> s_Chain = new List<Type>();
@@ -183,7 +185,7 @@ namespace UnityEngine
                 foreach (FieldInfo f in Cloner.Fields(c.GetType()))
                 {
                     if (f.DeclaringType.Assembly == typeof(Object).Assembly || !Cloner.IsSerialized(f) || f.GetValue(c) != null) continue;
-                    object blank = Blank(f.FieldType, f.Name, c.gameObject);
+                    object blank = Blank(f.FieldType, f.Name, c.gameObject.m_Loaded ? null : c.gameObject);
                     if (blank != null) f.SetValue(c, blank);
                 }
             }
@@ -198,8 +200,8 @@ namespace UnityEngine
                 || t == typeof(Behaviour) || t == typeof(MonoBehaviour) || s_Chain.Contains(t)) return null;
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
-                var go = new GameObject(name) { m_Blank = true };
-                go.transform.SetParent(owner.transform, false);
+                var go = new GameObject(name) { m_Blank = true, m_IsAsset = owner == null };
+                if (owner != null) go.transform.SetParent(owner.transform, false);
                 if (t == typeof(GameObject)) return go;
                 return go.AddComponent(t);
             }
@@ -249,6 +251,7 @@ namespace UnityEngine
             }
             var pairs = new List<KeyValuePair<Component, Component>>();
             GameObject root = Shell(source, map, pairs);
+            root.m_Loaded = source.m_Loaded;
             root.name = source.name + "(Clone)";
             foreach (var p in pairs) CopyFields(p.Key, p.Value, map);
             Transform rt = root.transform, st = source.transform;

@@ -108,7 +108,7 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
-                var go = new GameObject(name) { m_IsAsset = true, m_Blank = true };
+                var go = new GameObject(name) { m_IsAsset = true, m_Blank = true, m_Loaded = true };
                 return type == typeof(GameObject) ? go : (Object)go.AddComponent(type);
             }
             try { var o = (Object)Activator.CreateInstance(type, true); o.name = name; return o; }

@@ -5,34 +5,10 @@ namespace Proposals
     /// <summary>
     /// Shows the running discount on the workers' house upgrade that fits its current level.
     /// </summary>
-    public class DiscountWorkersProposal : Proposal
+    public class DiscountWorkersProposal : DiscountProposal
     {
-        public DiscountWorkersProposal() : base(900f)
+        public DiscountWorkersProposal() : base(Discount.ClassWorker2, Discount.ClassWorker3)
         {
-        }
-
-        public override bool CanShow()
-        {
-            return GetDiscount() != null;
-        }
-
-        public override void Show()
-        {
-            GameGUI.ShowDiscountPanel(GetDiscount());
-        }
-
-        private static Discount GetDiscount()
-        {
-            IDiscountsController discounts = Game.instance.Discounts;
-            foreach (var discountClass in new[] { Discount.ClassWorker2, Discount.ClassWorker3 })
-            {
-                Discount discount = discounts.GetActiveDiscountByClass(discountClass);
-                if (discount != null && discounts.CanUseDiscount(discount))
-                {
-                    return discount;
-                }
-            }
-            return null;
         }
     }
 }

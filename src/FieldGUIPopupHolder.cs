@@ -11,11 +11,11 @@ public class FieldGUIPopupHolder: MonoBehaviour {
 	private int                         _cameraMoveIndex;
 
 
-	public FieldGUIPopupButtons         buttonsPopup;
-	public FieldGUIPopupBubble          bubblePopup;
-	public FieldGUIPopupProgress        progressPopup;
-	public FieldGUIPopupInfo            infoPopup;
-	public FieldGUIPopupHealth          healthPopup;
+	[System.NonSerialized] public FieldGUIPopupButtons         buttonsPopup;
+	[System.NonSerialized] public FieldGUIPopupBubble          bubblePopup;
+	[System.NonSerialized] public FieldGUIPopupProgress        progressPopup;
+	[System.NonSerialized] public FieldGUIPopupInfo            infoPopup;
+	[System.NonSerialized] public FieldGUIPopupHealth          healthPopup;
 	
 	
 	

@@ -31,6 +31,7 @@ using Proposals;
 [RequireComponent(typeof(GameGUI))]
 [RequireComponent(typeof(ProcessQueue))]
 [RequireComponent(typeof(InputManager))]
+[RequireComponent(typeof(Effects.EffectController))]
 public class Game : Singleton<Game>
 {
     public LibraryContainer Library { get; private set; }

@@ -376,15 +376,13 @@ public class GameGUI : MonoBehaviour {
         if (_userPopupMenu == null) {
             _userPopupMenu = Instantiate<UserPopupMenu>(Singleton<PrefabsList>.Instance.UserPopupMenu);
             _userPopupMenu.OnCreate();
+            _userPopupMenu.OnClick += (string s, string uid) => { PopupHandler(s,uid); };
             _userPopupMenu.transform.SetParent(_canvas.transform, false);
             // A very high index clamps to the last slot, putting the menu above existing canvas
             // children.
             _userPopupMenu.transform.SetSiblingIndex(999);
         }
         _userPopupMenu.UID = cm.id;
-        // A new handler is added on every show and never removed, so after N shows one click runs
-        // PopupHandler N times.
-        _userPopupMenu.OnClick += (string s, string uid) => { PopupHandler(s,uid); };
         _userPopupMenu.gameObject.SetActive(true);
         _userPopupMenu.OnShow(cm.role, ownerMode);
         CancelInvoke("HideUserPopupMenu");

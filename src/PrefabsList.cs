@@ -121,7 +121,7 @@ public class PrefabsList : Singleton<PrefabsList>
 	private StorePanelScript _storePanel;
 
 	[SerializeField]
-	private AbstractWindow _messagesPanel;
+	private MessagesPanel _messagesPanel;
 
 	[SerializeField]
 	private MissionsPanel _missionsPanel;
@@ -178,7 +178,7 @@ public class PrefabsList : Singleton<PrefabsList>
 	private NeedResourcesPopup _needResourcesPopup;
 
 	[SerializeField]
-	private AbstractWindow _ratingPanel;
+	private Gui.Rating.RatingPanel _ratingPanel;
 
 	[SerializeField]
 	private GUI.Billing.OfferPanel _offerPanel;

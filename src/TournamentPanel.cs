@@ -27,7 +27,23 @@ public class TournamentPanel : AbstractWindow
         _lbTournament.text = Strings.Get("TOURNAMENT_LABEL");
     }
 
+    /// <summary>
+    /// The mission starts a frame after joining, so the panel follows the missions' state changes.
+    /// </summary>
     public override void OnShow()
+    {
+        Game.missions.HandlerMissionStateChanged -= HandlerMissionStateChanged;
+        Game.missions.HandlerMissionStateChanged += HandlerMissionStateChanged;
+        HandlerMissionStateChanged(null);
+    }
+
+    public override void OnClose()
+    {
+        Game.missions.HandlerMissionStateChanged -= HandlerMissionStateChanged;
+        base.OnClose();
+    }
+
+    private void HandlerMissionStateChanged(Mission changed)
     {
         string missionId = TournamentsManager.Instance.GetCurrentMissionId();
         Mission mission = Game.missions.tournamentMissions.Find(m => m.id == missionId);

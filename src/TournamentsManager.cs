@@ -104,7 +104,8 @@ public class TournamentsManager
     }
 
     /// <summary>
-    /// Joins the tournament from its first mission and tells the server (tournament_participate).
+    /// Joins the tournament from its first mission, which the mission controller then starts, and
+    /// tells the server (tournament_participate).
     /// </summary>
     public void Participate(string tournamentId)
     {
@@ -114,6 +115,7 @@ public class TournamentsManager
             {
                 tournament.participating = true;
                 tournament.current = 0;
+                Game.missions.MarkMissionModified(GetCurrentMissionId(), false);
                 Game.network.SendPacket(new TournamentParticipate(tournamentId));
                 return;
             }

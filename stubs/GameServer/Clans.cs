@@ -110,7 +110,7 @@ namespace GameServer
                     w = new WarState
                     {
                         Id = "w" + _nextWar++, ClanA = mine.Id, ClanB = c.Id, TimeChallenge = now,
-                        TimeForPreparations = I(k, "time_for_preparations"), TimeForWar = I(k, "time_for_war"),
+                        TimeForPreparations = I(k, "time_for_preparations") * 3600, TimeForWar = I(k, "time_for_war") * 3600,
                         MembersA = S(k, "members").Split('|').Where(mine.Members.Contains).ToList()
                     };
                     Wars[w.Id] = w;
@@ -142,6 +142,23 @@ namespace GameServer
                     return w == null ? Result("not_found") : Obj("data", WarJson(w));
             }
             return null;
+        }
+
+        /// <summary>Tells every member of both clans (about the other clan) when a war's fighting starts and when it ends.</summary>
+        private void AnnounceWars(int now)
+        {
+            foreach (WarState w in Wars.Values.Where(x => x.Accepted && Clans.ContainsKey(x.ClanA) && Clans.ContainsKey(x.ClanB)))
+            {
+                string state = w.StateAt(now), type = !w.StartPosted && state != "preparation" ? "clan_war_start" : !w.FinishPosted && state == "finished" ? "clan_war_finish" : null;
+                if (type == null) continue;
+                w.StartPosted = true;
+                w.FinishPosted = state == "finished";
+                foreach (ClanState c in new[] { Clans[w.ClanA], Clans[w.ClanB] })
+                {
+                    ClanState other = Clans[c.Id == w.ClanA ? w.ClanB : w.ClanA];
+                    foreach (string id in c.Members) Post(Players[id], "clan", ClanMessage(type, other, Players[other.Owner], "war", w.Id, "time_for_war", w.TimeForWar));
+                }
+            }
         }
 
         private static JsonData Result(string result)

@@ -44,6 +44,8 @@ namespace GameServer
         public readonly string Dir;
         public readonly Dictionary<string, LibItem> Items = new Dictionary<string, LibItem>();
         public readonly Dictionary<string, List<Price>> MissionBonus = new Dictionary<string, List<Price>>();
+        /// <summary>Ids of the tournament missions (mission_type 2), in file order: the one tournament they make up.</summary>
+        public readonly List<string> TournamentMissions = new List<string>();
         public readonly List<MapLocation> Locations = new List<MapLocation>();
 
         public ContentStore(string dir)
@@ -100,6 +102,7 @@ namespace GameServer
                 if (m.NodeType != XmlNodeType.Element) continue;
                 XmlNode bonus = m.SelectSingleNode("bonus");
                 if (bonus != null) MissionBonus[Attr(m, "id")] = ReadPrices(bonus);
+                if (Attr(m, "mission_type") == "2") TournamentMissions.Add(Attr(m, "id"));
             }
 
             int index = 0;

@@ -46,6 +46,8 @@ namespace GameServer
         public SortedDictionary<string, string> UnitsLevel = new SortedDictionary<string, string>();
         public string UnitUpgrade = string.Empty, SpellUpgrade = string.Empty;
         public SortedDictionary<string, string> Missions = new SortedDictionary<string, string>();
+        /// <summary>Ids of the tournaments the player takes part in.</summary>
+        public HashSet<string> Tournaments = new HashSet<string>();
         public SortedDictionary<string, string> Locations = new SortedDictionary<string, string>();
         public List<JsonData> Messages = new List<JsonData>();
         public int Delivered;
@@ -112,7 +114,7 @@ namespace GameServer
         public string Id, ClanA, ClanB;
         public List<string> MembersA = new List<string>(), MembersB = new List<string>();
         public int TimeChallenge, TimeForPreparations, TimeForWar, TimeStart;
-        public bool Accepted, Rejected;
+        public bool Accepted, Rejected, StartPosted, FinishPosted;
         public int PointsA, PointsB, ProgressA, ProgressB;
         public List<string> Battles = new List<string>();
 

@@ -24,6 +24,7 @@ namespace GameServer
         public const string Version = "1.0.1.1.1";
         public const int MaxClanMembers = 20;
         public const long ClanCreateCoins = 60000;
+        public const string TournamentId = "t1";
         /// <summary>Shield id -> (seconds, price in real).</summary>
         public static readonly Dictionary<int, int[]> Shields = new Dictionary<int, int[]>
         {
@@ -96,6 +97,9 @@ namespace GameServer
                 m.ClanJoinTime = Now - 86400;
             }
         }
+
+        /// <summary>Sales running for every player, in the profile's "discounts" form ("id|start|finish|class_size|duration|x;...").</summary>
+        public string Discounts = string.Empty;
 
         /// <summary>When set, a new player starts at the tutorial (no title, no location won); else past it.</summary>
         public bool NewPlayersInTutorial;
@@ -401,7 +405,10 @@ namespace GameServer
                 case "disconnect_from_fb":
                     if (p.FbUid == S(k, "uid")) p.FbUid = null;
                     return Obj("result", "ok");
-                case "tournament_participate": return Obj("result", "no_tournament");
+                case "tournament_participate":
+                    if (S(k, "id") != TournamentId || Content.TournamentMissions.Count == 0) return Obj("result", "no_tournament");
+                    p.Tournaments.Add(TournamentId);
+                    return Obj("result", "ok");
             }
             JsonData clanReply = ClanDispatch(p, method, k, now);
             if (clanReply != null) return clanReply;
@@ -447,6 +454,15 @@ namespace GameServer
                 "units_level", Dict(p.UnitsLevel), "locations", Dict(p.Locations), "missions", Dict(p.Missions),
                 "revenge_list", Arr(p.RevengeList.Select(r => new JsonData(r)).ToArray()),
                 "messages", Arr(p.Messages.ToArray()), "message_counters", Counters(p), "can_send_free_mana", Now - p.LastManaSend >= 86400);
+            // One personal offer a day, chosen by the player's level (offer0..offer4).
+            reply["available_offers"] = Obj("offer" + Math.Min(4, Math.Max(0, p.Level - 1)), Obj("started", Now - Now % 86400, "duration", 86400));
+            if (Content.TournamentMissions.Count > 0)
+            {
+                // The one tournament of the missions content, never ending; the current mission is its first one not completed.
+                int current = Content.TournamentMissions.TakeWhile(m => IsComplete(p, m)).Count();
+                reply["tournaments"] = Arr(Obj("id", TournamentId, "missions", string.Join(",", Content.TournamentMissions), "current", current,
+                    "finish", 0, "participating", p.Tournaments.Contains(TournamentId)));
+            }
             p.Delivered = p.Messages.Count;
             WarState w = ActiveWar(p.ClanId);
             if (w != null)
@@ -459,6 +475,7 @@ namespace GameServer
 
         private JsonData NewMessages(PlayerState p)
         {
+            AnnounceWars(Now);
             JsonData reply = Obj("messages", Arr(p.Messages.Skip(p.Delivered).ToArray()), "message_counters", Counters(p));
             p.Delivered = p.Messages.Count;
             return reply;
@@ -583,6 +600,7 @@ namespace GameServer
                 "shield", p.ShieldEnd > now ? (p.ShieldEnd - now) + "|" + p.ShieldId : string.Empty,
                 "unit_upgrade", p.UnitUpgrade, "spell_upgrade", p.SpellUpgrade);
             if (!own) return j;
+            j["discounts"] = Discounts;
             if (p.ClanId == null)
             {
                 j["clan_id"] = false;

@@ -194,6 +194,7 @@ namespace UnityEngine
 
         private static object Blank(Type t, string name, GameObject owner)
         {
+            if (t.IsArray && t.GetElementType() == typeof(AudioClip)) return new[] { new AudioClip { name = name } }; // missing sounds: one blank clip
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
             if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(t);
             if (!typeof(Object).IsAssignableFrom(t) || t.IsAbstract || t == typeof(Object) || t == typeof(Component)

@@ -19,13 +19,6 @@ namespace GUI.Billing
 
         public bool OptionAvailable { get; private set; }
 
-        void Start()
-        {
-            // Start runs later than an InitAfterBilling call made while the object is inactive and
-            // would reset the flag to false.
-            OptionAvailable = false;
-        }
-
         public void InitAfterBilling()
         {
             var product = Singleton<global::Billing.BillingManager>.Instance.Products.WithID(_offerId);

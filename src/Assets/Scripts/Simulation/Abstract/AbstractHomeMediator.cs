@@ -1462,7 +1462,7 @@ namespace Assets.Scripts.Simulation.Abstract
             Price price = GlobalParams.GetRandomRivalPrice(value);
             // The battle starts only if the rival-search price, which depends on level, could be
             // withdrawn.
-            if (Game.instance.WithdrawPrice(price))
+            if (Game.instance.WithdrawPrice(price, true))
             {
                 Singleton<WindowManager>.Instance.CloseWindow();
                 Game.instance.StartBattleRandomRival();

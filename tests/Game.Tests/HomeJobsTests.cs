@@ -1,0 +1,319 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Simulation;
+using Assets.Scripts.Utils.GameEvents;
+using GUI.BottomContextMenu;
+using LitJson;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Utils;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>
+    /// The home village jobs from the start: the player works the HUD, the store and the field's
+    /// bottom menu, and the village and the server stand-in follow.
+    /// </summary>
+    [Collection("UnityRunner")]
+    public class HomeJobsTests
+    {
+        private static T Field<T>(object owner, string name)
+        {
+            for (System.Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) return (T)f.GetValue(owner);
+            }
+            return default(T);
+        }
+
+        private static GameplayGUIHome Hud(HomeSimulation home)
+        {
+            return Field<GameplayGUIHome>(home.mediator, "_guiGameplay");
+        }
+
+        // Taps the field object at the iso cell through the input manager, as a finger does.
+        private static void Tap(float x, float y)
+        {
+            var input = Game.instance.GetComponent<InputManager>();
+            var touch = new CustomTouch(Vector3.zero, IsoMath.isoToWorld2(x, y), 0, Vector3.zero, 0f, 1, 0);
+            input.TouchBegan(touch);
+            input.TouchEnded(touch);
+        }
+
+        private static BaseBuilding Tap(HomeSimulation home, string libId)
+        {
+            BaseBuilding building = home.field.buildings.First(b => b.libraryItem.id == libId);
+            Tap(building.positionIso.x + 1.5f, building.positionIso.y + 1.5f);
+            return building;
+        }
+
+        // Clicks the bottom menu button of the action.
+        private static void Click(FieldGUIPopupButtonData.ACTION_TYPE action)
+        {
+            Field<Cache<BottomContextMenuButton>>(GameGUI.Instance.bottomContextMenu, "_cacheOfButtons").ActiveItems
+                .First(b => b.Data.actionType == action).HandlerButtonClick();
+        }
+
+        private static bool Received(string method)
+        {
+            string player = Boot.Player.Id;
+            return Runner.RunUntil(() => Boot.Server.ReceivedOf(method).Any(r => r.PlayerId == player), 10f);
+        }
+
+        private static JsonData Last(string method)
+        {
+            string player = Boot.Player.Id;
+            return Boot.Server.ReceivedOf(method).Last(r => r.PlayerId == player).Packet;
+        }
+
+        private static int Oid(JsonData packet)
+        {
+            return int.Parse(GameServer.World.S(packet, "oid"));
+        }
+
+        private static long Amount(string id)
+        {
+            return Game.inventory.GetItemById(id).value;
+        }
+
+        [Fact]
+        public void H1_BuildANewBuildingFromTheStore()
+        {
+            HomeSimulation home = Boot.Home();
+            long coins = Amount("coins");
+            int farms = home.field.CountOfBuildingsById("farm_l01");
+            // The store prefab's buildings tab (a blank placeholder prefab has no tabs).
+            StorePanelScript prefab = Singleton<PrefabsList>.Instance.storePanel;
+            var tab = new GameObject("tab").AddComponent<StoreScreenTab>();
+            tab.transform.SetParent(prefab.transform, false);
+            typeof(StorePanelScript).GetField("_tabs", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prefab, new[] { tab });
+
+            Hud(home).HandlerClickButtonStore();
+            var store = (StorePanelScript)WindowManager.Instance.ActiveWindow;
+            StoreScreenLibraryItem farm = Field<RectTransform>(store, "_contentRect").Cast<Transform>()
+                .Select(t => t.GetComponent<StoreScreenLibraryItem>()).First(i => i.libraryItem.id == "farm_l01");
+            Field<Button>(farm, "_button").onClick.Invoke();
+            Runner.RunFrames(2);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.OK);
+
+            Assert.Equal(farms + 1, home.field.CountOfBuildingsById("farm_l01"));
+            Assert.Equal(coins - 150, Amount("coins"));
+            Assert.True(Received("build"));
+            Assert.Equal(GameServer.BuildingState.Building, Boot.Player.Objects[Oid(Last("build"))].State);
+        }
+
+        // Places the store's pick and confirms it with the bottom menu's OK (the path H1 shows).
+        private static BaseBuilding Build(HomeSimulation home, string libId)
+        {
+            GUIEventAggregator.ClickStoreItem.Push(new GameEventArgs<LibraryItem>(Library.LibraryContainer.instance.GetItemById(libId)));
+            Runner.RunFrames(2);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.OK);
+            return home.field.buildings.Last(b => b.libraryItem.id == libId);
+        }
+
+        // Taps the building, clicks UPGRADE and the upgrade panel's button.
+        private static void Upgrade(HomeSimulation home, string libId)
+        {
+            Tap(home, libId);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.UPGRADE);
+            ((UpgradeBuildingPanel)WindowManager.Instance.ActiveWindow).HandlerOnClickButtonUpgrade();
+        }
+
+        [Fact]
+        public void H2_ConstructionFinishesOnItsTimer()
+        {
+            HomeSimulation home = Boot.Home();
+            BaseBuilding farm = Build(home, "farm_l01");
+            Runner.Step(20f);
+            Assert.Equal(BuildingState.Building, home.GetBuildingByOid(farm.oid).GetState());
+
+            Runner.Step(15f);
+            Runner.RunFrames(2);
+            Assert.Equal(BuildingState.Idle, home.GetBuildingByOid(farm.oid).GetState());
+            Assert.Equal(2, home.workers.numOfFreeWorkers);
+            Assert.True(Received("build_finish"));
+            Assert.Equal(GameServer.BuildingState.Idle, Boot.Player.Objects[farm.oid].State);
+        }
+
+        [Fact]
+        public void H3_SpeedUpAConstructionWithRubies()
+        {
+            HomeSimulation home = Boot.Home();
+            long real = Amount("real");
+            BaseBuilding farm = Build(home, "farm_l01");
+            Tap(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.SPEEDUP_BUILDING);
+            Runner.RunFrames(2);
+
+            Assert.Equal(BuildingState.Idle, home.GetBuildingByOid(farm.oid).GetState());
+            Assert.True(Received("speedup_build"));
+            long price = long.Parse(GameServer.World.S(Last("speedup_build"), "real"));
+            Assert.True(price > 0);
+            Assert.Equal(real - price, Amount("real"));
+            Assert.Equal(real - price, Boot.Player.Real);
+        }
+
+        [Fact]
+        public void H4_SelectAndMoveABuilding()
+        {
+            HomeSimulation home = Boot.Home();
+            BaseBuilding farm = Tap(home, "farm_l01");
+            Assert.Same(farm, home.field.selectedObject);
+
+            var input = Game.instance.GetComponent<InputManager>();
+            Vector3 from = IsoMath.isoToWorld2(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f);
+            Vector3 to = IsoMath.isoToWorld2(farm.positionIso.x + 4.5f, farm.positionIso.y + 2.5f);
+            input.TouchBegan(new CustomTouch(Vector3.zero, from, 0, Vector3.zero, 0f, 1, 0));
+            input.TouchMoved(new CustomTouch(new Vector3(0f, 300f, 0f), to, 0, Vector3.zero, 0f, 1, 0));
+            input.TouchEnded(new CustomTouch(new Vector3(0f, 300f, 0f), to, 0, Vector3.zero, 0f, 1, 0));
+
+            Assert.True(Received("move"));
+            Assert.Equal(farm.positionIso.y, Boot.Player.Objects[farm.oid].Y);
+            Assert.Equal(36, farm.positionIso.x);
+            Assert.Equal(39, farm.positionIso.y);
+        }
+
+        [Fact]
+        public void H5_UpgradeABuilding()
+        {
+            HomeSimulation home = Boot.Home();
+            long coins = Amount("coins");
+            Upgrade(home, "farm_l01");
+
+            BaseBuilding farm = home.field.buildings.First(b => b.libraryItem.id == "farm_l01");
+            Assert.Equal(BuildingState.Upgrading, farm.GetState());
+            Assert.Equal(coins - 800, Amount("coins"));
+            Assert.True(Received("upgrade"));
+            Assert.Equal("farm_l02", GameServer.World.S(Last("upgrade"), "libid"));
+        }
+
+        [Fact]
+        public void H6_UpgradeTheWorkersHouse()
+        {
+            HomeSimulation home = Boot.Home();
+            long real = Amount("real");
+            Hud(home).OnWorkersClick();
+            ((UpgradeBuildingPanel)WindowManager.Instance.ActiveWindow).HandlerOnClickButtonUpgrade();
+            Assert.Equal(real - 250, Amount("real"));
+            Assert.True(Received("upgrade"));
+
+            Runner.Step(301f);
+            Runner.RunFrames(2);
+            Assert.Equal("worker_house_l03", WorkersManager.instance.GetWorkersHouse().libraryItem.id);
+            Assert.Equal(3, home.workers.numOfWorkers);
+        }
+
+        [Fact]
+        public void H7_CollectProducedResources()
+        {
+            HomeSimulation home = Boot.Home();
+            Runner.Step(600f);
+            long food = Amount("food");
+            Tap(home, "farm_l01");
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.COLLECT);
+
+            Assert.True(Amount("food") > food);
+            Assert.True(Received("collect"));
+            Assert.Equal(Amount("food") - food, long.Parse(GameServer.World.S(Last("collect"), "collected")));
+            Assert.Equal(Amount("food"), Boot.Player.Food);
+        }
+
+        [Fact]
+        public void H8_BuyATerritory()
+        {
+            HomeSimulation home = Boot.Home();
+            long coins = Amount("coins");
+            Tap(25f, 35f);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.BUY_TERRITORY);
+            ((BuyTerritoryPanel)WindowManager.Instance.ActiveWindow).HandlerClickBuy();
+
+            Assert.True(home.field.GetTerritoryAt(25, 35).isOpen);
+            Assert.Equal(10, home.field.numOfOpenTerritories);
+            Assert.Equal(coins - 5000, Amount("coins"));
+            Assert.True(Received("buy_extension"));
+            Assert.Equal(coins - 5000, Boot.Player.Coins);
+        }
+
+        [Fact]
+        public void H9_FenceRowTools()
+        {
+            HomeSimulation home = Boot.Home();
+            Tap(56.5f, 41.5f);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.SELECT_FENCE_ROW);
+            var row = Assert.IsType<FenceRow>(home.field.selectedObject);
+            Assert.Equal(4, row.RowData.Count);
+
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.ROTATE_FENCE_ROW);
+            Tap(45f, 38f);
+            Assert.Null(home.field.selectedObject as FenceRow);
+            Assert.True(Received("move"));
+            var ys = Boot.Player.Objects.Values.Where(o => o.LibId == "fence_l01").Select(o => o.Y).Distinct();
+            Assert.Single(ys);
+        }
+
+        [Fact]
+        public void H10_TapAnAnimalOrVillager()
+        {
+            HomeSimulation home = Boot.Home();
+            var npcs = Field<List<BaseUnit>>(home, "_npcUnits");
+            BaseUnit npc = npcs.First(u => !(u is WorkerUnit)
+                && home.field.GetBuildingByWorldCoords(IsoMath.isoToWorld2(u.positionIso.x, u.positionIso.y)) == null);
+            int count = npcs.Count;
+            Tap(npc.positionIso.x, npc.positionIso.y);
+
+            Assert.Equal(count - 1, npcs.Count);
+            Assert.DoesNotContain(npc, npcs);
+            Assert.Null(home.field.selectedObject);
+        }
+
+        [Fact]
+        public void H11_TheHudShowsInventoryLevelAndBuilders()
+        {
+            HomeSimulation home = Boot.Home();
+            GameplayGUIHome hud = Hud(home);
+            Assert.Equal(Boot.Player.Real.ToString(), Field<Text>(Field<ResourceBar>(hud, "_resourceBar"), "_textReal").text);
+            Assert.Equal("1", Field<Text>(hud, "_textVillageLevel").text);
+            Assert.Equal("2/2", Field<TextAndIcon>(hud, "_workersCounter").Text);
+
+            Build(home, "farm_l01");
+            Assert.Equal("1/2", Field<TextAndIcon>(hud, "_workersCounter").Text);
+        }
+
+        [Fact]
+        public void H12_LevelUpOnExperience()
+        {
+            HomeSimulation home = Boot.Home();
+            Upgrade(home, "castle_l01");
+            Runner.Step(601f);
+            Runner.RunFrames(2);
+
+            Assert.Equal(33, Player.instance.experience);
+            Assert.Equal(2, Player.instance.level);
+            Assert.Equal("2", Field<Text>(Hud(home), "_textVillageLevel").text);
+            Assert.True(Received("level_up"));
+            Assert.Equal(2, Boot.Player.Level);
+        }
+
+        [Fact]
+        public void AJobWhosePriceCannotBePaidSaysSoAndChangesNothing()
+        {
+            HomeSimulation home = Boot.Home();
+            Game.inventory.GetItemById("real").value = 0;
+            BaseBuilding farm = Build(home, "farm_l01");
+            Tap(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.SPEEDUP_BUILDING);
+
+            Assert.Contains(Strings.Get("NOT_ENOUGH_RUBIES"), Field<System.Collections.IEnumerable>(GameGUI.PopupMessage, "_messages").Cast<object>().Select(m => Field<Text>(m, "_text").text));
+            Assert.IsType<BuyRealPanel>(WindowManager.Instance.ActiveWindow);
+            Assert.Equal(BuildingState.Building, farm.GetState());
+            Assert.True(Received("build"));
+            Runner.RunFrames(30);
+            Assert.Equal(0, Amount("real"));
+            Assert.Empty(Boot.Server.ReceivedOf("speedup_build").Where(r => r.PlayerId == Boot.Player.Id));
+        }
+    }
+}

@@ -1,0 +1,150 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Simulation;
+using Assets.Scripts.Utils.GameEvents;
+using GUI.Missions;
+using GUI.UnitHirePanel;
+using Library;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+namespace GameTests
+{
+    /// <summary>Mission jobs (M1-M5): the world map, quests and tournaments, run from the home village.</summary>
+    [Collection("UnityRunner")]
+    public class MissionJobsTests
+    {
+        private static T Get<T>(object owner, string name)
+        {
+            for (System.Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+                if (f != null) return (T)f.GetValue(owner);
+            }
+            throw new System.MissingFieldException(name);
+        }
+
+        private static WindowManager Windows
+        {
+            get { return Singleton<WindowManager>.Instance; }
+        }
+
+        private static List<GameServer.ReceivedPacket> Sent(string method)
+        {
+            return Boot.Server.ReceivedOf(method).Where(r => r.PlayerId == Boot.Player.Id).ToList();
+        }
+
+        // The Missions button of the home bar; gives the panel's rows by mission id.
+        private static Dictionary<string, MissionsPanelItem> OpenMissions()
+        {
+            Get<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer").Home.HandlerClickButtonMissions();
+            return Get<Dictionary<string, MissionsPanelItem>>((MissionsPanel)Windows.ActiveWindow, "_items");
+        }
+
+        // The hire panel's unit button, one elf a click (the event carries the barrack's level); 20 s each on the game clock.
+        private static void HireElves(HomeSimulation home, int count)
+        {
+            BaseBuilding barrack = home.field.GetBuildingWithMaxLevel("barrack_l01");
+            for (int i = 0; i < count; i++)
+            {
+                GUIEventAggregator.ClickUnitHireItem.Push(new GameEventArgs<LibraryItem, int, int>(LibraryContainer.instance.GetItemById("elf_l01"), barrack.oid, 1));
+            }
+            for (int i = 0; i < count; i++)
+            {
+                Runner.Step(21f);
+            }
+        }
+
+        [Fact]
+        public void M1_PlayAMapLocationFromTheWorldMap()
+        {
+            Boot.Home();
+            // Attack, the map item, the open location "3" on the world map.
+            Get<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer").Home.HandlerClickButtonBattle();
+            Get<Button>(Get<AttackPanelItem>(Windows.ActiveWindow, "_mapsAttackItem"), "_button").onClick.Invoke();
+            Get<Dictionary<string, Button>>(Windows.ActiveWindow, "_locationButtons")["3"].onClick.Invoke();
+            Assert.True(Runner.RunUntil(() => Boot.Simulation is BattleSimulation, 30f));
+            Runner.RunFrames(2);
+            Assert.IsType<BattleMissionMediator>(Boot.Simulation.mediator);
+            Assert.Equal("3", (string)Sent("get_map_location")[0].Packet["locid"]);
+
+            // One unit tapped onto the field starts the battle; the surrender button ends it lost.
+            var touch = new CustomTouch(UnityEngine.Vector3.zero, IsoMath.isoToWorld2(30.5f, 30.5f), 0, UnityEngine.Vector3.zero, 0f, 1, 0);
+            Game.instance.GetComponent<InputManager>().TouchBegan(touch);
+            Game.instance.GetComponent<InputManager>().TouchEnded(touch);
+            GUIEventAggregator.ClickSurrenderButton.Push(GameEventArgs.Empty);
+            Assert.True(Runner.RunUntil(() => Sent("battle_finish").Any(), 30f));
+            GUIEventAggregator.ClickAttackFinishPanelOkButton.Push(GameEventArgs.Empty);
+            Assert.True(Runner.RunUntil(() => Boot.Simulation is HomeSimulation, 30f));
+
+            // A lost battle leaves the location open with no stars, here and on the server, and the next one locked.
+            Assert.Equal("0", (string)Sent("battle_finish")[0].Packet["stars"]);
+            Assert.Equal("0|0|0|0|0", Boot.Player.Locations["3"]);
+            Assert.Equal(WorldMapItem.State.Opened, WorldMap.instance.GetStateOfLocationById("3"));
+            Assert.Equal(WorldMapItem.State.Locked, WorldMap.instance.GetStateOfLocationById("4"));
+        }
+
+        [Fact]
+        public void M2_QuestsPanelListsStartedQuestsAndProgressGoesToTheServer()
+        {
+            HomeSimulation home = Boot.Home();
+            HireElves(home, 1);
+            Assert.True(Runner.RunUntil(() => Sent("mission_progress").Any(r => (string)r.Packet["mid"] == "2" && ((string)r.Packet["mprogress"]).Contains("f1=1")), 10f));
+
+            Dictionary<string, MissionsPanelItem> rows = OpenMissions();
+            Assert.Equal(new[] { "1", "2" }, rows.Keys.OrderBy(k => k));
+            Assert.Equal("1/5", Get<Text>(Get<List<MissionTaskItem>>(rows["2"], "_taskItems")[0], "_value").text);
+            Assert.EndsWith("f1=1", Boot.Player.Missions["2"]);
+        }
+
+        [Fact]
+        public void M3_ClaimingAFinishedQuestPaysItsReward()
+        {
+            HomeSimulation home = Boot.Home();
+            HireElves(home, 5);
+            Assert.True(Runner.RunUntil(() => Game.missions.startedMissions.Any(m => m.id == "2" && m.state == Mission.State.ReadyToFinish), 10f));
+            MissionsPanelItem row = OpenMissions()["2"];
+            Assert.True(Get<Button>(row, "_buttonFinish").gameObject.activeSelf);
+            long food = Game.inventory.GetItemById("food").value;
+
+            row.HandlerButtonFinish();
+            Assert.True(Runner.RunUntil(() => Sent("mission_complete").Any(r => (string)r.Packet["mid"] == "2"), 10f));
+            Assert.Equal(food + 300, Game.inventory.GetItemById("food").value);
+            Assert.Equal(Boot.Player.Food, Game.inventory.GetItemById("food").value);
+            Assert.Equal("complete", Boot.Player.Missions["2"]);
+        }
+
+        [Fact]
+        public void M4_QuestHelpOpensTheHirePanelOnTheUnit()
+        {
+            Boot.Home();
+            OpenMissions()["2"].HandlerButtonHelp();
+            Runner.RunFrames(2);
+
+            var panel = Windows.ActiveWindow as UnitHirePanel;
+            Assert.NotNull(panel);
+            Assert.Equal("elf_l01", Get<MissionRequirementHireUnitById>(panel, "_missionRequirement").value);
+        }
+
+        [Fact]
+        public void M5_JoiningTheTournamentStartsItsFirstMission()
+        {
+            Boot.Home();
+            // The ParticipateTournament proposal pops up at home once its period is over (other proposals are closed).
+            Assert.True(Runner.RunUntil(() =>
+            {
+                if (Windows.ActiveWindow != null && !(Windows.ActiveWindow is TournamentParticipatePanel)) Windows.CloseWindow();
+                Runner.Step(10f);
+                return Windows.ActiveWindow is TournamentParticipatePanel;
+            }, 30f));
+
+            Get<Button>(Windows.ActiveWindow, "_buttonParticipate").onClick.Invoke();
+            Assert.True(Runner.RunUntil(() => Sent("tournament_participate").Any() && Sent("mission_start").Any(r => (string)r.Packet["mid"] == "6"), 10f));
+            Assert.Equal("t1", (string)Sent("tournament_participate")[0].Packet["id"]);
+            Assert.Contains("t1", Boot.Player.Tournaments);
+            Assert.Equal("Tournament: raider", Get<Text>((TournamentPanel)Windows.ActiveWindow, "_textMissionTitle").text);
+        }
+    }
+}

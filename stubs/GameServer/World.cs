@@ -129,6 +129,8 @@ namespace GameServer
         {
             string method = S(packet, "method");
             PlayerState p = method == "init" ? null : PlayerBySession(S(packet, "sid"));
+            // A failed sign-in leaves no session: disconnect_from_fb names the account by its local uid and auth.
+            if (p == null && method == "disconnect_from_fb" && Players.TryGetValue(S(packet, "local_uid"), out p) && p.Auth != S(packet, "local_auth")) p = null;
             var rec = new ReceivedPacket { Method = method, PlayerId = p == null ? null : p.Id, Packet = packet };
             Received.Add(rec);
             if (method == "init")

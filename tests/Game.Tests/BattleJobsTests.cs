@@ -123,17 +123,19 @@ namespace GameTests
 
             Select("gnome_l01");
             Tap(25, 25);
+            Select("elf_l01");
+            Tap(51, 48);
             Select("fireball_l01");
             Tap(43, 43);
             string me = Boot.Player.Id;
             Assert.True(Runner.RunUntil(() => Boot.Server.ReceivedOf("cast_spell").Any(r => r.PlayerId == me), 10f), "no cast_spell");
-            var sent = Boot.Server.ReceivedOf("dispatch_unit").Single(r => r.PlayerId == me).Packet;
+            var sent = Boot.Server.ReceivedOf("dispatch_unit").First(r => r.PlayerId == me).Packet;
             Assert.Equal("gnome_l01", (string)sent["libid"]);
             Assert.Equal("25", sent["cellx"].ToString());
             Assert.Single(Boot.Server.ReceivedOf("battle_start").Where(r => r.PlayerId == me));
             int health = battle.allBuildingsHealth;
-            BaseUnit gnome = Field<System.Collections.Generic.List<BaseUnit>>(battle, "_allUnits").Single();
-            Assert.True(Runner.RunUntil(() => battle.numOfBuildings < battle.numOfBuildingsMax && gnome.hp < gnome.hpMax, 30f), "no building fell or no tower shot");
+            var units = Field<System.Collections.Generic.List<BaseUnit>>(battle, "_allUnits");
+            Assert.True(Runner.RunUntil(() => battle.numOfBuildings < battle.numOfBuildingsMax && units.Any(u => u.hp < u.hpMax), 30f), "no building fell or no tower shot");
             Assert.True(battle.allBuildingsHealth < health);
         }
 
@@ -279,7 +281,7 @@ namespace GameTests
             string me = Boot.Player.Id, ours = ClanFounder("Allies"), theirs = ClanFounder("Foes");
             string ally = Boot.Server.World.Clans[ours].Owner, foe = Boot.Server.World.Clans[theirs].Owner;
             Boot.Server.Act(me, "clan_join", "clan", ours);
-            string war = Boot.Server.Act(ally, "clan_challenge", "clan", theirs, "time_for_preparations", "0", "time_for_war", "3600", "members", ally + "|" + me)["clan_war"].ToString();
+            string war = Boot.Server.Act(ally, "clan_challenge", "clan", theirs, "time_for_preparations", "0", "time_for_war", "1", "members", ally + "|" + me)["clan_war"].ToString();
             Boot.Server.Act(foe, "clan_challenge_accept", "war", war, "members", foe);
             ComeBack();
 

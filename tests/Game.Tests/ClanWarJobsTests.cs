@@ -7,6 +7,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Utils;
+using Assets.Scripts.Utils.GameEvents;
 using Xunit;
 
 namespace GameTests
@@ -72,15 +73,21 @@ namespace GameTests
                 Set(prefab, "tabs", tabs.ToArray());
                 foreach (object owner in panes.Cast<object>().Concat(new[] { Field<object>(panes[0], "_clanListEntryPrefab") }))
                 {
-                    foreach (ClanSign sign in owner.GetType().GetFields(Any).Where(f => f.FieldType == typeof(ClanSign)).Select(f => f.GetValue(owner)).OfType<ClanSign>())
-                    {
-                        Set(sign, "_materials", Enumerable.Range(0, ClanSign.NumColors).Select(i => new Material()).ToArray());
-                    }
+                    Colours(owner);
                 }
             }
             Field<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer").Home.HandlerClickButtonClans();
             Runner.RunFrames(2);
             return GameGUI.instance.ClansPanel;
+        }
+
+        // The clan signs' five colour materials, as the prefab has them.
+        private static void Colours(object owner)
+        {
+            foreach (ClanSign sign in owner.GetType().GetFields(Any).Where(f => f.FieldType == typeof(ClanSign)).Select(f => f.GetValue(owner)).OfType<ClanSign>())
+            {
+                Set(sign, "_materials", Enumerable.Range(0, ClanSign.NumColors).Select(i => new Material()).ToArray());
+            }
         }
 
         private static T Child<T>(Component parent) where T : Component
@@ -161,7 +168,7 @@ namespace GameTests
                 p = Boot.Server.World.NewPlayer();
                 p.Coins = 60000;
             }
-            Assert.Equal("ok", (string)Boot.Server.Act(p.Id, "clan_create", "name", name, "type", "open")["result"]);
+            Assert.Equal("ok", (string)Boot.Server.Act(p.Id, "clan_create", "name", name + " " + p.Id, "type", "open")["result"]);
             return p;
         }
 
@@ -195,7 +202,27 @@ namespace GameTests
             Runner.RunFrames(2);
             var panel = (MessagesPanel)Singleton<WindowManager>.Instance.ActiveWindow;
             return Field<MessagesPanelPane>(panel, "_clanPane")._content.Cast<Transform>().Select(t => t.GetComponent<MessagesPanelClanEventItem>())
-                .First(i => i != null && Field<Data.Messages.AbstractMessage>(i, "_message").type == type);
+                .First(i => i != null && i.Message.type == type);
+        }
+
+        // The player's clan accepts a challenge of a rival clan (through the server; C13 shows the window way).
+        private static GameServer.WarState Accepted(out GameServer.PlayerState rival)
+        {
+            Boot.Home();
+            Clan clan = CreateClan("Keepers " + Boot.Player.Id);
+            rival = NewOwner("Raiders");
+            GameServer.WarState war = Challenged(rival, clan);
+            Assert.Equal("ok", (string)Boot.Server.Act(Boot.Player.Id, "clan_challenge_accept", "war", war.Id, "members", Boot.Player.Id)["result"]);
+            Polled("clan_war_details");
+            return war;
+        }
+
+        // The rival owner makes his war attack (2 stars, 70%) and the news reaches the game.
+        private static void RivalAttacks(GameServer.PlayerState rival)
+        {
+            Boot.Server.Act(rival.Id, "clan_war_get_rival");
+            Boot.Server.Act(rival.Id, "battle_finish", "stars", "2", "percents", "70");
+            Assert.True(Runner.RunUntil(() => { Runner.Step(5f); return Clans.GetCurrentClanWar().getClanAPoints() == 2; }, 30f), "no battle news");
         }
 
         private static ClansManager Clans
@@ -208,12 +235,14 @@ namespace GameTests
         {
             Boot.Home();
             Clan clan = CreateClan("Warband " + Boot.Player.Id);
-            GameServer.PlayerState rival = NewOwner("Rivals " + Boot.Player.Id);
+            GameServer.PlayerState rival = NewOwner("Rivals");
             ClanPanel panel = OpenClans();
-            Field<InputField>(PaneOf<ClanFindPane>(panel), "_searchString").text = "Rivals " + Boot.Player.Id;
-            Click(PaneOf<ClanFindPane>(panel), "_buttonFind");
-            Assert.True(Runner.RunUntil(() => Field<Cache<ClanListEntry>>(PaneOf<ClanFindPane>(panel), "_listCache").ActiveItems.Count == 1, 10f));
-            Field<Cache<ClanListEntry>>(PaneOf<ClanFindPane>(panel), "_listCache").ActiveItems[0].GetComponent<Button>().onClick.Invoke();
+            ClanFindPane find = PaneOf<ClanFindPane>(panel);
+            Field<InputField>(find, "_searchString").text = rival.Id;
+            Click(find, "_buttonFind");
+            Func<ClanListEntry> row = () => Field<Cache<ClanListEntry>>(find, "_listCache").ActiveItems.SingleOrDefault(r => Field<Text>(r, "_clanName").text == "Rivals " + rival.Id);
+            Assert.True(Runner.RunUntil(() => row() != null, 10f), "no rival row");
+            row().GetComponent<Button>().onClick.Invoke();
             Sent("clan_details");
 
             Click(PaneOf<MyClanPane>(panel), "_btnChallenge");
@@ -222,9 +251,74 @@ namespace GameTests
             Click(challenge, "_btnWarTimePlus");
             Click(challenge, "_btnChallenge");
 
-            GameServer.ReceivedPacket sent = Sent("clan_challenge");
-            Assert.Equal(Boot.Player.Id, (string)sent.Packet["members"]);
-            Assert.Equal(7200, Boot.Server.World.Wars[(string)Sent("clan_war_details").Packet["war"]].TimeForWar);
+            Assert.Equal(Boot.Player.Id, (string)Sent("clan_challenge").Packet["members"]);
+            string war = Clans.GetCurrentClanWarId();
+            Assert.True(Clans.GetCurrentClanWar().isStateChallenge());
+            lock (Boot.Server.Lock) Assert.Equal(7200, Boot.Server.World.Wars[war].TimeForWar);
+            Assert.Equal("ok", (string)Boot.Server.Act(rival.Id, "clan_challenge_reject", "war", war)["result"]);
+            Assert.True(Runner.RunUntil(() => { Runner.Step(5f); return Clans.GetCurrentClanWar() == null; }, 30f), "the refusal did not arrive");
+
+            GameServer.WarState incoming = Challenged(rival, clan);
+            Click(MessageRow("clan_war_challenge"), "_btnOpen");
+            Runner.RunFrames(3);
+            Assert.True(challenge.Visible);
+            Click(Field<Cache<UserListEntry>>(challenge, "_listCache").ActiveItems.Single(), "_button");
+            Click(challenge, "_btnAccept");
+
+            Assert.Equal(incoming.Id, (string)Sent("clan_challenge_accept").Packet["war"]);
+            Assert.Equal(new[] { Boot.Player.Id }, incoming.MembersB);
+            Assert.True(Clans.GetCurrentClanWar().isStatePreparation());
+            Assert.Equal(Strings.Get("CLAN_CHALLENGE_ACCEPT_SUCCESS"), Message());
+        }
+
+        [Fact]
+        public void C14_WarPaneAndStatusPanelFollowPreparationWarAndBattles()
+        {
+            GameServer.PlayerState rival;
+            GameServer.WarState war = Accepted(out rival);
+            ClanPanel panel = OpenClans();
+            Sent("clan_details");
+            ClanWarPane pane = PaneOf<ClanWarPane>(panel);
+            Assert.True(pane.Visible);
+            Assert.Equal("Raiders " + rival.Id, Field<Text>(pane, "_clan1name").text);
+            Assert.True(Field<Text>(pane, "_prepare").gameObject.activeSelf);
+            Assert.StartsWith("00:5", Field<Text>(pane, "_timeleft").text);
+
+            lock (Boot.Server.Lock) war.TimeStart -= 3600;
+            Polled("clan_war_details");
+            RivalAttacks(rival);
+            Singleton<WindowManager>.Instance.CloseWindow();
+            OpenClans();
+            Assert.Equal("2:0", Field<Text>(pane, "_count").text);
+            Assert.Contains(Field<Cache<BattlesListEntry>>(pane, "_listCache").ActiveItems, b => Field<Text>(b, "_percents").text == "70%");
+
+            Singleton<WindowManager>.Instance.CloseWindow();
+            GUIEventAggregator.ClickAttackClanButton.Push(GameEventArgs.Empty);
+            ClanWarStatusPanel status = Field<ClanWarStatusPanel>(GameGUI.instance, "_clanWarStatusPanel");
+            Assert.True(status.gameObject.activeSelf);
+            Assert.EndsWith(" 0/1", Field<Text>(status, "_textAttacks").text);
+            Assert.True(Field<Button>(status, "_buttonAttack").interactable);
+        }
+
+        [Fact]
+        public void C15_TheWarResultOpensFromTheFinishMessage()
+        {
+            GameServer.PlayerState rival;
+            GameServer.WarState war = Accepted(out rival);
+            lock (Boot.Server.Lock) war.TimeStart -= 3600;
+            Polled("clan_war_details");
+            RivalAttacks(rival);
+            lock (Boot.Server.Lock) war.TimeStart -= 7200;
+            Assert.True(Runner.RunUntil(() => { Runner.Step(5f); return Clans.GetCurrentClanWar() == null; }, 30f), "the war did not end");
+
+            Colours(Singleton<PrefabsList>.Instance.ClanWarResult);
+            Click(MessageRow("clan_war_finish"), "_btnOpen");
+
+            Assert.Equal(war.Id, (string)Sent("clan_war_details").Packet["war"]);
+            var result = (ClanWarResultPanel)Singleton<WindowManager>.Instance.ActiveWindow;
+            Assert.Equal("2:0", Field<Text>(result, "_count").text);
+            Assert.True(Field<GameObject>(result, "_ribbonLose").activeSelf);
+            Assert.Equal("70%", Field<Text>(result, "_averageDamage1").text);
         }
     }
 }

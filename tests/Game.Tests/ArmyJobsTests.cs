@@ -1,16 +1,14 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Simulation;
-using GUI.BottomContextMenu;
 using GUI.UnitHirePanel;
 using Library;
-using LitJson;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Utils;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
@@ -25,28 +23,10 @@ namespace GameTests
         private static T Open<T>(HomeSimulation home, string libId, FieldGUIPopupButtonData.ACTION_TYPE action) where T : AbstractWindow
         {
             BaseBuilding building = home.field.buildings.First(b => b.libraryItem.id == libId);
-            var input = Game.instance.GetComponent<InputManager>();
-            Vector3 middle = IsoMath.isoToWorld2(building.positionIso.x + building.libraryItem.building.sizeX / 2f, building.positionIso.y + building.libraryItem.building.sizeY / 2f);
-            var touch = new CustomTouch(Vector3.zero, middle, 0, Vector3.zero, 0f, 1, 0);
-            input.TouchBegan(touch);
-            input.TouchEnded(touch);
-            Field<Cache<BottomContextMenuButton>>(GameGUI.Instance.bottomContextMenu, "_cacheOfButtons").ActiveItems
-                .First(b => b.Data.actionType == action).HandlerButtonClick();
+            Tap(building.positionIso.x + building.libraryItem.building.sizeX / 2f, building.positionIso.y + building.libraryItem.building.sizeY / 2f);
+            Click(action);
             Runner.RunFrames(2);
             return (T)WindowManager.Instance.ActiveWindow;
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        // Waits for the client's packet of the method and returns its content.
-        private static JsonData Sent(string method)
-        {
-            string player = Boot.Player.Id;
-            Assert.True(Runner.RunUntil(() => Boot.Server.ReceivedOf(method).Any(r => r.PlayerId == player), 10f), "no " + method);
-            return Boot.Server.ReceivedOf(method).Last(r => r.PlayerId == player).Packet;
         }
 
         // A resource as the client and the server stand-in hold it.

@@ -9,6 +9,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
@@ -16,21 +17,6 @@ namespace GameTests
     [Collection("UnityRunner")]
     public class BattleJobsTests
     {
-        private static T Field<T>(object owner, string name)
-        {
-            for (System.Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(owner);
-            }
-            throw new System.MissingFieldException(name);
-        }
-
-        private static GameplayGUIHome HomeGui
-        {
-            get { return Field<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer").Home; }
-        }
-
         [Fact]
         public void B1_AttackButtonOpensTheAttackPanel()
         {
@@ -94,15 +80,6 @@ namespace GameTests
 
             Assert.Equal(Boot.Player.Coins, Game.inventory.GetItemById("coins").value);
             Assert.True(Field<ButtonWithPrice>(Field<GameplayGUIAttack>(Mediator, "_guiGameplay"), "_buttonSkipBattle").gameObject.activeSelf);
-        }
-
-        // A plain tap on the field cell (x, y), through the touch path.
-        private static void Tap(int x, int y)
-        {
-            var input = Game.instance.GetComponent<InputManager>();
-            var touch = new CustomTouch(Vector3.zero, IsoMath.isoToWorld2(x + 0.5f, y + 0.5f), 0, Vector3.zero, 0f, 1, 0);
-            input.TouchBegan(touch);
-            input.TouchEnded(touch);
         }
 
         // Picks the army slot holding the item, as the player taps it on the army panel.
@@ -295,6 +272,36 @@ namespace GameTests
             Assert.Single(Boot.Server.ReceivedOf("clan_war_get_rival").Where(r => r.PlayerId == me));
             Assert.IsType<BattleClanWarMediator>(Mediator);
             Assert.Equal(foe, Defender);
+        }
+
+        // O9: a recorded battle log turns the battle self-check on; a battle that does not follow it reports "Sync error".
+        [Fact]
+        public void O9_ABattleThatDiffersFromTheRecordedLogIsReported()
+        {
+            Boot.Home();
+            typeof(Game).GetProperty("tmp").SetValue(Game.instance, "1,go,999,elf_l01,0,0,1,castle_l01,0,0");
+            StartRaid();
+            Runner.RunFrames(2);
+            Select("gnome_l01");
+            Tap(25, 25);
+            Assert.True(Runner.RunUntil(() => Runner.Errors.Any(e => e.Contains("Sync error")), 20f), "no sync error");
+        }
+
+        // O10: a fireball landing shakes the camera.
+        [Fact]
+        public void O10_AFireballShakesTheCamera()
+        {
+            Boot.Home();
+            GUIEventAggregator.ClickSpellResearch.Push(new GameEventArgs<LibraryItem>(LibraryContainer.instance.GetItemById("fireball_l01")));
+            Runner.Step(601f);
+            StartRaid();
+            Runner.RunFrames(2);
+            Select("gnome_l01");
+            Tap(25, 25);
+            Assert.Equal(0f, Field<float>(Game.instance.CameraShaker, "shake"));
+            Select("fireball_l01");
+            Tap(43, 43);
+            Assert.True(Runner.RunUntil(() => Field<float>(Game.instance.CameraShaker, "shake") > 0f, 10f), "no shake");
         }
     }
 }

@@ -9,6 +9,7 @@ using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Utils;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
@@ -21,33 +22,9 @@ namespace GameTests
     {
         private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-        private static T Field<T>(object owner, string name)
-        {
-            for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
-                if (f != null) return (T)f.GetValue(owner);
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
-        private static void Set(object owner, string name, object value)
-        {
-            for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, Any | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(owner, value);
-                    return;
-                }
-            }
-            throw new MissingFieldException(owner.GetType().Name, name);
-        }
-
         // The clan window prefab as the scene has it: one pane per type and one tab per tab type (the stand-in's
         // blank prefab leaves those arrays empty). Then the home screen's Clans button opens it.
-        private static ClanPanel OpenClans()
+        internal static ClanPanel OpenClans()
         {
             ClanPanel prefab = Singleton<PrefabsList>.Instance.clanPanel;
             if (Field<ClanPanelPane[]>(prefab, "panes").Length == 0)
@@ -71,22 +48,26 @@ namespace GameTests
                     tabs.Add(tab);
                 }
                 Set(prefab, "tabs", tabs.ToArray());
-                // The clan sign's five colour materials.
                 foreach (object owner in panes.Cast<object>().Concat(new[] { Field<object>(panes[0], "_clanListEntryPrefab") }))
                 {
-                    foreach (ClanSign sign in owner.GetType().GetFields(Any).Where(f => f.FieldType == typeof(ClanSign)).Select(f => f.GetValue(owner)).OfType<ClanSign>())
-                    {
-                        Set(sign, "_materials", Enumerable.Range(0, ClanSign.NumColors).Select(i => new Material()).ToArray());
-                    }
+                    Colours(owner);
                 }
             }
-            var gui = Field<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer");
-            gui.Home.HandlerClickButtonClans();
+            HomeGui.HandlerClickButtonClans();
             Runner.RunFrames(2);
             return GameGUI.instance.ClansPanel;
         }
 
-        private static T Child<T>(Component parent) where T : Component
+        // The clan signs' five colour materials, as the prefab has them.
+        internal static void Colours(object owner)
+        {
+            foreach (ClanSign sign in owner.GetType().GetFields(Any).Where(f => f.FieldType == typeof(ClanSign)).Select(f => f.GetValue(owner)).OfType<ClanSign>())
+            {
+                Set(sign, "_materials", Enumerable.Range(0, ClanSign.NumColors).Select(i => new Material()).ToArray());
+            }
+        }
+
+        internal static T Child<T>(Component parent) where T : Component
         {
             var go = new GameObject(typeof(T).Name);
             go.transform.SetParent(parent.transform, false);
@@ -99,7 +80,7 @@ namespace GameTests
             return pane;
         }
 
-        private static T PaneOf<T>(ClanPanel panel) where T : ClanPanelPane
+        internal static T PaneOf<T>(ClanPanel panel) where T : ClanPanelPane
         {
             return Field<ClanPanelPane[]>(panel, "panes").OfType<T>().Single();
         }
@@ -109,7 +90,7 @@ namespace GameTests
             return Field<ClanPanelTab[]>(panel, "tabs").Single(t => t.TabType == type);
         }
 
-        private static string Message()
+        internal static string Message()
         {
             return Field<Text>(Field<MessageBox>(GameGUI.instance, "_messageBox"), "_text").text;
         }
@@ -118,13 +99,13 @@ namespace GameTests
 
         // Runs frames until the server stand-in got the next packet of the method from the signed-in player and
         // the game handled every reply.
-        private static GameServer.ReceivedPacket Sent(string method)
+        internal static GameServer.ReceivedPacket Sent(string method, float seconds = 10f)
         {
             string key = Boot.Player.Id + method;
             int seen;
             Seen.TryGetValue(key, out seen);
             Func<List<GameServer.ReceivedPacket>> all = () => Boot.Server.ReceivedOf(method).Where(r => r.PlayerId == Boot.Player.Id).ToList();
-            Assert.True(Runner.RunUntil(() => all().Count > seen, 10f), "no " + method);
+            Assert.True(Runner.RunUntil(() => all().Count > seen, seconds), "no " + method);
             Runner.RunUntil(() => Field<object>(Game.network, "_activeRequest") == null && Field<List<GameNetworkPacket>>(Game.network, "_queue").Count == 0, 10f);
             Runner.RunFrames(3);
             Seen[key] = seen + 1;
@@ -144,13 +125,8 @@ namespace GameTests
             return PaneOf<MyClanPane>(panel);
         }
 
-        private static void Click(object owner, string button)
-        {
-            Field<Button>(owner, button).onClick.Invoke();
-        }
-
         // The player gets the coins and creates a clan on the Create pane.
-        private static Clan CreateClan(string name)
+        internal static Clan CreateClan(string name)
         {
             lock (Boot.Server.Lock) Boot.Player.Coins = 70000;
             Game.inventory.GetItemById("coins").value = 70000;
@@ -181,7 +157,7 @@ namespace GameTests
 
         // The mail window prefab as the scene has it (a tab per pane), opened by the home screen's Messages button
         // once the clan group holds a message of the type.
-        private static MessagesPanel OpenMessages(string type)
+        internal static MessagesPanel OpenMessages(string type)
         {
             Assert.True(Runner.RunUntil(() => Singleton<MessageManager>.Instance.GetMessageGroup("clan").messages.Any(m => m.type == type), 30f), "no " + type);
             var prefab = (MessagesPanel)Singleton<PrefabsList>.Instance.messagesPanel;
@@ -198,18 +174,18 @@ namespace GameTests
                 Set(prefab, "_panes", panes);
                 Set(prefab, "_tabs", tabs.ToArray());
             }
-            Field<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer").Home.HandlerClickButtonMessages();
+            HomeGui.HandlerClickButtonMessages();
             Runner.RunFrames(2);
             return (MessagesPanel)Singleton<WindowManager>.Instance.ActiveWindow;
         }
 
-        private static IEnumerable<T> Rows<T>(MessagesPanel panel) where T : Component
+        internal static IEnumerable<T> Rows<T>(MessagesPanel panel) where T : Component
         {
             return Field<MessagesPanelPane>(panel, "_clanPane")._content.Cast<Transform>().Select(t => t.GetComponent<T>());
         }
 
-        // A player of the server who owns a clan of its own.
-        private static GameServer.PlayerState NewOwner(string name)
+        // A player of the server who owns a clan of its own (named with his id after the name if asked).
+        internal static GameServer.PlayerState NewOwner(string name, bool withId = false)
         {
             GameServer.PlayerState p;
             lock (Boot.Server.Lock)
@@ -217,7 +193,7 @@ namespace GameTests
                 p = Boot.Server.World.NewPlayer();
                 p.Coins = 60000;
             }
-            Assert.Equal("ok", (string)Boot.Server.Act(p.Id, "clan_create", "name", name, "type", "open")["result"]);
+            Assert.Equal("ok", (string)Boot.Server.Act(p.Id, "clan_create", "name", withId ? name + " " + p.Id : name, "type", "open")["result"]);
             return p;
         }
 

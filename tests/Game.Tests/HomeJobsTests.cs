@@ -3,13 +3,13 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Simulation;
 using Assets.Scripts.Utils.GameEvents;
-using GUI.BottomContextMenu;
 using LitJson;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Utils;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
@@ -20,64 +20,16 @@ namespace GameTests
     [Collection("UnityRunner")]
     public class HomeJobsTests
     {
-        private static T Field<T>(object owner, string name)
-        {
-            for (System.Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(owner);
-            }
-            return default(T);
-        }
-
-        private static GameplayGUIHome Hud(HomeSimulation home)
-        {
-            return Field<GameplayGUIHome>(home.mediator, "_guiGameplay");
-        }
-
-        // Taps the field object at the iso cell through the input manager, as a finger does.
-        private static void Tap(float x, float y)
-        {
-            var input = Game.instance.GetComponent<InputManager>();
-            var touch = new CustomTouch(Vector3.zero, IsoMath.isoToWorld2(x, y), 0, Vector3.zero, 0f, 1, 0);
-            input.TouchBegan(touch);
-            input.TouchEnded(touch);
-        }
-
         private static BaseBuilding Tap(HomeSimulation home, string libId)
         {
             BaseBuilding building = home.field.buildings.First(b => b.libraryItem.id == libId);
-            Tap(building.positionIso.x + 1.5f, building.positionIso.y + 1.5f);
+            Play.Tap(building.positionIso.x + 1.5f, building.positionIso.y + 1.5f);
             return building;
-        }
-
-        // Clicks the bottom menu button of the action.
-        private static void Click(FieldGUIPopupButtonData.ACTION_TYPE action)
-        {
-            Field<Cache<BottomContextMenuButton>>(GameGUI.Instance.bottomContextMenu, "_cacheOfButtons").ActiveItems
-                .First(b => b.Data.actionType == action).HandlerButtonClick();
-        }
-
-        private static bool Received(string method)
-        {
-            string player = Boot.Player.Id;
-            return Runner.RunUntil(() => Boot.Server.ReceivedOf(method).Any(r => r.PlayerId == player), 10f);
-        }
-
-        private static JsonData Last(string method)
-        {
-            string player = Boot.Player.Id;
-            return Boot.Server.ReceivedOf(method).Last(r => r.PlayerId == player).Packet;
         }
 
         private static int Oid(JsonData packet)
         {
             return int.Parse(GameServer.World.S(packet, "oid"));
-        }
-
-        private static long Amount(string id)
-        {
-            return Game.inventory.GetItemById(id).value;
         }
 
         [Fact]
@@ -145,7 +97,7 @@ namespace GameTests
             HomeSimulation home = Boot.Home();
             long real = Amount("real");
             BaseBuilding farm = Build(home, "farm_l01");
-            Tap(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f);
+            Play.Tap(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f);
             Click(FieldGUIPopupButtonData.ACTION_TYPE.SPEEDUP_BUILDING);
             Runner.RunFrames(2);
 
@@ -227,7 +179,7 @@ namespace GameTests
         {
             HomeSimulation home = Boot.Home();
             long coins = Amount("coins");
-            Tap(25f, 35f);
+            Play.Tap(25f, 35f);
             Click(FieldGUIPopupButtonData.ACTION_TYPE.BUY_TERRITORY);
             ((BuyTerritoryPanel)WindowManager.Instance.ActiveWindow).HandlerClickBuy();
 
@@ -242,13 +194,13 @@ namespace GameTests
         public void H9_FenceRowTools()
         {
             HomeSimulation home = Boot.Home();
-            Tap(56.5f, 41.5f);
+            Play.Tap(56.5f, 41.5f);
             Click(FieldGUIPopupButtonData.ACTION_TYPE.SELECT_FENCE_ROW);
             var row = Assert.IsType<FenceRow>(home.field.selectedObject);
             Assert.Equal(4, row.RowData.Count);
 
             Click(FieldGUIPopupButtonData.ACTION_TYPE.ROTATE_FENCE_ROW);
-            Tap(45f, 38f);
+            Play.Tap(45f, 38f);
             Assert.Null(home.field.selectedObject as FenceRow);
             Assert.True(Received("move"));
             var ys = Boot.Player.Objects.Values.Where(o => o.LibId == "fence_l01").Select(o => o.Y).Distinct();
@@ -263,7 +215,7 @@ namespace GameTests
             BaseUnit npc = npcs.First(u => !(u is WorkerUnit)
                 && home.field.GetBuildingByWorldCoords(IsoMath.isoToWorld2(u.positionIso.x, u.positionIso.y)) == null);
             int count = npcs.Count;
-            Tap(npc.positionIso.x, npc.positionIso.y);
+            Play.Tap((float)npc.positionIso.x, npc.positionIso.y);
 
             Assert.Equal(count - 1, npcs.Count);
             Assert.DoesNotContain(npc, npcs);
@@ -304,7 +256,7 @@ namespace GameTests
             HomeSimulation home = Boot.Home();
             Game.inventory.GetItemById("real").value = 0;
             BaseBuilding farm = Build(home, "farm_l01");
-            Tap(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f);
+            Play.Tap(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f);
             Click(FieldGUIPopupButtonData.ACTION_TYPE.SPEEDUP_BUILDING);
 
             Assert.Contains(Strings.Get("NOT_ENOUGH_RUBIES"), Field<System.Collections.IEnumerable>(GameGUI.PopupMessage, "_messages").Cast<object>().Select(m => Field<Text>(m, "_text").text));

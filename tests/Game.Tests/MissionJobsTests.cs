@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Simulation;
 using Assets.Scripts.Utils.GameEvents;
 using GUI.Missions;
@@ -9,6 +8,7 @@ using Library;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
@@ -16,21 +16,6 @@ namespace GameTests
     [Collection("UnityRunner")]
     public class MissionJobsTests
     {
-        private static T Get<T>(object owner, string name)
-        {
-            for (System.Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(owner);
-            }
-            throw new System.MissingFieldException(name);
-        }
-
-        private static WindowManager Windows
-        {
-            get { return Singleton<WindowManager>.Instance; }
-        }
-
         private static List<GameServer.ReceivedPacket> Sent(string method)
         {
             return Boot.Server.ReceivedOf(method).Where(r => r.PlayerId == Boot.Player.Id).ToList();
@@ -39,8 +24,8 @@ namespace GameTests
         // The Missions button of the home bar; gives the panel's rows by mission id.
         private static Dictionary<string, MissionsPanelItem> OpenMissions()
         {
-            Get<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer").Home.HandlerClickButtonMissions();
-            return Get<Dictionary<string, MissionsPanelItem>>((MissionsPanel)Windows.ActiveWindow, "_items");
+            HomeGui.HandlerClickButtonMissions();
+            return Field<Dictionary<string, MissionsPanelItem>>((MissionsPanel)Windows.ActiveWindow, "_items");
         }
 
         // The hire panel's unit button, one elf a click (the event carries the barrack's level); 20 s each on the game clock.
@@ -62,9 +47,9 @@ namespace GameTests
         {
             Boot.Home();
             // Attack, the map item, the open location "3" on the world map.
-            Get<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer").Home.HandlerClickButtonBattle();
-            Get<Button>(Get<AttackPanelItem>(Windows.ActiveWindow, "_mapsAttackItem"), "_button").onClick.Invoke();
-            Get<Dictionary<string, Button>>(Windows.ActiveWindow, "_locationButtons")["3"].onClick.Invoke();
+            HomeGui.HandlerClickButtonBattle();
+            Field<Button>(Field<AttackPanelItem>(Windows.ActiveWindow, "_mapsAttackItem"), "_button").onClick.Invoke();
+            Field<Dictionary<string, Button>>(Windows.ActiveWindow, "_locationButtons")["3"].onClick.Invoke();
             Assert.True(Runner.RunUntil(() => Boot.Simulation is BattleSimulation, 30f));
             Runner.RunFrames(2);
             Assert.IsType<BattleMissionMediator>(Boot.Simulation.mediator);
@@ -95,7 +80,7 @@ namespace GameTests
 
             Dictionary<string, MissionsPanelItem> rows = OpenMissions();
             Assert.Equal(new[] { "1", "2" }, rows.Keys.OrderBy(k => k));
-            Assert.Equal("1/5", Get<Text>(Get<List<MissionTaskItem>>(rows["2"], "_taskItems")[0], "_value").text);
+            Assert.Equal("1/5", Field<Text>(Field<List<MissionTaskItem>>(rows["2"], "_taskItems")[0], "_value").text);
             Assert.EndsWith("f1=1", Boot.Player.Missions["2"]);
         }
 
@@ -106,7 +91,7 @@ namespace GameTests
             HireElves(home, 5);
             Assert.True(Runner.RunUntil(() => Game.missions.startedMissions.Any(m => m.id == "2" && m.state == Mission.State.ReadyToFinish), 10f));
             MissionsPanelItem row = OpenMissions()["2"];
-            Assert.True(Get<Button>(row, "_buttonFinish").gameObject.activeSelf);
+            Assert.True(Field<Button>(row, "_buttonFinish").gameObject.activeSelf);
             long food = Game.inventory.GetItemById("food").value;
 
             row.HandlerButtonFinish();
@@ -125,7 +110,7 @@ namespace GameTests
 
             var panel = Windows.ActiveWindow as UnitHirePanel;
             Assert.NotNull(panel);
-            Assert.Equal("elf_l01", Get<MissionRequirementHireUnitById>(panel, "_missionRequirement").value);
+            Assert.Equal("elf_l01", Field<MissionRequirementHireUnitById>(panel, "_missionRequirement").value);
         }
 
         [Fact]
@@ -140,11 +125,11 @@ namespace GameTests
                 return Windows.ActiveWindow is TournamentParticipatePanel;
             }, 30f));
 
-            Get<Button>(Windows.ActiveWindow, "_buttonParticipate").onClick.Invoke();
+            Field<Button>(Windows.ActiveWindow, "_buttonParticipate").onClick.Invoke();
             Assert.True(Runner.RunUntil(() => Sent("tournament_participate").Any() && Sent("mission_start").Any(r => (string)r.Packet["mid"] == "6"), 10f));
             Assert.Equal("t1", (string)Sent("tournament_participate")[0].Packet["id"]);
             Assert.Contains("t1", Boot.Player.Tournaments);
-            Assert.Equal("Tournament: raider", Get<Text>((TournamentPanel)Windows.ActiveWindow, "_textMissionTitle").text);
+            Assert.Equal("Tournament: raider", Field<Text>((TournamentPanel)Windows.ActiveWindow, "_textMissionTitle").text);
         }
     }
 }

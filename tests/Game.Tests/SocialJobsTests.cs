@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Simulation;
 using Data.Messages;
 using Gui.Rating;
@@ -11,6 +10,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
@@ -20,36 +20,6 @@ namespace GameTests
     [Collection("UnityRunner")]
     public class SocialJobsTests
     {
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)FieldInfo(owner, name).GetValue(owner);
-        }
-
-        private static void Set(object owner, string name, object value)
-        {
-            FieldInfo(owner, name).SetValue(owner, value);
-        }
-
-        private static FieldInfo FieldInfo(object owner, string name)
-        {
-            for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-                if (f != null) return f;
-            }
-            throw new MissingFieldException(name);
-        }
-
-        private static GameplayGUIHome Hud(HomeSimulation home)
-        {
-            return Field<GameplayGUIHome>(home.mediator, "_guiGameplay");
-        }
-
-        private static AbstractWindow ActiveWindow
-        {
-            get { return Singleton<WindowManager>.Instance.ActiveWindow; }
-        }
-
         // The window prefab's tab buttons, which the scene's prefab holds (a blank placeholder has none).
         private static void AddTabs<T>(AbstractWindow prefab, string typeField, params object[] types) where T : Component
         {

@@ -1,12 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Utils.GameEvents;
 using UnityEngine;
 using UnityEngine.StandIn;
 using GameServer;
 using LitJson;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
@@ -17,28 +17,6 @@ namespace GameTests
     [Collection("UnityRunner")]
     public class StoreSettingsJobsTests
     {
-        private static GameServer.ReceivedPacket Sent(string method)
-        {
-            string player = Boot.Player.Id;
-            Assert.True(Runner.RunUntil(() => Boot.Server.ReceivedOf(method).Any(r => r.PlayerId == player), 10f), "no " + method + " packet");
-            return Boot.Server.ReceivedOf(method).Last(r => r.PlayerId == player);
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        private static void SetField(object owner, string name, object value)
-        {
-            owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(owner, value);
-        }
-
-        private static AbstractWindow Active
-        {
-            get { return Singleton<WindowManager>.Instance.ActiveWindow; }
-        }
-
         // Lets game time pass in 5 s frames until the condition holds.
         private static bool Wait(float seconds, System.Func<bool> done)
         {
@@ -53,19 +31,14 @@ namespace GameTests
         private static SettingsPanel OpenSettings()
         {
             GUIEventAggregator.ClickGameplayGUIHomeButton.Push(new GameEventArgs<GameplayGUIHome.ButtonType>(GameplayGUIHome.ButtonType.Settings));
-            return Assert.IsType<SettingsPanel>(Active);
-        }
-
-        private static long Have(string resource)
-        {
-            return Game.inventory.GetItemById(resource).value;
+            return Assert.IsType<SettingsPanel>(ActiveWindow);
         }
 
         [Fact]
         public void S1_BuyAShield()
         {
             Boot.Home();
-            long real = Have("real");
+            long real = Amount("real");
 
             // The shield panel's button opens the store on the shields tab; a shield tile pushes ClickStoreShieldItem.
             GUIEventAggregator.ClickShieldTopPanelButton.Push(new GameEventArgs());
@@ -73,8 +46,8 @@ namespace GameTests
             GUIEventAggregator.ClickStoreShieldItem.Push(new GameEventArgs<Shield>(Shield.GetShieldById(1)));
 
             Assert.True(Shields.ShieldController.Instance.IsShieldActive);
-            Assert.Equal(real - Shield.GetShieldById(1).price, Have("real"));
-            Assert.Equal("1", GameServer.World.S(Sent("buy_shield").Packet, "shield"));
+            Assert.Equal(real - Shield.GetShieldById(1).price, Amount("real"));
+            Assert.Equal("1", GameServer.World.S(Sent("buy_shield"), "shield"));
             Assert.Equal(1, Boot.Player.ShieldId);
         }
 
@@ -82,14 +55,14 @@ namespace GameTests
         public void S2_BuyResourcesWithRubies()
         {
             Boot.Home();
-            long real = Have("real"), mana = Have("mana");
+            long real = Amount("real"), mana = Amount("mana");
             long price = GlobalParams.getManaPriceInReal(1);
 
             // A refill tile on the store's resources tab pushes ClickStoreResourceItem(refill, amount, price).
             GUIEventAggregator.ClickStoreResourceItem.Push(new GameEventArgs<ResourcesRefill, long, long>(ResourcesRefill.MANA_1, 1, price));
 
-            Assert.Equal(new[] { real - price, mana + 1 }, new[] { Have("real"), Have("mana") });
-            Assert.Equal("mana", GameServer.World.S(Sent("buy_resources").Packet, "libid"));
+            Assert.Equal(new[] { real - price, mana + 1 }, new[] { Amount("real"), Amount("mana") });
+            Assert.Equal("mana", GameServer.World.S(Sent("buy_resources"), "libid"));
             Assert.Equal(new[] { real - price, mana + 1 }, new[] { Boot.Player.Real, Boot.Player.Mana });
         }
 
@@ -97,7 +70,7 @@ namespace GameTests
         public void S3_BuyRubiesOnlyWhenTheStorePays()
         {
             Boot.Home();
-            long real = Have("real");
+            long real = Amount("real");
             GUIEventAggregator.ClickBuyReal.Push(new GameEventArgs());
             var panel = (BuyRealPanel)Singleton<WindowManager>.Instance.ActiveWindow;
             List<BuyRealPanelItem> items = null;
@@ -108,13 +81,13 @@ namespace GameTests
             item.OnBuyClick();
             Runner.RunFrames(10);
             Assert.DoesNotContain(Boot.Server.ReceivedOf("process_purchase"), r => r.PlayerId == Boot.Player.Id);
-            Assert.Equal(real, Have("real"));
+            Assert.Equal(real, Amount("real"));
 
             // Paid: the receipt goes to the server, which grants what the product holds.
             UnityEngine.Purchasing.StandInStore.PayNextPurchase = true;
             item.OnBuyClick();
-            Assert.Contains("real_50", GameServer.World.S(Sent("process_purchase").Packet, "receipt"));
-            Assert.True(Runner.RunUntil(() => Have("real") == real + 55, 10f), "rubies not granted");
+            Assert.Contains("real_50", GameServer.World.S(Sent("process_purchase"), "receipt"));
+            Assert.True(Runner.RunUntil(() => Amount("real") == real + 55, 10f), "rubies not granted");
             Assert.Equal(real + 55, Boot.Player.Real);
         }
 
@@ -122,14 +95,14 @@ namespace GameTests
         public void S4_PersonalOfferIsShownAndSold()
         {
             Boot.Home();
-            long real = Have("real");
+            long real = Amount("real");
             // The offer window's prefab holds one item per offer product.
             GUI.Billing.OfferPanel prefab = Singleton<PrefabsList>.Instance.OfferPanel;
-            SetField(prefab, "_offers", GlobalParams.Offers.Keys.Select(id =>
+            Set(prefab, "_offers", GlobalParams.Offers.Keys.Select(id =>
             {
                 var item = new GameObject(id).AddComponent<GUI.Billing.OfferPanelItem>();
                 item.transform.SetParent(prefab.transform, false);
-                SetField(item, "_offerId", id);
+                Set(item, "_offerId", id);
                 return item;
             }).ToArray());
 
@@ -137,17 +110,17 @@ namespace GameTests
             // offer the server made available (offer0 at level 1).
             Assert.True(Wait(2000f, () =>
             {
-                if (Active != null && !(Active is GUI.Billing.OfferPanel)) Singleton<WindowManager>.Instance.CloseWindow();
-                return Active is GUI.Billing.OfferPanel;
+                if (ActiveWindow != null && !(ActiveWindow is GUI.Billing.OfferPanel)) Singleton<WindowManager>.Instance.CloseWindow();
+                return ActiveWindow is GUI.Billing.OfferPanel;
             }), "no offer shown");
-            GUI.Billing.OfferPanelItem offer = Field<GUI.Billing.OfferPanelItem[]>(Active, "_offers").Single(i => i.gameObject.activeSelf);
+            GUI.Billing.OfferPanelItem offer = Field<GUI.Billing.OfferPanelItem[]>(ActiveWindow, "_offers").Single(i => i.gameObject.activeSelf);
             Assert.Equal("offer0", offer.OfferId);
 
             Runner.RunFrames(2);
             UnityEngine.Purchasing.StandInStore.PayNextPurchase = true;
             offer.OnBuyClick();
-            Assert.Contains("offer0", GameServer.World.S(Sent("process_purchase").Packet, "receipt"));
-            Assert.True(Runner.RunUntil(() => Have("real") == real + 100, 10f), "offer not granted");
+            Assert.Contains("offer0", GameServer.World.S(Sent("process_purchase"), "receipt"));
+            Assert.True(Runner.RunUntil(() => Amount("real") == real + 100, 10f), "offer not granted");
         }
 
         [Fact]
@@ -155,19 +128,19 @@ namespace GameTests
         {
             var home = Boot.Home();
             BaseBuilding mageHouse = home.field.buildings.First(b => b.libraryItem.id == "mage_house_l01");
-            long real = Have("real"), price = GlobalParams.getResourcePriceInReal(2000);
+            long real = Amount("real"), price = GlobalParams.getResourcePriceInReal(2000);
 
             // Upgrading the mage house needs 10000 food of the 8000 held: the need-resources popup offers the rest.
             GUIEventAggregator.ClickUpgradeBuildingPanelOk.Push(new GameEventArgs<BaseBuilding>(mageHouse));
-            var popup = Assert.IsType<NeedResourcesPopup>(Active);
+            var popup = Assert.IsType<NeedResourcesPopup>(ActiveWindow);
             popup.HandlerBuyClick();
             popup.OnMessageBoxHide(); // the end event of the popup's hide clip
 
             Assert.Equal(BuildingState.Upgrading, mageHouse.GetState());
-            Assert.Equal(real - price, Have("real"));
-            JsonData bought = Sent("buy_resources").Packet;
+            Assert.Equal(real - price, Amount("real"));
+            JsonData bought = Sent("buy_resources");
             Assert.Equal(new[] { "food", "2000", price.ToString() }, new[] { World.S(bought, "libid"), World.S(bought, "cnt"), World.S(bought, "price") });
-            Assert.Equal("mage_house_l02", World.S(Sent("upgrade").Packet, "libid"));
+            Assert.Equal("mage_house_l02", World.S(Sent("upgrade"), "libid"));
         }
 
         [Fact]
@@ -202,8 +175,8 @@ namespace GameTests
             {
                 Boot.Home();
                 // After a quarter of an hour at home, DiscountRubiesProposal opens the discount panel.
-                Assert.False(Wait(800f, () => Active != null), "a proposal came too early");
-                Assert.True(Wait(200f, () => Active is GUI.Billing.DiscountPanel), "no discount panel");
+                Assert.False(Wait(800f, () => ActiveWindow != null), "a proposal came too early");
+                Assert.True(Wait(200f, () => ActiveWindow is GUI.Billing.DiscountPanel), "no discount panel");
             }
             finally
             {
@@ -269,7 +242,7 @@ namespace GameTests
             Assert.Contains("fb: fb" + player.Id, Field<UnityEngine.UI.Text>(settings, "_uidText").text);
             restarted = false;
             settings.FacebookDisconnect();
-            Assert.Equal("fb" + player.Id, GameServer.World.S(Sent("disconnect_from_fb").Packet, "uid"));
+            Assert.Equal("fb" + player.Id, GameServer.World.S(Sent("disconnect_from_fb"), "uid"));
             Assert.True(Runner.RunUntil(() => restarted, 30f), "no restart after the disconnect");
             Assert.Null(player.FbUid);
             Assert.Same(player, Boot.Player);
@@ -322,15 +295,15 @@ namespace GameTests
 
             // A name the server refuses (too short): its message shows, and OK reopens the box.
             hud.OnTitleClick();
-            var box = Assert.IsType<VillageRenameBox>(Active);
+            var box = Assert.IsType<VillageRenameBox>(ActiveWindow);
             Field<UnityEngine.UI.InputField>(box, "_inputName").text = "  Ab ";
             Field<UnityEngine.UI.Button>(box, "_buttonOk").onClick.Invoke();
-            Assert.Equal("Ab", GameServer.World.S(Sent("set_title").Packet, "title"));
+            Assert.Equal("Ab", GameServer.World.S(Sent("set_title"), "title"));
             MessageBox message = Field<MessageBox>(GameGUI.Instance, "_messageBox");
             Assert.True(Runner.RunUntil(() => message.gameObject.activeSelf, 10f), "no refusal shown");
             Assert.Equal(Strings.Get("VILLAGE_TITLE_ERROR_2"), Field<UnityEngine.UI.Text>(message, "_text").text);
             message.HandlerOkClicked();
-            box = Assert.IsType<VillageRenameBox>(Active);
+            box = Assert.IsType<VillageRenameBox>(ActiveWindow);
 
             Field<UnityEngine.UI.InputField>(box, "_inputName").text = " Haven   " + Boot.Player.Id;
             Field<UnityEngine.UI.Button>(box, "_buttonOk").onClick.Invoke();

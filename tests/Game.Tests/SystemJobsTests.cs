@@ -1,28 +1,18 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Simulation;
 using Assets.Scripts.Utils.GameEvents;
 using Facebook.Unity;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
     // O5 load error restart, O8 analytics, the window stack / retry stack API.
     public class SystemJobsTests
     {
-        private static WindowManager Windows
-        {
-            get { return Singleton<WindowManager>.Instance; }
-        }
-
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         // O5: a stored Facebook link that can no longer sign in fails the load; the game unlinks it and restarts.
         [Fact]
         public void O5_LoadErrorUnlinksFacebookAndRestarts()

@@ -1,11 +1,11 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Assets.Scripts.Simulation;
 using Assets.Scripts.Simulation.Abstract;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static GameTests.Play;
 using Phase = global::Tutorial.TutorialController.Phase;
 
 namespace GameTests
@@ -33,36 +33,11 @@ namespace GameTests
             return Field<global::Tutorial.TutorialController>(Game.instance.Simulator, "_tutorial");
         }
 
-        private static T Field<T>(object owner, string name)
-        {
-            for (Type t = owner.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (f != null) return (T)f.GetValue(owner);
-            }
-            throw new MissingFieldException(name);
-        }
-
-        // A plain tap on the field cell (x, y), through the touch path.
-        private static void Tap(int x, int y)
-        {
-            var input = Game.instance.GetComponent<InputManager>();
-            var touch = new CustomTouch(Vector3.zero, IsoMath.isoToWorld2(x + 0.5f, y + 0.5f), 0, Vector3.zero, 0f, 1, 0);
-            input.TouchBegan(touch);
-            input.TouchEnded(touch);
-        }
-
         private static void OkFinishPanel()
         {
             var c = (FinishBattlePanelsContainer)WindowManager.Instance.ActiveWindow;
             var panel = new[] { "_finishVictoryPanel", "_finishDefeatPanel" }.Select(n => Field<FinishBattlePanel>(c, n)).First(p => Field<bool>(p, "_isShowed"));
             Field<UnityEngine.UI.Button>(panel, "_okButton").onClick.Invoke();
-        }
-
-        private static bool Received(string method, Func<LitJson.JsonData, bool> match = null)
-        {
-            string player = Boot.Player.Id;
-            return Runner.RunUntil(() => Boot.Server.ReceivedOf(method).Any(r => r.PlayerId == player && (match == null || match(r.Packet))), 10f);
         }
 
         private static CameraController Camera

@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Assets.Scripts.Utils.GameEvents;
 using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static GameTests.Play;
 
 namespace GameTests
 {
@@ -15,11 +15,6 @@ namespace GameTests
     [Collection("UnityRunner")]
     public class WindowsTests
     {
-        private static T Field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
         [Fact]
         public void RenameBoxRefusesABlankName()
         {

@@ -1,0 +1,113 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Assets.Scripts.Simulation;
+using GUI.BottomContextMenu;
+using LitJson;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Utils;
+using Xunit;
+
+namespace GameTests
+{
+    // What the player's hands do and what the tests look into, shared by the job tests.
+    internal static class Play
+    {
+        private const BindingFlags Any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+
+        private static FieldInfo FieldOf(object owner, string name)
+        {
+            for (Type t = owner.GetType(); t != null; t = t.BaseType)
+            {
+                FieldInfo f = t.GetField(name, Any);
+                if (f != null) return f;
+            }
+            throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        // A field of the object or of a base class, public or not.
+        public static T Field<T>(object owner, string name)
+        {
+            return (T)FieldOf(owner, name).GetValue(owner);
+        }
+
+        public static void Set(object owner, string name, object value)
+        {
+            FieldOf(owner, name).SetValue(owner, value);
+        }
+
+        // Taps the field at the iso point through the input manager, as a finger does.
+        public static void Tap(float x, float y)
+        {
+            var input = Game.instance.GetComponent<InputManager>();
+            var touch = new CustomTouch(Vector3.zero, IsoMath.isoToWorld2(x, y), 0, Vector3.zero, 0f, 1, 0);
+            input.TouchBegan(touch);
+            input.TouchEnded(touch);
+        }
+
+        // A plain tap on the field cell (x, y), at its middle.
+        public static void Tap(int x, int y)
+        {
+            Tap(x + 0.5f, y + 0.5f);
+        }
+
+        // Clicks the bottom menu button of the action.
+        public static void Click(FieldGUIPopupButtonData.ACTION_TYPE action)
+        {
+            Field<Cache<BottomContextMenuButton>>(GameGUI.Instance.bottomContextMenu, "_cacheOfButtons").ActiveItems
+                .First(b => b.Data.actionType == action).HandlerButtonClick();
+        }
+
+        public static void Click(object owner, string button)
+        {
+            Field<Button>(owner, button).onClick.Invoke();
+        }
+
+        // Runs frames until the server stand-in got a packet of the method (that matches) from the signed-in player.
+        public static bool Received(string method, Func<JsonData, bool> match = null)
+        {
+            string player = Boot.Player.Id;
+            return Runner.RunUntil(() => Boot.Server.ReceivedOf(method).Any(r => r.PlayerId == player && (match == null || match(r.Packet))), 10f);
+        }
+
+        public static JsonData Last(string method)
+        {
+            string player = Boot.Player.Id;
+            return Boot.Server.ReceivedOf(method).Last(r => r.PlayerId == player).Packet;
+        }
+
+        // Waits for the client's packet of the method and returns its content.
+        public static JsonData Sent(string method)
+        {
+            Assert.True(Received(method), "no " + method);
+            return Last(method);
+        }
+
+        public static long Amount(string id)
+        {
+            return Game.inventory.GetItemById(id).value;
+        }
+
+        public static GameplayGUIHome Hud(HomeSimulation home)
+        {
+            return Field<GameplayGUIHome>(home.mediator, "_guiGameplay");
+        }
+
+        public static GameplayGUIHome HomeGui
+        {
+            get { return Field<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer").Home; }
+        }
+
+        public static WindowManager Windows
+        {
+            get { return Singleton<WindowManager>.Instance; }
+        }
+
+        public static AbstractWindow ActiveWindow
+        {
+            get { return Singleton<WindowManager>.Instance.ActiveWindow; }
+        }
+    }
+}

@@ -46,6 +46,11 @@ namespace GameTests
         public void M1_PlayAMapLocationFromTheWorldMap()
         {
             Boot.Home();
+            int homes = 0;
+            lock (Boot.Server.Lock) Boot.Player.Units["elf_l01"] = 40;
+            Game.instance.Simulator.AfterSimulationStart += s => homes += s is HomeSimulation ? 1 : 0;
+            Game.instance.Restart();
+            Assert.True(Runner.RunUntil(() => homes == 1, 60f), "no home after the reload");
             // Attack, the map item, the open location "3" on the world map.
             HomeGui.HandlerClickButtonBattle();
             Field<Button>(Field<AttackPanelItem>(Windows.ActiveWindow, "_mapsAttackItem"), "_button").onClick.Invoke();
@@ -55,20 +60,17 @@ namespace GameTests
             Assert.IsType<BattleMissionMediator>(Boot.Simulation.mediator);
             Assert.Equal("3", (string)Sent("get_map_location")[0].Packet["locid"]);
 
-            // One unit tapped onto the field starts the battle; the surrender button ends it lost.
-            var touch = new CustomTouch(UnityEngine.Vector3.zero, IsoMath.isoToWorld2(30.5f, 30.5f), 0, UnityEngine.Vector3.zero, 0f, 1, 0);
-            Game.instance.GetComponent<InputManager>().TouchBegan(touch);
-            Game.instance.GetComponent<InputManager>().TouchEnded(touch);
-            GUIEventAggregator.ClickSurrenderButton.Push(GameEventArgs.Empty);
-            Assert.True(Runner.RunUntil(() => Sent("battle_finish").Any(), 30f));
+            // The army tapped onto the field fights until the battle ends by itself.
+            for (int i = 0; i < 40; i++) { Tap(45, 31); Runner.RunFrames(3); }
+            Assert.True(Runner.RunUntil(() => Sent("battle_finish").Any(), 120f), "the battle did not end");
             GUIEventAggregator.ClickAttackFinishPanelOkButton.Push(GameEventArgs.Empty);
             Assert.True(Runner.RunUntil(() => Boot.Simulation is HomeSimulation, 30f));
 
-            // A lost battle leaves the location open with no stars, here and on the server, and the next one locked.
-            Assert.Equal("0", (string)Sent("battle_finish")[0].Packet["stars"]);
-            Assert.Equal("0|0|0|0|0", Boot.Player.Locations["3"]);
-            Assert.Equal(WorldMapItem.State.Opened, WorldMap.instance.GetStateOfLocationById("3"));
-            Assert.Equal(WorldMapItem.State.Locked, WorldMap.instance.GetStateOfLocationById("4"));
+            // The stars are kept here and on the server, and the next location opens.
+            string stars = (string)Sent("battle_finish")[0].Packet["stars"];
+            Assert.NotEqual("0", stars);
+            Assert.StartsWith(stars + "|", Boot.Player.Locations["3"]);
+            Assert.NotEqual(WorldMapItem.State.Locked, WorldMap.instance.GetStateOfLocationById("4"));
         }
 
         [Fact]

@@ -287,21 +287,24 @@ namespace GameTests
             Assert.True(Runner.RunUntil(() => Runner.Errors.Any(e => e.Contains("Sync error")), 20f), "no sync error");
         }
 
-        // O10: a fireball landing shakes the camera.
+        // O10: the hurricane's searchlight follows it and lets go when it ends; the camera shakes.
         [Fact]
-        public void O10_AFireballShakesTheCamera()
+        public void O10_AHurricaneMovesTheSearchlightAndShakesTheCamera()
         {
             Boot.Home();
-            GUIEventAggregator.ClickSpellResearch.Push(new GameEventArgs<LibraryItem>(LibraryContainer.instance.GetItemById("fireball_l01")));
+            GUIEventAggregator.ClickSpellResearch.Push(new GameEventArgs<LibraryItem>(LibraryContainer.instance.GetItemById("hurricane_l01")));
             Runner.Step(601f);
             StartRaid();
             Runner.RunFrames(2);
             Select("gnome_l01");
             Tap(25, 25);
+            Assert.Null(Game.instance.WorldSearchlight.target);
             Assert.Equal(0f, Field<float>(Game.instance.CameraShaker, "shake"));
-            Select("fireball_l01");
+            Select("hurricane_l01");
             Tap(43, 43);
-            Assert.True(Runner.RunUntil(() => Field<float>(Game.instance.CameraShaker, "shake") > 0f, 10f), "no shake");
+            Assert.True(Runner.RunUntil(() => Game.instance.WorldSearchlight.target != null, 10f), "the searchlight did not follow");
+            Assert.True(Field<float>(Game.instance.CameraShaker, "shake") > 0f, "no shake");
+            Assert.True(Runner.RunUntil(() => Game.instance.WorldSearchlight.target == null, 30f), "the searchlight did not let go");
         }
     }
 }

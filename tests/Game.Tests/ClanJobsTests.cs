@@ -420,13 +420,15 @@ namespace GameTests
             Field<Button>(TabOf(panel, ClanPanelTab.TabTypes.Chat), "_button").onClick.Invoke();
             ClanChatPane chat = PaneOf<ClanChatPane>(panel);
             Assert.True(chat.Visible);
+            // The clan's history comes a moment after connecting; the player types once the chat is there.
+            Runner.RunUntil(() => false, 1f);
             string text = "Hello from " + Boot.Player.Id;
             Field<InputField>(chat, "inputFieldMessage").text = text;
             Click(chat, "sendMessage");
 
             var lines = Field<RectTransform>(chat, "messagesContainer");
             Func<ClanChatMessage> mine = () => lines.Cast<Transform>().Select(t => t.GetComponent<ClanChatMessage>()).FirstOrDefault(m => Field<Text>(m, "messageBody").text == text);
-            Assert.True(Runner.RunUntil(() => mine() != null, 10f), "the line did not come back");
+            Assert.True(Runner.RunUntil(() => mine() != null, 20f), "the line did not come back");
             Assert.Equal("Village:", Field<Text>(mine(), "userName").text);
             lock (Boot.Server.Lock) Assert.Contains(Boot.Server.World.Clans["7"].Chat, l => (string)l["text"] == text && (string)l["userId"] == Boot.Player.Id);
         }

@@ -8,8 +8,8 @@ using UnityEngine.Events;
 using Network.Packets;
 
 /// <summary>
-/// Mail window with replay, clan and gift tabs, built once from the message groups when it is
-/// created.
+/// Mail window with replay, clan and gift tabs, rebuilt from the message groups each time it is
+/// shown.
 /// </summary>
 public class MessagesPanel : AbstractWindow
 {
@@ -72,6 +72,18 @@ public class MessagesPanel : AbstractWindow
         {
             tab.GetComponent<MessagesPanelTab>().OnCreate(handlerTabClick);
         }
+    }
+
+    public override void OnShow()
+    {
+        foreach (var pane in new[] { _replayPane, _clanPane, _giftsPane })
+        {
+            foreach (Transform child in pane._content)
+            {
+                Destroy(child.gameObject);
+            }
+            pane._content.DetachChildren();
+        }
 
         GameObject itemGameObj = null;
         MessagesPanelReplayItem item = null;
@@ -82,9 +94,7 @@ public class MessagesPanel : AbstractWindow
         _battleItems = new List<MessagesPanelReplayItem>();
         _clanEventItems = new List<MessagesPanelClanEventItem>();
 
-        List<AbstractMessage> msgCommon = Singleton<MessageManager>.Instance.GetMessageGroup("common").messages;
-        // The clan group is appended to the list returned for common. This also changes that
-        // returned list, if the manager hands back its own.
+        List<AbstractMessage> msgCommon = new List<AbstractMessage>(Singleton<MessageManager>.Instance.GetMessageGroup("common").messages);
         msgCommon.AddRange(Singleton<MessageManager>.Instance.GetMessageGroup("clan").messages);
         AbstractMessage [] messages = msgCommon.ToArray();
         

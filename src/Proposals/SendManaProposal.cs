@@ -11,7 +11,9 @@ namespace Proposals
 
         public override bool CanShow()
         {
-            return Player.instance.canSendFreeMana;
+            // As TryShowSendManaWindow, which opens the window only with an in-app friend.
+            return Player.instance.canSendFreeMana && Singleton<Social.SocialManager>.Instance.friendsList != null
+                && Singleton<Social.SocialManager>.Instance.friendsList.GetInAppFriends().Count > 0;
         }
 
         public override void Show()

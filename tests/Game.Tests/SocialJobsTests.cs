@@ -99,6 +99,8 @@ namespace GameTests
         [Fact]
         public void F1_SendManaProposalSendsFreeManaToInAppFriends()
         {
+            Boot.Home();
+            Assert.False(new Proposals.SendManaProposal().CanShow(), "no in-app friend: the proposal would show nothing");
             BootDev();
             string me = Boot.Player.Id;
             int gifts = Boot.Server.Player("9").Messages.Count;
@@ -112,6 +114,7 @@ namespace GameTests
             Assert.True(Runner.RunUntil(() => Boot.Server.ReceivedOf("friends_send_mana").Any(r => r.PlayerId == me), 10f), "no friends_send_mana");
             Assert.Equal("1,2,3,4,5,9", (string)Boot.Server.ReceivedOf("friends_send_mana").Last(r => r.PlayerId == me).Packet["uids"]);
             Assert.Equal(gifts + 1, Boot.Server.Player("9").Messages.Count);
+            Assert.False(new Proposals.SendManaProposal().CanShow(), "offered again after the send");
         }
 
         [Fact]
@@ -150,6 +153,13 @@ namespace GameTests
             Field<RatingPanelTab[]>(panel, "_tabs")[1].GetComponent<Button>().onClick.Invoke();
             Transform clanRows = Field<RatingPanelPane>(panel, "_clansPane")._content;
             Assert.True(Runner.RunUntil(() => clanRows.childCount == clans, 10f), "no clan rows");
+            // Switching tabs asks again for a page that is not full; its reply replaces the rows held.
+            for (int t = 0; t < 2; t++)
+            {
+                Field<RatingPanelTab[]>(panel, "_tabs")[t].GetComponent<Button>().onClick.Invoke();
+                Assert.True(Runner.RunUntil(() => !GameGUI.instance.isPleaseWaitShown, 10f));
+            }
+            Assert.Equal(new[] { players, clans }, new[] { users.childCount, clanRows.childCount });
 
             Assert.Equal("100", Boot.Server.ReceivedOf("get_ratings").Last().Packet["items_per_page"].ToString());
             Assert.Equal(Boot.Server.World.Players.Values.Max(p => p.Morale).ToString(), users.GetChild(0).GetComponent<RatingUserEntry>().Score.text);
@@ -173,6 +183,10 @@ namespace GameTests
             Assert.True(Runner.RunUntil(() => Boot.Server.ReceivedOf("mark_message_group_readed").Count(r => r.PlayerId == me) == 2, 10f), "groups not marked");
             Assert.Equal(new[] { 0, 0 }, new[] { Boot.Player.Unread["common"], Boot.Player.Unread["clan"] });
             Assert.Equal(0, MessageManager.Instance.totalActualUnreadedMessages);
+            // Shown again, the window holds each message once; the common group holds no clan message.
+            panel.TryClose();
+            Hud(home).HandlerClickButtonMessages();
+            Assert.Equal(new[] { 1, 1 }, new[] { Field<MessagesPanelPane>(ActiveWindow, "_clanPane")._content.childCount, MessageManager.Instance.GetMessageGroup("common").messages.Count });
         }
 
         [Fact]
@@ -182,12 +196,18 @@ namespace GameTests
             string me = Boot.Player.Id;
             var counter = Field<GUI.ButtonCounter>(Hud(home), "_messagesCounter");
             int before = counter.Value;
+            AddMessagesTabs();
+            Hud(home).HandlerClickButtonMessages();
+            ActiveWindow.TryClose();
 
             Boot.Server.Act("4", "friends_send_mana", "uids", me);
             Poll(1);
             Assert.Equal(before + 1, counter.Value);
             Assert.True(counter.gameObject.activeSelf);
             Assert.IsType<ManaGiftMessage>(MessageManager.Instance.GetMessageGroup("common").messages.Last());
+            // The mail window, opened before the gift came, shows it when opened again.
+            Hud(home).HandlerClickButtonMessages();
+            Assert.Equal(1, Field<MessagesPanelPane>(ActiveWindow, "_giftsPane")._content.childCount);
         }
     }
 }

@@ -151,14 +151,17 @@ namespace Gui.Rating
 		}
 		
 		void handlerClansRatingReceived(List<ClanListData> clansData, int myRank, int myScore) {
-			// Replies are appended in arrival order, so the list index equals the rank minus one
-			// only while pages arrive in sequence.
+			// A page's reply replaces what is held from that page on.
+			int from = Math.Min((int)_clansPane.Page * 100, clansRatingData.Count);
+			clansRatingData.RemoveRange(from, clansRatingData.Count - from);
 			clansRatingData.AddRange(clansData);
 			_clansPane.fillWithClans(clansRatingData, clanListCache, myRank, myScore);
 			clanRank = myRank;
 		}
 		
 		void handlerUserRatingsReceived(List<UserListData> usersData, int myRank, int myScore) {
+			int from = Math.Min((int)_usersPane.Page * 100, usersRatingData.Count);
+			usersRatingData.RemoveRange(from, usersRatingData.Count - from);
 			usersRatingData.AddRange(usersData);
 			_usersPane.fillWithUsers(usersRatingData, userListCache, myRank, myScore);
 			playerRank = myRank;

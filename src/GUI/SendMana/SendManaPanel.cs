@@ -133,6 +133,7 @@ namespace Gui.SendMana
 			// Uids are sent as one comma-joined string.
 			Game.network.SendPacket(new FriendsSendMana(string.Join(",", uids.ToArray())));
 			Game.missions.OnManaSent();
+			Player.instance.canSendFreeMana = false;
 		}
 
 		public static void TryShowSendManaWindow()

@@ -72,6 +72,7 @@ public class ClanPanel : AbstractWindow {
         {
             ShowPane(ClanPanelPane.ClanPaneType.MyClan);
             SelectTab(ClanPanelTab.TabTypes.MyClan);
+            ShowHideTab(ClanPanelTab.TabTypes.MyClan, true);
             ShowHideTab(ClanPanelTab.TabTypes.Create, false);
             ShowHideTab(ClanPanelTab.TabTypes.Chat, true);
         }
@@ -155,21 +156,16 @@ public class ClanPanel : AbstractWindow {
     }
 
     /// <summary>
-    /// Reverses the membership tabs after leaving: My Clan hidden, Find and Create shown.
+    /// Leaves the tabs as UpdatePanel sets them without a clan.
     /// </summary>
     public void OnLeaveSuccess()
     {
-        ShowHideTab(ClanPanelTab.TabTypes.MyClan, false);
-        ShowHideTab(ClanPanelTab.TabTypes.Create, true);
-        ShowPane(ClanPanelPane.ClanPaneType.Find);
-        ShowHideTab(ClanPanelTab.TabTypes.Find, true);
-        SelectTab(ClanPanelTab.TabTypes.Find);
+        UpdatePanel();
     }
 
     public void OnJoinSuccess()
     {
-        ShowHideTab(ClanPanelTab.TabTypes.MyClan, true);
-        _myClanPane.UpdateData(Singleton<ClansManager>.Instance.CurrentClan);
+        UpdatePanel();
     }
 
     /// <summary>

@@ -176,14 +176,18 @@ namespace Clans
 		{
 			ClanWarFinished ();
 			updateClanWarTimer ();
-			GameGUI.instance.ClansPanel.UpdatePanel ();
+			if (GameGUI.instance.ClansPanel != null) {
+				GameGUI.instance.ClansPanel.UpdatePanel ();
+			}
 		}
 
 		public void onClanWarRejected()
 		{
 			ClanWarFinished ();
 			updateClanWarTimer ();
-			GameGUI.instance.ClansPanel.UpdatePanel ();
+			if (GameGUI.instance.ClansPanel != null) {
+				GameGUI.instance.ClansPanel.UpdatePanel ();
+			}
 		}
 
 		public void onClanWarAccepted (string war)
@@ -424,7 +428,7 @@ namespace Clans
 			if (ratingPenalty > 0) {
 				GameGUI.instance.MessagePromt (Strings.instance.Get ("CLAN_CHALLENGE_REJECT_WARNING").Replace ("{1}", moralePenalty + string.Empty).Replace ("{2}", ratingPenalty + string.Empty), ok);
 			} else {
-				GameGUI.instance.MessagePromt (Strings.instance.Get ("CLAN_CHALLENGE_REJECT_WARNING_2").Replace ("{1}", moralePenalty + string.Empty).Replace ("{2}", ratingPenalty + string.Empty), ok);
+				GameGUI.instance.MessagePromt (Strings.instance.Get ("CLAN_CHALLENGE_REJECT_WARNING2").Replace ("{1}", moralePenalty + string.Empty).Replace ("{2}", ratingPenalty + string.Empty), ok);
 			}
 		}
 
@@ -438,6 +442,7 @@ namespace Clans
 				if (_clanWar != null) {
 					_clanWar.reject ();
 				}
+				_clanWarId = null;
 
 				GameGUI.instance.MessageBox (Strings.instance.Get ("CLAN_CHALLENGE_REJECT_SUCCESS"), null);
 				GameGUI.instance.ClansPanel.UpdatePanel ();

@@ -272,6 +272,11 @@ namespace GameTests
             Assert.Single(Boot.Server.ReceivedOf("clan_war_get_rival").Where(r => r.PlayerId == me));
             Assert.IsType<BattleClanWarMediator>(Mediator);
             Assert.Equal(foe, Defender);
+            // The war attack is spent once the battle ends, before the next message poll tells it.
+            Runner.RunFrames(2);
+            Tap(25, 25);
+            Field<Button>(Field<GameplayGUIAttack>(Mediator, "_guiGameplay"), "_buttonEndBattle").onClick.Invoke();
+            Assert.False(Singleton<Clans.ClansManager>.Instance.hasClanBattle());
         }
 
         // O9: a recorded battle log turns the battle self-check on; a battle that does not follow it reports "Sync error".

@@ -270,6 +270,8 @@ namespace GameTests
             Assert.Equal("7", Clans.CurrentClan.id);
             Assert.Equal("7", Boot.Player.ClanId);
             Assert.True(TabOf(panel, ClanPanelTab.TabTypes.MyClan).gameObject.activeSelf);
+            Assert.True(TabOf(panel, ClanPanelTab.TabTypes.Chat).gameObject.activeSelf);
+            Assert.False(TabOf(panel, ClanPanelTab.TabTypes.Create).gameObject.activeSelf);
         }
 
         [Fact]
@@ -356,6 +358,7 @@ namespace GameTests
             Assert.Null(Clans.CurrentClan);
             Assert.Null(Boot.Player.ClanId);
             Assert.True(PaneOf<ClanFindPane>(panel).Visible);
+            Assert.False(TabOf(panel, ClanPanelTab.TabTypes.Chat).gameObject.activeSelf);
 
             string id = CreateClan("Short " + Boot.Player.Id).id;
             mine = PaneOf<MyClanPane>(OpenClans());

@@ -6,6 +6,7 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Utils;
+using Assets.Scripts.Simulation;
 using Assets.Scripts.Utils.GameEvents;
 using Xunit;
 using static GameTests.Play;
@@ -56,7 +57,14 @@ namespace GameTests
         private static GameServer.WarState Accepted(out GameServer.PlayerState rival)
         {
             Boot.Home();
-            Clan clan = CreateClan("Keepers " + Boot.Player.Id);
+            // The player founded the clan on another device; a reload brings it, and the clan window stays unopened (C15).
+            lock (Boot.Server.Lock) Boot.Player.Coins = 60000;
+            Boot.Server.Act(Boot.Player.Id, "clan_create", "name", "Keepers " + Boot.Player.Id, "type", "open");
+            bool home = false;
+            Game.instance.Simulator.AfterSimulationStart += s => home |= s is HomeSimulation;
+            Game.instance.Restart();
+            Assert.True(Runner.RunUntil(() => home, 60f), "no home after the reload");
+            Clan clan = Clans.CurrentClan;
             rival = NewOwner("Raiders", true);
             GameServer.WarState war = Challenged(rival, clan);
             Assert.Equal("ok", (string)Boot.Server.Act(Boot.Player.Id, "clan_challenge_accept", "war", war.Id, "members", Boot.Player.Id)["result"]);
@@ -106,6 +114,14 @@ namespace GameTests
             Assert.Equal("ok", (string)Boot.Server.Act(rival.Id, "clan_challenge_reject", "war", war)["result"]);
             Assert.True(Runner.RunUntil(() => { Runner.Step(5f); return Clans.GetCurrentClanWar() == null; }, 30f), "the refusal did not arrive");
 
+            // A clan of morale under 10 declines the first challenge (12 morale, no rating); the next one comes in.
+            GameServer.WarState declined = Challenged(rival, clan);
+            Click(MessageRow("clan_war_challenge"), "_btnOpen");
+            Runner.RunFrames(3);
+            Click(challenge, "_btnDecline");
+            Assert.Equal(Strings.Get("CLAN_CHALLENGE_REJECT_WARNING2").Replace("{1}", "12"), Message());
+            Field<MessageBox>(GameGUI.instance, "_messageBox").HandlerOkClicked();
+            Assert.Equal(declined.Id, (string)Sent("clan_challenge_reject").Packet["war"]);
             GameServer.WarState incoming = Challenged(rival, clan);
             Click(MessageRow("clan_war_challenge"), "_btnOpen");
             Runner.RunFrames(3);
@@ -153,6 +169,7 @@ namespace GameTests
         {
             GameServer.PlayerState rival;
             GameServer.WarState war = Accepted(out rival);
+            Assert.Null(GameGUI.instance.ClansPanel);
             lock (Boot.Server.Lock) war.TimeStart -= 3600;
             Polled("clan_war_details");
             RivalAttacks(rival);

@@ -156,16 +156,24 @@ public class ClanPanel : AbstractWindow {
     }
 
     /// <summary>
-    /// Leaves the tabs as UpdatePanel sets them without a clan.
+    /// Reverses the membership tabs after leaving: My Clan and Chat hidden, Find and Create shown.
     /// </summary>
     public void OnLeaveSuccess()
     {
-        UpdatePanel();
+        ShowHideTab(ClanPanelTab.TabTypes.MyClan, false);
+        ShowHideTab(ClanPanelTab.TabTypes.Chat, false);
+        ShowHideTab(ClanPanelTab.TabTypes.Create, true);
+        ShowPane(ClanPanelPane.ClanPaneType.Find);
+        ShowHideTab(ClanPanelTab.TabTypes.Find, true);
+        SelectTab(ClanPanelTab.TabTypes.Find);
     }
 
     public void OnJoinSuccess()
     {
-        UpdatePanel();
+        ShowHideTab(ClanPanelTab.TabTypes.MyClan, true);
+        ShowHideTab(ClanPanelTab.TabTypes.Chat, true);
+        ShowHideTab(ClanPanelTab.TabTypes.Create, false);
+        _myClanPane.UpdateData(Singleton<ClansManager>.Instance.CurrentClan);
     }
 
     /// <summary>

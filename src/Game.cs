@@ -560,7 +560,7 @@ public class Game : Singleton<Game>
     /// The check runs across all prices before anything is deducted, so a failed purchase removes
     /// nothing. When check is true, the method only tests affordability.
     /// </summary>
-    public bool WithdrawPrices(Price[] prices, bool check = false, bool interactive = false)
+    public bool WithdrawPrices(Price[] prices, bool check = true, bool interactive = false)
     {
         InventoryItem inventoryItem = null;
         // Two prices with the same productId are each checked against the full balance. Their
@@ -591,7 +591,7 @@ public class Game : Singleton<Game>
     /// <summary>
     /// This is the single-price form of WithdrawPrices, with the same check and interactive rules.
     /// </summary>
-    public bool WithdrawPrice(Price price, bool check = false, bool interactive = false)
+    public bool WithdrawPrice(Price price, bool check = true, bool interactive = false)
     {
         InventoryItem inventoryItem = null;
         inventoryItem = _inventory.GetItemById(price.productId);

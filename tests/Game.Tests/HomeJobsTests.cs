@@ -205,6 +205,17 @@ namespace GameTests
             Assert.True(Received("move"));
             var ys = Boot.Player.Objects.Values.Where(o => o.LibId == "fence_l01").Select(o => o.Y).Distinct();
             Assert.Single(ys);
+
+            // A new piece pre-places the next one; it is charged once, when confirmed, and a cancelled one costs nothing.
+            long coins = Amount("coins");
+            Build(home, "fence_l01");
+            Runner.RunFrames(2);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.OK);
+            Runner.RunFrames(2);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.CANCEL);
+            Assert.Equal(coins - 40, Amount("coins"));
+            Runner.RunUntil(() => Boot.Player.Coins == coins - 40, 10f);
+            Assert.Equal(coins - 40, Boot.Player.Coins);
         }
 
         [Fact]

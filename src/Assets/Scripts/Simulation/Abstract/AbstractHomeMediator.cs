@@ -1247,8 +1247,7 @@ namespace Assets.Scripts.Simulation.Abstract
 	                libItem = building.libraryItem;
 	                // The new fence piece is only pre-placed while the count of linked objects is
 	                // under the castle-level limit, and only if its construction price can be
-	                // withdrawn. The price is withdrawn here, when it is pre-placed, not when it
-	                // is confirmed.
+	                // paid. The price is only checked here; it is withdrawn when it is confirmed.
 	                int limit = Library.LibraryContainer.instance.GetNumOfLinkedObjects(libItem.id); 
 	                if (limit < libItem.building.GetLimitByCastleLevel(_simulation.castleLevel))
 	                {
@@ -1462,7 +1461,7 @@ namespace Assets.Scripts.Simulation.Abstract
             Price price = GlobalParams.GetRandomRivalPrice(value);
             // The battle starts only if the rival-search price, which depends on level, could be
             // withdrawn.
-            if (Game.instance.WithdrawPrice(price, true))
+            if (Game.instance.WithdrawPrice(price))
             {
                 Singleton<WindowManager>.Instance.CloseWindow();
                 Game.instance.StartBattleRandomRival();

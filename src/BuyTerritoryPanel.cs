@@ -44,9 +44,9 @@ public class BuyTerritoryPanel : AbstractWindow
     public void HandlerClickBuy()
     {
         Singleton<AudioManager>.Instance.PlayClick();
-        // Pushes the purchase request then closes the window; the purchase itself is done by
-        // listeners.
-        GUIEventAggregator.ClickBuyTerritory.Push(new Assets.Scripts.Utils.GameEvents.GameEventArgs<int, int>(_x, _y));
+        // Closes the window then pushes the purchase request, so a need-resources popup the
+        // listeners open stays on top; the purchase itself is done by listeners.
         Singleton<WindowManager>.Instance.CloseWindow();
+        GUIEventAggregator.ClickBuyTerritory.Push(new Assets.Scripts.Utils.GameEvents.GameEventArgs<int, int>(_x, _y));
     }
 }

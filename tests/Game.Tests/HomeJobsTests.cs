@@ -188,6 +188,17 @@ namespace GameTests
             Assert.Equal(coins - 5000, Amount("coins"));
             Assert.True(Received("buy_extension"));
             Assert.Equal(coins - 5000, Boot.Player.Coins);
+
+            // The next one costs 50000: the buy panel closes, the need-resources popup shows, and cancelling it drops the retry.
+            int waiting = ActionStack.Instance.length;
+            Play.Tap(25f, 45f);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.BUY_TERRITORY);
+            ((BuyTerritoryPanel)WindowManager.Instance.ActiveWindow).HandlerClickBuy();
+            var popup = Assert.IsType<NeedResourcesPopup>(WindowManager.Instance.ActiveWindow);
+            popup.HandlerCloseClick();
+            popup.OnMessageBoxHide();
+            Assert.Null(WindowManager.Instance.ActiveWindow);
+            Assert.Equal(waiting, ActionStack.Instance.length);
         }
 
         [Fact]

@@ -58,7 +58,7 @@ public class UpgradeUnitScreenItem : MonoBehaviour
 
     /// <summary>
     /// Looks up the actual level through the ArmyManager singleton, not the army passed to the
-    /// screen. A null upgrade entry at maximum level would throw here.
+    /// screen. A null upgrade entry means the maximum level, and the tile stays selectable.
     /// </summary>
     public void Refresh()
     {
@@ -69,7 +69,7 @@ public class UpgradeUnitScreenItem : MonoBehaviour
             StorePermits.IUnitForUpgrade unit = StorePermits.PermitsChecker.Instance.GetUnitForUpgrade(actualItem.id);
             // Unlike the screen's start button, a wrong blacksmith level stays selectable so its
             // requirement can be viewed, while a wrong barracks level turns the tile grey.
-            this.canSelect = unit.Permit == StorePermits.Permits.UnitUpgrade.Allow || unit.Permit == StorePermits.Permits.UnitUpgrade.NotEnoughResource1 || unit.Permit == StorePermits.Permits.UnitUpgrade.WrongBlacksmithLevel;
+            this.canSelect = unit == null || unit.Permit == StorePermits.Permits.UnitUpgrade.Allow || unit.Permit == StorePermits.Permits.UnitUpgrade.NotEnoughResource1 || unit.Permit == StorePermits.Permits.UnitUpgrade.WrongBlacksmithLevel;
 
             this.Level = actualItem.level;
             this.Count = Singleton<ArmyManager>.Instance.GetAmountOfUnit(actualItem);

@@ -52,10 +52,10 @@ namespace GameTests
             return panel;
         }
 
-        private static UpgradeUnitScreen StartElfUpgrade(HomeSimulation home)
+        private static UpgradeUnitScreen StartUpgrade(HomeSimulation home, string unit)
         {
             UpgradeUnitScreen screen = Open<UpgradeUnitScreen>(home, "forge_l01", FieldGUIPopupButtonData.ACTION_TYPE.UPGRADE_UNITS);
-            Field<List<UpgradeUnitScreenItem>>(screen, "_unitsList").First(i => i.libraryItem.id == "elf_l01").HandlerClick();
+            Field<List<UpgradeUnitScreenItem>>(screen, "_unitsList").First(i => i.libraryItem.id == unit).HandlerClick();
             screen.HandlerClickButtonStart();
             Runner.RunFrames(2);
             return screen;
@@ -104,7 +104,7 @@ namespace GameTests
         {
             HomeSimulation home = Boot.Home();
 
-            StartElfUpgrade(home);
+            StartUpgrade(home, "elf_l01");
             Assert.Equal("elf_l02", (string)Sent("upgrade_unit")["libid"]);
             Assert.Equal(new long[] { 8000 - 2000, 8000 - 2000 }, Both("coins"));
 
@@ -120,13 +120,20 @@ namespace GameTests
         {
             HomeSimulation home = Boot.Home();
 
-            StartElfUpgrade(home).HandlerClickButtonFinish();
+            // Level 2 is the hobbit's last: the forge then shows the maximum level and no Start button, and opens again.
+            UpgradeUnitScreen screen = StartUpgrade(home, "hobbit_l01");
+            screen.HandlerClickButtonFinish();
             long paid = long.Parse(Sent("upgrade_unit_speedup")["real"].ToString());
 
             Assert.True(paid > 0);
             Assert.Equal(new[] { 500 - paid, 500 - paid }, Both("real"));
-            Assert.Equal("elf_l02", Actual(home, "elf_l01"));
-            Assert.Equal("elf_l02", (string)Sent("upgrade_unit_complete")["libid"]);
+            Assert.Equal("hobbit_l02", Actual(home, "hobbit_l01"));
+            Assert.Equal("hobbit_l02", (string)Sent("upgrade_unit_complete")["libid"]);
+            Assert.Equal(Strings.Get("UI_UNITS_MAXIMUM_LEVEL_REACHED"), Field<Text>(screen, "_textTimer2").text);
+            Assert.False(Field<ButtonWithPrice>(screen, "_startButton").gameObject.activeSelf);
+            WindowManager.Instance.CloseWindow();
+            screen = Open<UpgradeUnitScreen>(home, "forge_l01", FieldGUIPopupButtonData.ACTION_TYPE.UPGRADE_UNITS);
+            Assert.Equal("2", Field<Text>(Field<List<UpgradeUnitScreenItem>>(screen, "_unitsList").First(i => i.libraryItem.id == "hobbit_l01"), "_textLevel").text);
         }
 
         [Fact]

@@ -190,7 +190,6 @@ namespace GameTests
             Assert.Equal(coins - 5000, Boot.Player.Coins);
 
             // The next one costs 50000: the buy panel closes, the need-resources popup shows, and cancelling it drops the retry.
-            int waiting = ActionStack.Instance.length;
             Play.Tap(25f, 45f);
             Click(FieldGUIPopupButtonData.ACTION_TYPE.BUY_TERRITORY);
             ((BuyTerritoryPanel)WindowManager.Instance.ActiveWindow).HandlerClickBuy();
@@ -198,7 +197,7 @@ namespace GameTests
             popup.HandlerCloseClick();
             popup.OnMessageBoxHide();
             Assert.Null(WindowManager.Instance.ActiveWindow);
-            Assert.Equal(waiting, ActionStack.Instance.length);
+            Assert.Equal(0, ActionStack.Instance.length);
         }
 
         [Fact]

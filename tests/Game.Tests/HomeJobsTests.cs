@@ -188,6 +188,16 @@ namespace GameTests
             Assert.Equal(coins - 5000, Amount("coins"));
             Assert.True(Received("buy_extension"));
             Assert.Equal(coins - 5000, Boot.Player.Coins);
+
+            // The next one costs 50000: the buy panel closes, the need-resources popup shows, and cancelling it drops the retry.
+            Play.Tap(25f, 45f);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.BUY_TERRITORY);
+            ((BuyTerritoryPanel)WindowManager.Instance.ActiveWindow).HandlerClickBuy();
+            var popup = Assert.IsType<NeedResourcesPopup>(WindowManager.Instance.ActiveWindow);
+            popup.HandlerCloseClick();
+            popup.OnMessageBoxHide();
+            Assert.Null(WindowManager.Instance.ActiveWindow);
+            Assert.Equal(0, ActionStack.Instance.length);
         }
 
         [Fact]
@@ -205,6 +215,17 @@ namespace GameTests
             Assert.True(Received("move"));
             var ys = Boot.Player.Objects.Values.Where(o => o.LibId == "fence_l01").Select(o => o.Y).Distinct();
             Assert.Single(ys);
+
+            // A new piece pre-places the next one; it is charged once, when confirmed, and a cancelled one costs nothing.
+            long coins = Amount("coins");
+            Build(home, "fence_l01");
+            Runner.RunFrames(2);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.OK);
+            Runner.RunFrames(2);
+            Click(FieldGUIPopupButtonData.ACTION_TYPE.CANCEL);
+            Assert.Equal(coins - 40, Amount("coins"));
+            Runner.RunUntil(() => Boot.Player.Coins == coins - 40, 10f);
+            Assert.Equal(coins - 40, Boot.Player.Coins);
         }
 
         [Fact]

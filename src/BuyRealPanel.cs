@@ -36,6 +36,16 @@ public class BuyRealPanel : AbstractWindow
         _title.addCloseListener(HandlerCloseButtonClick);
     }
 
+    /// <summary>
+    /// Closing (the close button or Escape) cancels: the home mediator drops the waiting retry and
+    /// closes the window.
+    /// </summary>
+    protected override void HandlerCloseButtonClick()
+    {
+        Singleton<AudioManager>.Instance.PlayClick();
+        GUIEventAggregator.ClickCancelBuyReal.Push(Assets.Scripts.Utils.GameEvents.GameEventArgs.Empty);
+    }
+
     public override void OnShow()
     {
         // The discount parts start hidden so nothing shows during the billing wait; OnShowImpl

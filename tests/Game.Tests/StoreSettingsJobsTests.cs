@@ -70,8 +70,15 @@ namespace GameTests
         public void S3_BuyRubiesOnlyWhenTheStorePays()
         {
             Boot.Home();
-            long real = Amount("real");
-            GUIEventAggregator.ClickBuyReal.Push(new GameEventArgs());
+            long real = Amount("real"), mana = Amount("mana");
+            int waiting = ActionStack.Instance.length;
+            // A refill dearer than the rubies held opens the rubies panel with the retry waiting; closing it (Escape) drops the retry.
+            var refill = new GameEventArgs<ResourcesRefill, long, long>(ResourcesRefill.MANA_1, 1, real + 1);
+            GUIEventAggregator.ClickStoreResourceItem.Push(refill);
+            Assert.IsType<BuyRealPanel>(ActiveWindow).TryClose();
+            Assert.Null(ActiveWindow);
+            Assert.Equal(waiting, ActionStack.Instance.length);
+            GUIEventAggregator.ClickStoreResourceItem.Push(refill);
             var panel = (BuyRealPanel)Singleton<WindowManager>.Instance.ActiveWindow;
             List<BuyRealPanelItem> items = null;
             Assert.True(Runner.RunUntil(() => (items = Field<List<BuyRealPanelItem>>(panel, "_items")) != null, 10f), "no products");
@@ -83,12 +90,13 @@ namespace GameTests
             Assert.DoesNotContain(Boot.Server.ReceivedOf("process_purchase"), r => r.PlayerId == Boot.Player.Id);
             Assert.Equal(real, Amount("real"));
 
-            // Paid: the receipt goes to the server, which grants what the product holds.
+            // Paid: the receipt goes to the server, which grants what the product holds; then the retry buys the refill.
             UnityEngine.Purchasing.StandInStore.PayNextPurchase = true;
             item.OnBuyClick();
             Assert.Contains("real_50", GameServer.World.S(Sent("process_purchase"), "receipt"));
-            Assert.True(Runner.RunUntil(() => Amount("real") == real + 55, 10f), "rubies not granted");
-            Assert.Equal(real + 55, Boot.Player.Real);
+            Assert.True(Runner.RunUntil(() => Amount("mana") == mana + 1, 10f), "no refill after the rubies");
+            Assert.Equal((real + 1).ToString(), World.S(Sent("buy_resources"), "price"));
+            Assert.Equal(new[] { 54L, 54L }, new[] { Amount("real"), Boot.Player.Real });
         }
 
         [Fact]

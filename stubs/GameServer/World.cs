@@ -204,7 +204,10 @@ namespace GameServer
                 case "upgrade":
                 {
                     PlacedObject o = Placed(p, I(k, "oid"));
-                    p.Pay(Need(S(k, "libid")).Build);
+                    List<Price> build = Need(S(k, "libid")).Build;
+                    // As the client charges: the workers' sale it names takes its size off a single price.
+                    int sale = build.Count == 1 ? Sale(optime, d => d[0] == S(k, "discount") && d[3].StartsWith("worker")) : 0;
+                    p.Pay(build.Select(b => P(b.Resource, b.Amount - sale)));
                     o.Remain = Produced(o, optime);
                     o.State = I(k, "state");
                     o.Time = optime;
@@ -393,7 +396,7 @@ namespace GameServer
                     ClanState mine = p.ClanId == null ? null : Clans[p.ClanId];
                     return Obj("data", Arr(rows.ToArray()), "rank", mine == null ? 101 : all.IndexOf(mine) + 1, "score", mine == null ? 0 : ClanMorale(mine));
                 }
-                case "process_purchase": return ProcessPurchase(p, S(k, "receipt"));
+                case "process_purchase": return ProcessPurchase(p, S(k, "receipt"), Sale(now, d => d[3] == "real_" + S(k, "discount")));
                 case "connect_to_fb":
                 {
                     string uid = S(k, "uid");
@@ -565,7 +568,8 @@ namespace GameServer
             if (key != null) p.Units[key]--;
         }
 
-        private JsonData ProcessPurchase(PlayerState p, string receipt)
+        /// <summary>The rubies sale adds its size in percent of the product's base amount (the number in its id).</summary>
+        private JsonData ProcessPurchase(PlayerState p, string receipt, int sale)
         {
             JsonData r;
             try
@@ -582,13 +586,21 @@ namespace GameServer
             string product = Products.Keys.Where(id => Regex.IsMatch(receipt, "\\b" + id + "\\b")).OrderByDescending(id => id.Length).FirstOrDefault();
             if (product == null) return Obj("result", "unknown_product");
             Transactions.Add(transaction);
+            long bonus = product.StartsWith("real_") ? long.Parse(product.Substring(5)) * sale / 100 : 0;
             var granted = new List<JsonData>();
             foreach (Price g in Products[product])
             {
-                p.Add(g.Resource, g.Amount);
-                granted.Add(Obj("resource", g.Resource, "value", g.Amount));
+                p.Add(g.Resource, g.Amount + bonus);
+                granted.Add(Obj("resource", g.Resource, "value", g.Amount + bonus));
             }
             return Obj("result", "ok", "products", Arr(granted.ToArray()));
+        }
+
+        /// <summary>Size of the sale of Discounts ("id|start|finish|class_size|...") that runs at the time and matches; 0 if none.</summary>
+        private int Sale(int time, Func<string[], bool> match)
+        {
+            string[] d = Discounts.Split(';').Select(x => x.Split('|')).FirstOrDefault(f => f.Length > 3 && int.Parse(f[1]) <= time && time <= int.Parse(f[2]) && match(f));
+            return d == null ? 0 : int.Parse(d[3].Split('_')[1]);
         }
 
         // ---- shapes ----

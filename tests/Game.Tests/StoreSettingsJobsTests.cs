@@ -155,14 +155,36 @@ namespace GameTests
         public void S6_DiscountStartsShowsAndEndsOnTime()
         {
             int now = Boot.Server.World.Now;
-            lock (Boot.Server.Lock) Boot.Server.World.Discounts = "d1|" + (now + 60) + "|" + (now + 180) + "|real_20|120|x";
+            System.Func<int> clock = Boot.Server.World.Clock;
+            lock (Boot.Server.Lock)
+            {
+                Boot.Server.World.Discounts = "d1|" + (now + 60) + "|" + (now + 180) + "|real_20|120|x;w30|" + (now - 60) + "|" + (now + 7200) + "|worker3_30|7200|x";
+                Boot.Server.World.Clock = () => now + (int)Time.time; // the server's clock keeps up with the frames' game time
+            }
             try
             {
-                Boot.Home();
+                var home = Boot.Home();
+                long real = Amount("real");
+                // The workers' sale takes 30 off the workers' house upgrade (250), on both sides.
+                Hud(home).OnWorkersClick();
+                ((UpgradeBuildingPanel)ActiveWindow).HandlerOnClickButtonUpgrade();
+                Assert.Equal("w30", World.S(Sent("upgrade"), "discount"));
+                Assert.Equal(new[] { real - 220, real - 220 }, new[] { Amount("real"), Boot.Player.Real });
+
                 GameplayGUIHome hud = Field<GameplayGUIContainer>(GameGUI.Instance, "_gameplayGUIContainer").Home;
                 Assert.False(Wait(50f, () => hud.DiscountRibbonRealVisible), "the sale started early");
                 Assert.True(Wait(20f, () => hud.DiscountRibbonRealVisible), "the sale did not start");
                 Assert.Equal(20, Game.instance.Discounts.GetActiveDiscountByClass("real").DiscountSize);
+                // During the rubies sale real_100 grants 120 + 20% of 100, as its row shows.
+                real = Amount("real");
+                GUIEventAggregator.ClickBuyReal.Push(new GameEventArgs());
+                List<BuyRealPanelItem> items = null;
+                Assert.True(Runner.RunUntil(() => (items = Field<List<BuyRealPanelItem>>(ActiveWindow, "_items")) != null, 10f), "no products");
+                UnityEngine.Purchasing.StandInStore.PayNextPurchase = true;
+                items.First(i => i.ProductId == "real_100").OnBuyClick();
+                Assert.Equal("20", World.S(Sent("process_purchase"), "discount"));
+                Assert.True(Runner.RunUntil(() => Amount("real") == real + 140, 10f), "no sale rubies");
+                Assert.Equal(real + 140, Boot.Player.Real);
 
                 Assert.False(Wait(100f, () => !hud.DiscountRibbonRealVisible), "the sale ended early");
                 Assert.True(Wait(30f, () => !hud.DiscountRibbonRealVisible), "the sale did not end");
@@ -170,7 +192,11 @@ namespace GameTests
             }
             finally
             {
-                lock (Boot.Server.Lock) Boot.Server.World.Discounts = string.Empty;
+                lock (Boot.Server.Lock)
+                {
+                    Boot.Server.World.Discounts = string.Empty;
+                    Boot.Server.World.Clock = clock;
+                }
             }
         }
 

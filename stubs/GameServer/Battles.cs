@@ -133,17 +133,10 @@ namespace GameServer
             return Obj();
         }
 
-        private JsonData BattleLog(string battleId, string victim)
+        private JsonData BattleLog(string battleId)
         {
             Battle b;
-            if (!Battles.TryGetValue(battleId, out b))
-            {
-                PlayerState v;
-                Players.TryGetValue(victim, out v);
-                b = new Battle { Objects = v == null ? Obj() : ObjectsJson(v), Attacker = v == null ? Obj("id", victim) : Profile(v, false), Defender = Obj("id", string.Empty) };
-                b.Log.Add(Obj("type", LogStartFrame, "data", Arr(new JsonData(0))));
-                b.Log.Add(Obj("type", LogFinishFrame, "data", Arr(new JsonData(1))));
-            }
+            if (!Battles.TryGetValue(battleId, out b)) throw new ArgumentException("unknown battle " + battleId);
             return Obj("result", "ok", "battle_info", Obj("objects", b.Objects, "defender", b.Defender, "attacker", b.Attacker), "battle_log", Arr(b.Log.ToArray()));
         }
     }

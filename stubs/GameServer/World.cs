@@ -353,7 +353,7 @@ namespace GameServer
                     StartBattle(p, "pve", null, objects, defender).LocationId = locid;
                     return Obj("result", "ok", "data", Obj("objects", objects));
                 }
-                case "load_battle_log": return BattleLog(S(k, "battleid"), S(k, "victim"));
+                case "load_battle_log": return BattleLog(S(k, "battleid"));
                 case "get_friend_profile":
                 {
                     PlayerState d;

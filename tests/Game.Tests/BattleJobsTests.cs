@@ -237,6 +237,8 @@ namespace GameTests
 
             Assert.Equal("_finishReplayPanel", OkFinishPanel().name);
             Assert.Single(Boot.Server.ReceivedOf("load_battle_log").Where(r => r.PlayerId == me));
+            // A battle the server doesn't hold has no log to give: an error, not an invented empty log.
+            Assert.Contains("unknown battle", Assert.Throws<System.ArgumentException>(() => Boot.Server.Act(me, "load_battle_log", "battleid", "b0", "victim", "3")).Message);
         }
 
         // A new player of the stand-in world who founds a clan of his own.

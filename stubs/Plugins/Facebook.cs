@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK for Unity (namespace Facebook.Unity): sign-in, Graph API and app requests.
 // Facebook is not reachable here: Init succeeds, nobody is logged in, a log-in is cancelled by the user,
-// and Graph API calls and app requests fail with "not logged in". Every call is recorded in FB.Calls.
+// and Graph API calls and app requests fail with "not logged in", unless a test's own call has set
+// FB.LogInNextAs: then the next log-in succeeds as that id and "/me" answers it. Every call is recorded in FB.Calls.
 using System;
 using System.Collections.Generic;
 
@@ -41,13 +42,15 @@ namespace Facebook.Unity
 
     public class AccessToken
     {
-        /// <summary>Always null here: nobody can log in.</summary>
-        public static AccessToken CurrentAccessToken { get; private set; }
+        /// <summary>Null until a log-in a test let through (FB.LogInNextAs); FB.LogOut clears it.</summary>
+        public static AccessToken CurrentAccessToken { get; internal set; }
 
-        public string TokenString { get; private set; }
+        public string TokenString { get; internal set; }
+
+        public string UserId { get; internal set; }
     }
 
-    /// <summary>One result type for every answer: either cancelled or failed, never carrying data.</summary>
+    /// <summary>One result type for every answer: cancelled, failed, or (for a log-in a test let through) carrying the user id.</summary>
     internal class Result : IGraphResult, ILoginResult, IAppRequestResult
     {
         public Result(string error, bool cancelled)
@@ -56,6 +59,12 @@ namespace Facebook.Unity
             Cancelled = cancelled;
             ResultDictionary = new Dictionary<string, object>();
             RawResult = cancelled ? "{\"cancelled\":true}" : "{\"error\":\"" + error + "\"}";
+        }
+
+        public Result(string key, string id) : this(null, false)
+        {
+            ResultDictionary[key] = id;
+            RawResult = "{\"" + key + "\":\"" + id + "\"}";
         }
 
         public string Error { get; private set; }
@@ -72,6 +81,9 @@ namespace Facebook.Unity
         public static readonly List<string> Calls = new List<string>();
 
         public static bool IsInitialized { get; private set; }
+
+        /// <summary>Set by a test to let the next log-in succeed as this id; it goes back to null as that log-in starts.</summary>
+        public static string LogInNextAs;
 
         public static bool IsLoggedIn
         {
@@ -96,10 +108,22 @@ namespace Facebook.Unity
         public static void LogInWithReadPermissions(IEnumerable<string> permissions = null, FacebookDelegate<ILoginResult> callback = null)
         {
             Record("LogInWithReadPermissions " + (permissions == null ? "" : string.Join(",", permissions)));
+            string id = LogInNextAs;
+            LogInNextAs = null;
+            if (id != null)
+            {
+                AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + id, UserId = id };
+            }
             if (callback != null)
             {
-                callback(new Result(null, true));
+                callback(id == null ? new Result(null, true) : new Result("user_id", id));
             }
+        }
+
+        public static void LogOut()
+        {
+            Record("LogOut");
+            AccessToken.CurrentAccessToken = null;
         }
 
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
@@ -107,7 +131,7 @@ namespace Facebook.Unity
             Record("API " + method + " " + query);
             if (callback != null)
             {
-                callback(new Result(NotLoggedIn, false));
+                callback(IsLoggedIn && query.StartsWith("/me?") ? new Result("id", AccessToken.CurrentAccessToken.UserId) : new Result(NotLoggedIn, false));
             }
         }
 

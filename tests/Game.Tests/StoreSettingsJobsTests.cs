@@ -247,17 +247,38 @@ namespace GameTests
         }
 
         [Fact]
-        public void ST3_ConnectFacebookWhenNobodyLogsIn()
+        public void ST3_ConnectFacebook()
         {
             Boot.Home();
             SettingsPanel settings = OpenSettings();
             settings.FacebookConnect();
             Runner.RunFrames(10);
 
-            // The sign-in stand-in logs nobody in: the error path clears the wait and nothing reaches the server.
+            // By default the sign-in stand-in logs nobody in: the error path clears the wait and nothing reaches the server.
             Assert.False(GameGUI.Instance.isPleaseWaitShown);
             Assert.DoesNotContain(Boot.Server.ReceivedOf("connect_to_fb"), r => r.PlayerId == Boot.Player.Id);
             Assert.True(Field<UnityEngine.UI.Button>(settings, "_btnConnectFb").gameObject.activeSelf);
+
+            // Logged in as an id another account holds: ERR101, and "current" in the confirm box moves the link here.
+            PlayerState other;
+            lock (Boot.Server.Lock) (other = Boot.Server.World.NewPlayer()).FbUid = "fb-" + Boot.Player.Id;
+            Facebook.Unity.FB.LogInNextAs = other.FbUid;
+            try
+            {
+                settings.FacebookConnect();
+                Assert.True(Received("connect_to_fb"), "no connect_to_fb");
+                Assert.True(Runner.RunUntil(() => Field<GUI.ConfirmAccountConnection>(GameGUI.Instance, "_confirmAccountConnection") != null, 10f), "no confirm box");
+                Field<GUI.ConfirmAccountConnection>(GameGUI.Instance, "_confirmAccountConnection").HandlerCurrentClicked();
+                Assert.True(Received("connect_to_fb", k => World.S(k, "confirm") == "1"), "no confirmed connect_to_fb");
+                Assert.True(Runner.RunUntil(() => !GameGUI.Instance.isPleaseWaitShown, 10f), "still waiting");
+                Assert.Equal(new[] { "fb-" + Boot.Player.Id, null }, new[] { Boot.Player.FbUid, other.FbUid });
+                Assert.Equal(Boot.Player.FbUid, Facebook.Unity.AccessToken.CurrentAccessToken.UserId);
+                Assert.False(Field<UnityEngine.UI.Button>(settings, "_btnConnectFb").gameObject.activeSelf);
+            }
+            finally
+            {
+                Facebook.Unity.FB.LogOut();
+            }
         }
 
         [Fact]

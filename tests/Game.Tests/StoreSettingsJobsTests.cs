@@ -70,8 +70,15 @@ namespace GameTests
         public void S3_BuyRubiesOnlyWhenTheStorePays()
         {
             Boot.Home();
-            long real = Amount("real");
-            GUIEventAggregator.ClickBuyReal.Push(new GameEventArgs());
+            long real = Amount("real"), mana = Amount("mana");
+            int waiting = ActionStack.Instance.length;
+            // A refill dearer than the rubies held opens the rubies panel with the retry waiting; closing it (Escape) drops the retry.
+            var refill = new GameEventArgs<ResourcesRefill, long, long>(ResourcesRefill.MANA_1, 1, real + 1);
+            GUIEventAggregator.ClickStoreResourceItem.Push(refill);
+            Assert.IsType<BuyRealPanel>(ActiveWindow).TryClose();
+            Assert.Null(ActiveWindow);
+            Assert.Equal(waiting, ActionStack.Instance.length);
+            GUIEventAggregator.ClickStoreResourceItem.Push(refill);
             var panel = (BuyRealPanel)Singleton<WindowManager>.Instance.ActiveWindow;
             List<BuyRealPanelItem> items = null;
             Assert.True(Runner.RunUntil(() => (items = Field<List<BuyRealPanelItem>>(panel, "_items")) != null, 10f), "no products");
@@ -83,12 +90,13 @@ namespace GameTests
             Assert.DoesNotContain(Boot.Server.ReceivedOf("process_purchase"), r => r.PlayerId == Boot.Player.Id);
             Assert.Equal(real, Amount("real"));
 
-            // Paid: the receipt goes to the server, which grants what the product holds.
+            // Paid: the receipt goes to the server, which grants what the product holds; then the retry buys the refill.
             UnityEngine.Purchasing.StandInStore.PayNextPurchase = true;
             item.OnBuyClick();
             Assert.Contains("real_50", GameServer.World.S(Sent("process_purchase"), "receipt"));
-            Assert.True(Runner.RunUntil(() => Amount("real") == real + 55, 10f), "rubies not granted");
-            Assert.Equal(real + 55, Boot.Player.Real);
+            Assert.True(Runner.RunUntil(() => Amount("mana") == mana + 1, 10f), "no refill after the rubies");
+            Assert.Equal((real + 1).ToString(), World.S(Sent("buy_resources"), "price"));
+            Assert.Equal(new[] { 54L, 54L }, new[] { Amount("real"), Boot.Player.Real });
         }
 
         [Fact]
@@ -147,14 +155,36 @@ namespace GameTests
         public void S6_DiscountStartsShowsAndEndsOnTime()
         {
             int now = Boot.Server.World.Now;
-            lock (Boot.Server.Lock) Boot.Server.World.Discounts = "d1|" + (now + 60) + "|" + (now + 180) + "|real_20|120|x";
+            System.Func<int> clock = Boot.Server.World.Clock;
+            lock (Boot.Server.Lock)
+            {
+                Boot.Server.World.Discounts = "d1|" + (now + 60) + "|" + (now + 180) + "|real_20|120|x;w30|" + (now - 60) + "|" + (now + 7200) + "|worker3_30|7200|x";
+                Boot.Server.World.Clock = () => now + (int)Time.time; // the server's clock keeps up with the frames' game time
+            }
             try
             {
-                Boot.Home();
+                var home = Boot.Home();
+                long real = Amount("real");
+                // The workers' sale takes 30 off the workers' house upgrade (250), on both sides.
+                Hud(home).OnWorkersClick();
+                ((UpgradeBuildingPanel)ActiveWindow).HandlerOnClickButtonUpgrade();
+                Assert.Equal("w30", World.S(Sent("upgrade"), "discount"));
+                Assert.Equal(new[] { real - 220, real - 220 }, new[] { Amount("real"), Boot.Player.Real });
+
                 GameplayGUIHome hud = Field<GameplayGUIContainer>(GameGUI.Instance, "_gameplayGUIContainer").Home;
                 Assert.False(Wait(50f, () => hud.DiscountRibbonRealVisible), "the sale started early");
                 Assert.True(Wait(20f, () => hud.DiscountRibbonRealVisible), "the sale did not start");
                 Assert.Equal(20, Game.instance.Discounts.GetActiveDiscountByClass("real").DiscountSize);
+                // During the rubies sale real_100 grants 120 + 20% of 100, as its row shows.
+                real = Amount("real");
+                GUIEventAggregator.ClickBuyReal.Push(new GameEventArgs());
+                List<BuyRealPanelItem> items = null;
+                Assert.True(Runner.RunUntil(() => (items = Field<List<BuyRealPanelItem>>(ActiveWindow, "_items")) != null, 10f), "no products");
+                UnityEngine.Purchasing.StandInStore.PayNextPurchase = true;
+                items.First(i => i.ProductId == "real_100").OnBuyClick();
+                Assert.Equal("20", World.S(Sent("process_purchase"), "discount"));
+                Assert.True(Runner.RunUntil(() => Amount("real") == real + 140, 10f), "no sale rubies");
+                Assert.Equal(real + 140, Boot.Player.Real);
 
                 Assert.False(Wait(100f, () => !hud.DiscountRibbonRealVisible), "the sale ended early");
                 Assert.True(Wait(30f, () => !hud.DiscountRibbonRealVisible), "the sale did not end");
@@ -162,7 +192,11 @@ namespace GameTests
             }
             finally
             {
-                lock (Boot.Server.Lock) Boot.Server.World.Discounts = string.Empty;
+                lock (Boot.Server.Lock)
+                {
+                    Boot.Server.World.Discounts = string.Empty;
+                    Boot.Server.World.Clock = clock;
+                }
             }
         }
 
@@ -213,17 +247,38 @@ namespace GameTests
         }
 
         [Fact]
-        public void ST3_ConnectFacebookWhenNobodyLogsIn()
+        public void ST3_ConnectFacebook()
         {
             Boot.Home();
             SettingsPanel settings = OpenSettings();
             settings.FacebookConnect();
             Runner.RunFrames(10);
 
-            // The sign-in stand-in logs nobody in: the error path clears the wait and nothing reaches the server.
+            // By default the sign-in stand-in logs nobody in: the error path clears the wait and nothing reaches the server.
             Assert.False(GameGUI.Instance.isPleaseWaitShown);
             Assert.DoesNotContain(Boot.Server.ReceivedOf("connect_to_fb"), r => r.PlayerId == Boot.Player.Id);
             Assert.True(Field<UnityEngine.UI.Button>(settings, "_btnConnectFb").gameObject.activeSelf);
+
+            // Logged in as an id another account holds: ERR101, and "current" in the confirm box moves the link here.
+            PlayerState other;
+            lock (Boot.Server.Lock) (other = Boot.Server.World.NewPlayer()).FbUid = "fb-" + Boot.Player.Id;
+            Facebook.Unity.FB.LogInNextAs = other.FbUid;
+            try
+            {
+                settings.FacebookConnect();
+                Assert.True(Received("connect_to_fb"), "no connect_to_fb");
+                Assert.True(Runner.RunUntil(() => Field<GUI.ConfirmAccountConnection>(GameGUI.Instance, "_confirmAccountConnection") != null, 10f), "no confirm box");
+                Field<GUI.ConfirmAccountConnection>(GameGUI.Instance, "_confirmAccountConnection").HandlerCurrentClicked();
+                Assert.True(Received("connect_to_fb", k => World.S(k, "confirm") == "1"), "no confirmed connect_to_fb");
+                Assert.True(Runner.RunUntil(() => !GameGUI.Instance.isPleaseWaitShown, 10f), "still waiting");
+                Assert.Equal(new[] { "fb-" + Boot.Player.Id, null }, new[] { Boot.Player.FbUid, other.FbUid });
+                Assert.Equal(Boot.Player.FbUid, Facebook.Unity.AccessToken.CurrentAccessToken.UserId);
+                Assert.False(Field<UnityEngine.UI.Button>(settings, "_btnConnectFb").gameObject.activeSelf);
+            }
+            finally
+            {
+                Facebook.Unity.FB.LogOut();
+            }
         }
 
         [Fact]

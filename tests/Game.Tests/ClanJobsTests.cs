@@ -95,23 +95,6 @@ namespace GameTests
             return Field<Text>(Field<MessageBox>(GameGUI.instance, "_messageBox"), "_text").text;
         }
 
-        private static readonly Dictionary<string, int> Seen = new Dictionary<string, int>();
-
-        // Runs frames until the server stand-in got the next packet of the method from the signed-in player and
-        // the game handled every reply.
-        internal static GameServer.ReceivedPacket Sent(string method, float seconds = 10f)
-        {
-            string key = Boot.Player.Id + method;
-            int seen;
-            Seen.TryGetValue(key, out seen);
-            Func<List<GameServer.ReceivedPacket>> all = () => Boot.Server.ReceivedOf(method).Where(r => r.PlayerId == Boot.Player.Id).ToList();
-            Assert.True(Runner.RunUntil(() => all().Count > seen, seconds), "no " + method);
-            Runner.RunUntil(() => Field<object>(Game.network, "_activeRequest") == null && Field<List<GameNetworkPacket>>(Game.network, "_queue").Count == 0, 10f);
-            Runner.RunFrames(3);
-            Seen[key] = seen + 1;
-            return all()[seen];
-        }
-
         // Searches the clan by name on the Find pane and clicks its row: the My Clan pane shows its details.
         private static MyClanPane ShowClan(ClanPanel panel, string name)
         {
@@ -221,7 +204,7 @@ namespace GameTests
         {
             Boot.Home();
             ClanFindPane find = PaneOf<ClanFindPane>(OpenClans());
-            Assert.Equal("", (string)Sent("clan_search").Packet["name"]);
+            Assert.Equal("", (string)Sent("clan_search")["name"]);
             var rows = Field<Cache<ClanListEntry>>(find, "_listCache");
             Assert.Contains(rows.ActiveItems, r => Field<Text>(r, "_clanName").text == "Old Guard");
             Assert.DoesNotContain(rows.ActiveItems, r => Field<Text>(r, "_clanName").text == "Night Wolves");
@@ -229,7 +212,7 @@ namespace GameTests
             Field<InputField>(find, "_searchString").text = "wolves";
             Field<Button>(find, "_buttonFind").onClick.Invoke();
 
-            Assert.Equal("wolves", (string)Sent("clan_search").Packet["name"]);
+            Assert.Equal("wolves", (string)Sent("clan_search")["name"]);
             Assert.Equal(new[] { "Night Wolves" }, rows.ActiveItems.Select(r => Field<Text>(r, "_clanName").text));
             Assert.Equal("2/20", Field<Text>(rows.ActiveItems[0], "_membersCnt").text);
         }
@@ -245,7 +228,7 @@ namespace GameTests
 
             row.GetComponent<Button>().onClick.Invoke();
 
-            Assert.Equal("7", (string)Sent("clan_details").Packet["clan"]);
+            Assert.Equal("7", (string)Sent("clan_details")["clan"]);
             MyClanPane pane = PaneOf<MyClanPane>(panel);
             Assert.True(pane.Visible);
             Assert.Equal("Old Guard", Field<Text>(pane, "_clanName").text);
@@ -261,12 +244,12 @@ namespace GameTests
             ClanPanel panel = OpenClans();
 
             Click(ShowClan(panel, "Night Wolves"), "_btnJoin");
-            Assert.Equal("8", (string)Sent("clan_join_request").Packet["clan"]);
+            Assert.Equal("8", (string)Sent("clan_join_request")["clan"]);
             Assert.Equal(Strings.Get("CLAN_CLOSED_JOIN_REQUEST"), Message());
             Assert.Null(Clans.CurrentClan);
 
             Click(ShowClan(panel, "Old Guard"), "_btnJoin");
-            Assert.Equal("7", (string)Sent("clan_join").Packet["clan"]);
+            Assert.Equal("7", (string)Sent("clan_join")["clan"]);
             Assert.Equal("7", Clans.CurrentClan.id);
             Assert.Equal("7", Boot.Player.ClanId);
             Assert.True(TabOf(panel, ClanPanelTab.TabTypes.MyClan).gameObject.activeSelf);
@@ -298,8 +281,7 @@ namespace GameTests
 
             Click(create, "_btnCreate");
 
-            GameServer.ReceivedPacket sent = Sent("clan_create");
-            Assert.Equal("02020505", (string)sent.Packet["icon"]);
+            Assert.Equal("02020505", (string)Sent("clan_create")["icon"]);
             Assert.Equal(Boot.Player.ClanId, Clans.CurrentClan.id);
             Assert.Equal(name, Boot.Server.World.Clans[Boot.Player.ClanId].Name);
             Assert.Equal(10000, Game.inventory.GetItemById("coins").value);
@@ -317,7 +299,7 @@ namespace GameTests
             Field<InputField>(create, "_clanName").text = "  ";
             Click(create, "_btnCreate");
 
-            Assert.Equal("  ", (string)Sent("clan_create").Packet["name"]);
+            Assert.Equal("  ", (string)Sent("clan_create")["name"]);
             Assert.Equal("CLAN_bad_name", Message());
             Assert.Null(Clans.CurrentClan);
             Assert.Equal(70000, Game.inventory.GetItemById("coins").value);
@@ -339,7 +321,7 @@ namespace GameTests
             Field<Toggle>(create, "_tglClanOpen").isOn = false;
             Click(create, "_btnChange");
 
-            Assert.Equal("closed", (string)Sent("clan_update").Packet["type"]);
+            Assert.Equal("closed", (string)Sent("clan_update")["type"]);
             Assert.True(clan.closed);
             Assert.Equal("Closed now", clan.description);
             Assert.Equal("closed", Boot.Server.World.Clans[clan.id].Type);
@@ -381,14 +363,14 @@ namespace GameTests
 
             Click(row(), "_button");
             Click(menu(), "_btnRole");
-            Assert.Equal("coleader", (string)Sent("clan_member_set_role").Packet["role"]);
+            Assert.Equal("coleader", (string)Sent("clan_member_set_role")["role"]);
             Assert.Equal("coleader", member.ClanRole);
             Assert.Equal(ClanRole.Coleader, clan.getClanMemberWithId(member.Id).role);
 
             mine = ShowClan(GameGUI.instance.ClansPanel, clan.name);
             Click(row(), "_button");
             Click(menu(), "_btnKick");
-            Assert.Equal(member.Id, (string)Sent("clan_kick").Packet["member"]);
+            Assert.Equal(member.Id, (string)Sent("clan_kick")["member"]);
             Assert.Null(member.ClanId);
             Assert.Null(clan.getClanMemberWithId(member.Id));
             Assert.Single(Boot.Server.ReceivedOf("clan_kick"), r => r.PlayerId == Boot.Player.Id);
@@ -404,7 +386,7 @@ namespace GameTests
             Click(row, "_button");
             Click(Field<UserPopupMenu>(GameGUI.instance, "_userPopupMenu"), "_btnVillage");
 
-            Assert.Equal("1", (string)Sent("get_friend_profile").Packet["member"]);
+            Assert.Equal("1", (string)Sent("get_friend_profile")["member"]);
             Assert.True(Runner.RunUntil(() => Boot.Simulation is VisitSimulation, 10f), "no visit");
             var gui = Field<GameplayGUIContainer>(GameGUI.instance, "_gameplayGUIContainer");
             Assert.Equal("Stonehold", Field<GameplayGUIVisit>(gui, "_guiVisit").villageTitle);
@@ -447,7 +429,7 @@ namespace GameTests
             MessagesPanelClanEventItem item = Rows<MessagesPanelClanEventItem>(messages).Single();
             Click(item, "_btnOpen");
 
-            Assert.Equal(owner.ClanId, (string)Sent("clan_join").Packet["clan"]);
+            Assert.Equal(owner.ClanId, (string)Sent("clan_join")["clan"]);
             Assert.Equal(owner.ClanId, Boot.Player.ClanId);
             Assert.Equal(owner.ClanId, Clans.CurrentClan.id);
             Assert.Equal(Strings.Get("CLAN_JOIN_SUCCESS"), Message());
@@ -466,7 +448,7 @@ namespace GameTests
             MessagesPanelClanMembershipItem item = Rows<MessagesPanelClanMembershipItem>(messages).Single();
             Click(item, "_btnInvite");
 
-            Assert.Equal(asker.Id, (string)Sent("clan_invite").Packet["member"]);
+            Assert.Equal(asker.Id, (string)Sent("clan_invite")["member"]);
             Assert.Equal(Strings.Get("FRIENDS_ACTION_INVITE_SENT"), Message());
             lock (Boot.Server.Lock) Assert.Contains(asker.Id, Boot.Server.World.Clans[clan.id].Invited);
         }

@@ -21,14 +21,8 @@ namespace GameTests
     [Collection("UnityRunner")]
     public class ClanWarJobsTests
     {
-        // The clan war waits longer for the server's answers than the clan jobs.
-        private static GameServer.ReceivedPacket Sent(string method)
-        {
-            return ClanJobsTests.Sent(method, 30f);
-        }
-
         // Runs the game a minute at a time (the messages poll) until the server sent the packet.
-        private static GameServer.ReceivedPacket Polled(string method)
+        private static LitJson.JsonData Polled(string method)
         {
             int before = Boot.Server.ReceivedOf(method).Count(r => r.PlayerId == Boot.Player.Id);
             Assert.True(Runner.RunUntil(() =>
@@ -107,7 +101,7 @@ namespace GameTests
             Click(challenge, "_btnWarTimePlus");
             Click(challenge, "_btnChallenge");
 
-            Assert.Equal(Boot.Player.Id, (string)Sent("clan_challenge").Packet["members"]);
+            Assert.Equal(Boot.Player.Id, (string)Sent("clan_challenge")["members"]);
             string war = Clans.GetCurrentClanWarId();
             Assert.True(Clans.GetCurrentClanWar().isStateChallenge());
             lock (Boot.Server.Lock) Assert.Equal(7200, Boot.Server.World.Wars[war].TimeForWar);
@@ -121,7 +115,7 @@ namespace GameTests
             Click(challenge, "_btnDecline");
             Assert.Equal(Strings.Get("CLAN_CHALLENGE_REJECT_WARNING2").Replace("{1}", "12"), Message());
             Field<MessageBox>(GameGUI.instance, "_messageBox").HandlerOkClicked();
-            Assert.Equal(declined.Id, (string)Sent("clan_challenge_reject").Packet["war"]);
+            Assert.Equal(declined.Id, (string)Sent("clan_challenge_reject")["war"]);
             GameServer.WarState incoming = Challenged(rival, clan);
             Click(MessageRow("clan_war_challenge"), "_btnOpen");
             Runner.RunFrames(3);
@@ -129,7 +123,7 @@ namespace GameTests
             Click(Field<Cache<UserListEntry>>(challenge, "_listCache").ActiveItems.Single(), "_button");
             Click(challenge, "_btnAccept");
 
-            Assert.Equal(incoming.Id, (string)Sent("clan_challenge_accept").Packet["war"]);
+            Assert.Equal(incoming.Id, (string)Sent("clan_challenge_accept")["war"]);
             Assert.Equal(new[] { Boot.Player.Id }, incoming.MembersB);
             Assert.True(Clans.GetCurrentClanWar().isStatePreparation());
             Assert.Equal(Strings.Get("CLAN_CHALLENGE_ACCEPT_SUCCESS"), Message());
@@ -179,7 +173,7 @@ namespace GameTests
             Colours(Singleton<PrefabsList>.Instance.ClanWarResult);
             Click(MessageRow("clan_war_finish"), "_btnOpen");
 
-            Assert.Equal(war.Id, (string)Sent("clan_war_details").Packet["war"]);
+            Assert.Equal(war.Id, (string)Sent("clan_war_details")["war"]);
             var result = (ClanWarResultPanel)Singleton<WindowManager>.Instance.ActiveWindow;
             Assert.Equal("2:0", Field<Text>(result, "_count").text);
             Assert.True(Field<GameObject>(result, "_ribbonLose").activeSelf);

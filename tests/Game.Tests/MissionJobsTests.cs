@@ -16,11 +16,6 @@ namespace GameTests
     [Collection("UnityRunner")]
     public class MissionJobsTests
     {
-        private static List<GameServer.ReceivedPacket> Sent(string method)
-        {
-            return Boot.Server.ReceivedOf(method).Where(r => r.PlayerId == Boot.Player.Id).ToList();
-        }
-
         // The Missions button of the home bar; gives the panel's rows by mission id.
         private static Dictionary<string, MissionsPanelItem> OpenMissions()
         {
@@ -58,16 +53,16 @@ namespace GameTests
             Assert.True(Runner.RunUntil(() => Boot.Simulation is BattleSimulation, 30f));
             Runner.RunFrames(2);
             Assert.IsType<BattleMissionMediator>(Boot.Simulation.mediator);
-            Assert.Equal("3", (string)Sent("get_map_location")[0].Packet["locid"]);
+            Assert.Equal("3", (string)Sent("get_map_location")["locid"]);
 
             // The army tapped onto the field fights until the battle ends by itself.
             for (int i = 0; i < 40; i++) { Tap(45, 31); Runner.RunFrames(3); }
-            Assert.True(Runner.RunUntil(() => Sent("battle_finish").Any(), 120f), "the battle did not end");
+            Sent("battle_finish", 120f);
             GUIEventAggregator.ClickAttackFinishPanelOkButton.Push(GameEventArgs.Empty);
             Assert.True(Runner.RunUntil(() => Boot.Simulation is HomeSimulation, 30f));
 
             // The stars are kept here and on the server, and the next location opens.
-            string stars = (string)Sent("battle_finish")[0].Packet["stars"];
+            string stars = (string)Last("battle_finish")["stars"];
             Assert.NotEqual("0", stars);
             Assert.StartsWith(stars + "|", Boot.Player.Locations["3"]);
             Assert.NotEqual(WorldMapItem.State.Locked, WorldMap.instance.GetStateOfLocationById("4"));
@@ -78,7 +73,7 @@ namespace GameTests
         {
             HomeSimulation home = Boot.Home();
             HireElves(home, 1);
-            Assert.True(Runner.RunUntil(() => Sent("mission_progress").Any(r => (string)r.Packet["mid"] == "2" && ((string)r.Packet["mprogress"]).Contains("f1=1")), 10f));
+            Assert.True(Received("mission_progress", p => (string)p["mid"] == "2" && ((string)p["mprogress"]).Contains("f1=1")));
 
             Dictionary<string, MissionsPanelItem> rows = OpenMissions();
             Assert.Equal(new[] { "1", "2" }, rows.Keys.OrderBy(k => k));
@@ -97,7 +92,7 @@ namespace GameTests
             long food = Game.inventory.GetItemById("food").value;
 
             row.HandlerButtonFinish();
-            Assert.True(Runner.RunUntil(() => Sent("mission_complete").Any(r => (string)r.Packet["mid"] == "2"), 10f));
+            Assert.True(Received("mission_complete", p => (string)p["mid"] == "2"));
             Assert.Equal(food + 300, Game.inventory.GetItemById("food").value);
             Assert.Equal(Boot.Player.Food, Game.inventory.GetItemById("food").value);
             Assert.Equal("complete", Boot.Player.Missions["2"]);
@@ -128,8 +123,8 @@ namespace GameTests
             }, 30f));
 
             Field<Button>(Windows.ActiveWindow, "_buttonParticipate").onClick.Invoke();
-            Assert.True(Runner.RunUntil(() => Sent("tournament_participate").Any() && Sent("mission_start").Any(r => (string)r.Packet["mid"] == "6"), 10f));
-            Assert.Equal("t1", (string)Sent("tournament_participate")[0].Packet["id"]);
+            Assert.Equal("t1", (string)Sent("tournament_participate")["id"]);
+            Assert.True(Received("mission_start", p => (string)p["mid"] == "6"));
             Assert.Contains("t1", Boot.Player.Tournaments);
             Assert.Equal("Tournament: raider", Field<Text>((TournamentPanel)Windows.ActiveWindow, "_textMissionTitle").text);
         }

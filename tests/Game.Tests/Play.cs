@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Simulation;
@@ -78,11 +79,21 @@ namespace GameTests
             return Boot.Server.ReceivedOf(method).Last(r => r.PlayerId == player).Packet;
         }
 
-        // Waits for the client's packet of the method and returns its content.
-        public static JsonData Sent(string method)
+        private static readonly Dictionary<string, int> Seen = new Dictionary<string, int>();
+
+        // Runs frames until the server stand-in got the next packet of the method from the signed-in player and
+        // the game handled every reply; returns its content.
+        public static JsonData Sent(string method, float seconds = 30f)
         {
-            Assert.True(Received(method), "no " + method);
-            return Last(method);
+            string key = Boot.Player.Id + method;
+            int seen;
+            Seen.TryGetValue(key, out seen);
+            Func<List<GameServer.ReceivedPacket>> all = () => Boot.Server.ReceivedOf(method).Where(r => r.PlayerId == Boot.Player.Id).ToList();
+            Assert.True(Runner.RunUntil(() => all().Count > seen, seconds), "no " + method);
+            Runner.RunUntil(() => Field<object>(Game.network, "_activeRequest") == null && Field<List<GameNetworkPacket>>(Game.network, "_queue").Count == 0, 10f);
+            Runner.RunFrames(3);
+            Seen[key] = seen + 1;
+            return all()[seen].Packet;
         }
 
         public static long Amount(string id)

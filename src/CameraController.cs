@@ -260,7 +260,7 @@ public class CameraController : MonoBehaviour {
 			// target.
 			float distCovered = (Time.time - _startTime) * 4;
 			// Zoom uses the same fraction as the move, so both finish together.
-			float fracMove = distCovered / _moveLength;
+			float fracMove = Mathf.Clamp01(distCovered / _moveLength);
 			Vector3 vec = Vector3.Lerp (_startPosition, _targetPosition, fracMove);
 			Position = new Vector3(vec.x, vec.y, Position.z);
 

@@ -64,6 +64,9 @@ namespace GameTests
             input.TouchEnded(new CustomTouch(new Vector3(350, 300), ground, 1, Vector3.zero, 0.02f, 1, 3));
             input.TouchEnded(new CustomTouch(new Vector3(200, 300), ground, 0, Vector3.zero, 0.02f, 1, 3));
             Assert.Equal(Mathf.Min(scale * 1.5f, 4f), Camera.Scale, 3);
+            Game.instance.MoveCameraTo(Camera.Position + Vector3.up, 2.2f);
+            Runner.Step(0.5f);
+            Assert.Equal(2.2f, Camera.Scale, 3);
             Assert.Empty(Runner.Errors);
         }
 

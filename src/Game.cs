@@ -215,6 +215,7 @@ public class Game : Singleton<Game>
         Analytics = new DecisionMaker(new ComboAnalytcis(new AppsFlyerAnalytics(), new AppmetricaAnalytics()));
 
         _cameraController.Init();
+        _inputManager.Init(_cameraController.Camera);
         _gameGUI.Init();
         _processQueue.Init();
 

@@ -1,10 +1,11 @@
 using System;
 using UnityEngine;
+using UnityEngine.EventSystems;
 
 /// <summary>
-/// Touch events of the Game object. There is no touch device here: whatever feeds input (a test,
-/// a host) calls TouchBegan/TouchMoved/TouchEnded, which raise the events, and sets
-/// IsPointerOverGameObject while the pointer is over a UI element.
+/// Touch events of the Game object. Each frame it reads the touches of the screen and raises an
+/// event per touch by its phase; a finger held still is raised as moved. Every touch of one frame
+/// carries the same update count, so a listener can tell a touch of a new frame from one it keeps.
 /// </summary>
 public class InputManager : MonoBehaviour
 {
@@ -12,29 +13,49 @@ public class InputManager : MonoBehaviour
     public event Action<CustomTouch> EventTouchMoved;
     public event Action<CustomTouch> EventTouchEnded;
 
-    public bool IsPointerOverGameObject { get; set; }
+    private Camera _camera;
+    private int _updateCount;
 
-    public void TouchBegan(CustomTouch touch)
+    public bool IsPointerOverGameObject { get; private set; }
+
+    public void Init(Camera camera)
     {
-        if (EventTouchBegan != null)
-        {
-            EventTouchBegan(touch);
-        }
+        _camera = camera;
     }
 
-    public void TouchMoved(CustomTouch touch)
+    private void Update()
     {
-        if (EventTouchMoved != null)
-        {
-            EventTouchMoved(touch);
-        }
-    }
+        _updateCount++;
 
-    public void TouchEnded(CustomTouch touch)
-    {
-        if (EventTouchEnded != null)
+        for (int i = 0; i < Input.touchCount; i++)
         {
-            EventTouchEnded(touch);
+            Touch touch = Input.GetTouch(i);
+            var customTouch = new CustomTouch(touch.position, _camera.ScreenToWorldPoint(touch.position), touch.fingerId, touch.deltaPosition, touch.deltaTime, touch.tapCount, _updateCount);
+            IsPointerOverGameObject = EventSystem.current.IsPointerOverGameObject(touch.fingerId);
+
+            switch (touch.phase)
+            {
+                case TouchPhase.Began:
+                    if (EventTouchBegan != null)
+                    {
+                        EventTouchBegan(customTouch);
+                    }
+                    break;
+                case TouchPhase.Moved:
+                case TouchPhase.Stationary:
+                    if (EventTouchMoved != null)
+                    {
+                        EventTouchMoved(customTouch);
+                    }
+                    break;
+                case TouchPhase.Ended:
+                case TouchPhase.Canceled:
+                    if (EventTouchEnded != null)
+                    {
+                        EventTouchEnded(customTouch);
+                    }
+                    break;
+            }
         }
     }
 }

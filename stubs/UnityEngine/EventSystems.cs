@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.EventSystems (Unity's UI event system): the base class of UI components and the pointer-click handler.
+// Stand-in for UnityEngine.EventSystems (Unity's UI event system): the base class of UI components, the event system and the pointer-click handler.
 namespace UnityEngine.EventSystems
 {
     public abstract class UIBehaviour : MonoBehaviour
@@ -6,7 +6,23 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() => enabled && gameObject.activeInHierarchy;
     }
 
-    public class EventSystem : UIBehaviour { }
+    public class EventSystem : UIBehaviour
+    {
+        private static EventSystem s_Current;
+
+        // The scene's event system; no scene is loaded here, so one is made when first asked for.
+        public static EventSystem current
+        {
+            get
+            {
+                if (s_Current == null) s_Current = new GameObject("EventSystem").AddComponent<EventSystem>();
+                return s_Current;
+            }
+        }
+
+        // No UI is drawn or hit-tested here, so no pointer is ever over a UI element.
+        public bool IsPointerOverGameObject(int pointerId) => false;
+    }
 
     public interface IEventSystemHandler { }
 

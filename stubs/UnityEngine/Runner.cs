@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's player loop: UnityEngine.StandIn.Runner advances frames; also Time, Input and KeyCode.
+// Stand-in for the Unity engine's player loop: UnityEngine.StandIn.Runner advances frames; also Time, Input (keys and the touch screen), Touch and KeyCode.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -46,6 +46,7 @@ namespace UnityEngine.StandIn
             s_KeysUp.Clear();
             s_KeysUp.UnionWith(s_PendingKeys);
             s_PendingKeys.Clear();
+            Input.NextFrame();
             RunStarts();
             while (Time.s_FixedTime + Time.fixedDeltaTime <= Time.s_Time + 1e-6)
             {
@@ -97,6 +98,10 @@ namespace UnityEngine.StandIn
         // Key released during the next frame: Input.GetKeyUp(key) is true for that one frame.
         public static void PressKey(KeyCode key) => s_PendingKeys.Add(key);
 
+        // Finger on the touch screen at the pixel position (from the bottom-left corner) during the next frame; a finger
+        // not put again lifts in the frame after that.
+        public static void PutFinger(int fingerId, Vector2 position) => Input.s_Pending.Add(new Touch { fingerId = fingerId, position = position });
+
         // Sends OnApplicationPause(paused) to every active behaviour, as the player does when the app goes to the background.
         public static void ApplicationPause(bool paused)
         {
@@ -119,6 +124,8 @@ namespace UnityEngine.StandIn
             s_DestroyQueue.Clear();
             s_KeysUp.Clear();
             s_PendingKeys.Clear();
+            Input.s_Touches.Clear();
+            Input.s_Pending.Clear();
             s_Frame = s_FixedSteps = 0;
             Time.Reset();
             PlayerPrefs.Clear();
@@ -349,9 +356,63 @@ namespace UnityEngine
         }
     }
 
+    // The touch screen: the fingers a test or driver put on it for this frame (StandIn.Runner.PutFinger), in the order they went down.
     public static class Input
     {
+        internal static readonly List<Touch> s_Touches = new List<Touch>();
+        internal static readonly List<Touch> s_Pending = new List<Touch>();
+
         public static bool GetKeyUp(KeyCode key) => StandIn.Runner.s_KeysUp.Contains(key);
+        public static int touchCount => s_Touches.Count;
+        public static Touch GetTouch(int index) => s_Touches[index];
+
+        // A new frame: a finger put again moved (or stayed), a new one began, one not put again ended (reported this frame only).
+        internal static void NextFrame()
+        {
+            var touches = new List<Touch>();
+            foreach (Touch was in s_Touches)
+            {
+                if (was.phase == TouchPhase.Ended) continue;
+                int i = s_Pending.FindIndex(t => t.fingerId == was.fingerId);
+                Touch now = i < 0 ? was : s_Pending[i];
+                Vector2 delta = now.position - was.position;
+                now.deltaPosition = delta;
+                now.deltaTime = Time.deltaTime;
+                now.tapCount = 1;
+                now.phase = i < 0 ? TouchPhase.Ended : delta.x == 0f && delta.y == 0f ? TouchPhase.Stationary : TouchPhase.Moved;
+                touches.Add(now);
+            }
+            foreach (Touch put in s_Pending)
+            {
+                if (touches.Exists(t => t.fingerId == put.fingerId)) continue;
+                Touch began = put;
+                began.tapCount = 1;
+                began.phase = TouchPhase.Began;
+                touches.Add(began);
+            }
+            s_Pending.Clear();
+            s_Touches.Clear();
+            s_Touches.AddRange(touches);
+        }
+    }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public Vector2 deltaPosition { get; set; }
+        public float deltaTime { get; set; }
+        public int tapCount { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
     }
 
     public enum KeyCode

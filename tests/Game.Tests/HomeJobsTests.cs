@@ -116,12 +116,11 @@ namespace GameTests
             BaseBuilding farm = Tap(home, "farm_l01");
             Assert.Same(farm, home.field.selectedObject);
 
-            var input = Game.instance.GetComponent<InputManager>();
-            Vector3 from = IsoMath.isoToWorld2(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f);
-            Vector3 to = IsoMath.isoToWorld2(farm.positionIso.x + 4.5f, farm.positionIso.y + 2.5f);
-            input.TouchBegan(new CustomTouch(Vector3.zero, from, 0, Vector3.zero, 0f, 1, 0));
-            input.TouchMoved(new CustomTouch(new Vector3(0f, 300f, 0f), to, 0, Vector3.zero, 0f, 1, 0));
-            input.TouchEnded(new CustomTouch(new Vector3(0f, 300f, 0f), to, 0, Vector3.zero, 0f, 1, 0));
+            Camera camera = Field<CameraController>(Game.instance, "_cameraController").Camera;
+            Runner.PutFinger(0, camera.WorldToScreenPoint(IsoMath.isoToWorld2(farm.positionIso.x + 1.5f, farm.positionIso.y + 1.5f)));
+            Runner.Step();
+            Runner.PutFinger(0, camera.WorldToScreenPoint(IsoMath.isoToWorld2(farm.positionIso.x + 4.5f, farm.positionIso.y + 2.5f)));
+            Runner.RunFrames(2);
 
             Assert.True(Received("move"));
             Assert.Equal(farm.positionIso.y, Boot.Player.Objects[farm.oid].Y);

@@ -38,13 +38,12 @@ namespace GameTests
             FieldOf(owner, name).SetValue(owner, value);
         }
 
-        // Taps the field at the iso point through the input manager, as a finger does.
+        // Taps the field at the iso point: a finger on the screen there for a frame, lifted the next.
         public static void Tap(float x, float y)
         {
-            var input = Game.instance.GetComponent<InputManager>();
-            var touch = new CustomTouch(Vector3.zero, IsoMath.isoToWorld2(x, y), 0, Vector3.zero, 0f, 1, 0);
-            input.TouchBegan(touch);
-            input.TouchEnded(touch);
+            Camera camera = Field<CameraController>(Game.instance, "_cameraController").Camera;
+            Runner.PutFinger(0, camera.WorldToScreenPoint(IsoMath.isoToWorld2(x, y)));
+            Runner.RunFrames(2);
         }
 
         // A plain tap on the field cell (x, y), at its middle.

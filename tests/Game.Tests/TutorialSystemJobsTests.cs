@@ -45,24 +45,28 @@ namespace GameTests
             get { return Field<CameraController>(Game.instance, "_cameraController"); }
         }
 
-        // O1: one finger drags the camera over empty ground, two fingers spreading apart zoom in.
+        // O1: fingers on the screen: one drags the ground along under it, two spreading apart zoom in by their spread;
+        // a camera move stops at its target scale.
         [Fact]
         public void O1_TouchesPanAndZoomTheCamera()
         {
             Boot.Home();
             Runner.Step(10f);
-            var input = Game.instance.GetComponent<InputManager>();
-            Vector3 ground = IsoMath.isoToWorld2(20f, 60f), start = Camera.Position;
+            Vector2 a = new Vector2(400f, 300f), b = new Vector2(300f, 300f);
+            Vector3 ground = Camera.Camera.ScreenToWorldPoint(a);
             float scale = Camera.Scale;
 
-            input.TouchBegan(new CustomTouch(new Vector3(200, 300), ground, 0, Vector3.zero, 0f, 1, 0));
-            input.TouchMoved(new CustomTouch(new Vector3(100, 300), ground, 0, new Vector3(-100, 0), 0.02f, 1, 1));
-            Assert.True(Camera.Position.x > start.x);
-            input.TouchBegan(new CustomTouch(new Vector3(300, 300), ground, 1, Vector3.zero, 0f, 1, 0));
-            input.TouchMoved(new CustomTouch(new Vector3(200, 300), ground, 0, Vector3.zero, 0.02f, 1, 2));
-            input.TouchMoved(new CustomTouch(new Vector3(350, 300), ground, 1, new Vector3(50, 0), 0.02f, 1, 2));
-            input.TouchEnded(new CustomTouch(new Vector3(350, 300), ground, 1, Vector3.zero, 0.02f, 1, 3));
-            input.TouchEnded(new CustomTouch(new Vector3(200, 300), ground, 0, Vector3.zero, 0.02f, 1, 3));
+            Runner.PutFinger(0, a);
+            Runner.Step();
+            Runner.PutFinger(0, b);
+            Runner.Step();
+            Assert.Equal(ground.x, Camera.Camera.ScreenToWorldPoint(b).x, 3);
+            Runner.PutFinger(0, b);
+            Runner.PutFinger(1, b + new Vector2(200f, 0f));
+            Runner.Step();
+            Runner.PutFinger(0, b);
+            Runner.PutFinger(1, b + new Vector2(300f, 0f));
+            Runner.RunFrames(2);
             Assert.Equal(Mathf.Min(scale * 1.5f, 4f), Camera.Scale, 3);
             Game.instance.MoveCameraTo(Camera.Position + Vector3.up, 2.2f);
             Runner.Step(0.5f);

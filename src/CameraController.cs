@@ -141,6 +141,8 @@ public class CameraController : MonoBehaviour {
 			
 			Position -= move;
 			_lastMove = move;
+			// Kept current, so a pinch that starts now measures from where this finger is.
+			_currTouchA = touch;
 		}
 	}
 
@@ -260,7 +262,7 @@ public class CameraController : MonoBehaviour {
 			// target.
 			float distCovered = (Time.time - _startTime) * 4;
 			// Zoom uses the same fraction as the move, so both finish together.
-			float fracMove = distCovered / _moveLength;
+			float fracMove = Mathf.Clamp01(distCovered / _moveLength);
 			Vector3 vec = Vector3.Lerp (_startPosition, _targetPosition, fracMove);
 			Position = new Vector3(vec.x, vec.y, Position.z);
 

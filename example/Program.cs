@@ -21,12 +21,21 @@ public static class Program
     {
         Environment.SetEnvironmentVariable("UNITY_WWW_HOST", server.BaseUrl);
         GlobalParams.URL_CHAT = server.ChatUrl;
-        new GameObject("Game").AddComponent<Game>();
+        NewGame();
 
         bool home = false;
         Runner.RunUntil(() => Game.instance.Simulator != null, seconds);
         if (Game.instance.Simulator == null) return false;
         Game.instance.Simulator.AfterSimulationStart += simulation => home |= simulation is HomeSimulation;
         return Runner.RunUntil(() => home, seconds);
+    }
+
+    // The Game object as the main scene holds it: the input manager and the effect controller beside Game.
+    public static void NewGame()
+    {
+        var game = new GameObject("Game");
+        game.AddComponent<InputManager>();
+        game.AddComponent<Effects.EffectController>();
+        game.AddComponent<Game>();
     }
 }

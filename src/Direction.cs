@@ -27,11 +27,6 @@ public class Direction
     private readonly float _angle;
     private int _index;
 
-    static Direction()
-    {
-        Directions.Init();
-    }
-
     private Direction(string name, int offsetX, int offsetY)
     {
         this.name = name;

@@ -1,6 +1,5 @@
 /// <summary>
-/// Builds the Direction instances. Called at game start; the Direction type also calls it on
-/// first use, and later calls change nothing.
+/// Builds the Direction instances. Called at game start; later calls change nothing.
 /// </summary>
 public static class Directions
 {

@@ -30,8 +30,6 @@ using Proposals;
 [RequireComponent(typeof(GameNetwork))]
 [RequireComponent(typeof(GameGUI))]
 [RequireComponent(typeof(ProcessQueue))]
-[RequireComponent(typeof(InputManager))]
-[RequireComponent(typeof(Effects.EffectController))]
 public class Game : Singleton<Game>
 {
     public LibraryContainer Library { get; private set; }

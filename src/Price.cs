@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Xml;
-using UnityEngine;
 
 /// <summary>
 /// An amount of one resource; productId is an inventory id such as "coins", "food" or "real".
@@ -19,7 +18,7 @@ public class Price
 
     /// <summary>
     /// Library XML shape: &lt;construction_price&gt;&lt;price value="coins" cnt="100"/&gt;...&lt;/construction_price&gt;, one child per price (name not checked), value = resource id, cnt = amount.
-    /// Children that are not elements, or lack value or a whole-number cnt, are skipped.
+    /// Children that are not elements are skipped.
     /// </summary>
     public static Price[] CreateArrayFromXml(XmlNode node)
     {
@@ -32,14 +31,7 @@ public class Price
             }
             XmlAttribute productAttribute = child.Attributes["value"];
             XmlAttribute countAttribute = child.Attributes["cnt"];
-            long count;
-            if (productAttribute == null || string.IsNullOrEmpty(productAttribute.Value) ||
-                countAttribute == null || !long.TryParse(countAttribute.Value, out count))
-            {
-                Debug.LogError("Price: bad price node in " + node.Name);
-                continue;
-            }
-            prices.Add(new Price(productAttribute.Value, count));
+            prices.Add(new Price(productAttribute.Value, long.Parse(countAttribute.Value)));
         }
         return prices.ToArray();
     }

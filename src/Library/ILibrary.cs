@@ -10,7 +10,7 @@ namespace Library
         LibraryItem GetItemById(string id);
 
         /// <summary>
-        /// The first level of the item's chain, or the item itself when it has no chain; null gives null.
+        /// The first level of the item's chain, or the item itself when it has no chain.
         /// </summary>
         LibraryItem GetBaseItem(LibraryItem item);
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using UnityEngine;
 
 namespace Library
 {
@@ -27,16 +26,8 @@ namespace Library
             _linkedObjects.Clear();
         }
 
-        /// <summary>
-        /// A second item with an id already present is logged and dropped.
-        /// </summary>
         public void AddItem(LibraryItem item)
         {
-            if (_itemsById.ContainsKey(item.id))
-            {
-                Debug.LogError("LibraryContainer: duplicate item id " + item.id);
-                return;
-            }
             _itemsById.Add(item.id, item);
             _items.Add(item);
             if (GetBaseItem(item) == item)
@@ -53,12 +44,12 @@ namespace Library
         }
 
         /// <summary>
-        /// Null for an unknown or null id.
+        /// Null for an unknown id.
         /// </summary>
         public LibraryItem GetItemById(string id)
         {
             LibraryItem item;
-            if (id != null && _itemsById.TryGetValue(id, out item))
+            if (_itemsById.TryGetValue(id, out item))
             {
                 return item;
             }
@@ -67,10 +58,6 @@ namespace Library
 
         public LibraryItem GetBaseItem(LibraryItem item)
         {
-            if (item == null)
-            {
-                return null;
-            }
             return item.mostParent ?? item;
         }
 
@@ -120,7 +107,7 @@ namespace Library
         }
 
         /// <summary>
-        /// Records a placed object of the item; the same object is recorded once.
+        /// Records a placed object of the item.
         /// </summary>
         public void RegisterLinkedObject(string id, object linkedObject)
         {
@@ -130,10 +117,7 @@ namespace Library
                 list = new List<object>();
                 _linkedObjects.Add(id, list);
             }
-            if (!list.Contains(linkedObject))
-            {
-                list.Add(linkedObject);
-            }
+            list.Add(linkedObject);
         }
 
         public void UnregisterLinkedObject(string id, object linkedObject)
@@ -148,7 +132,7 @@ namespace Library
         public int GetNumOfLinkedObjects(string id)
         {
             List<object> list;
-            return id != null && _linkedObjects.TryGetValue(id, out list) ? list.Count : 0;
+            return _linkedObjects.TryGetValue(id, out list) ? list.Count : 0;
         }
     }
 }

@@ -37,10 +37,7 @@ namespace Utils
 
         public void ReturnToCache(T item)
         {
-            if (!ActiveItems.Remove(item))
-            {
-                return;
-            }
+            ActiveItems.Remove(item);
             item.gameObject.SetActive(false);
             if (_parkOnReturn)
             {

@@ -25,7 +25,6 @@ namespace GameServer
         public List<Price> Build = new List<Price>(), Train = new List<Price>(), Upgrade = new List<Price>(),
             Produce = new List<Price>(), MagicUpgrade = new List<Price>();
 
-        public bool IsUnit { get { return Class == "unit"; } }
         public bool IsMagic { get { return Class == "magic"; } }
         public bool IsTerritory { get { return Class == "openterritory"; } }
         public LibItem RootItem { get { LibItem i = this; while (i.Parent != null) i = i.Parent; return i; } }

@@ -23,7 +23,6 @@ public static class OneSignal
     public class UnityBuilder
     {
         public string appID;
-        public string googleProjectNumber;
         public NotificationOpened notificationOpenedDelegate;
 
         public UnityBuilder HandleNotificationOpened(NotificationOpened inNotificationOpenedDelegate)
@@ -34,7 +33,6 @@ public static class OneSignal
 
         public void EndInit()
         {
-            Builder = this;
             Console.WriteLine("[OneSignal] init " + appID);
         }
     }
@@ -44,14 +42,11 @@ public static class OneSignal
     /// <summary>Tags sent with SendTag so far.</summary>
     public static readonly Dictionary<string, object> Tags = new Dictionary<string, object>();
 
-    /// <summary>The builder whose EndInit ran last (null before init).</summary>
-    public static UnityBuilder Builder { get; private set; }
-
     public static OSInFocusDisplayOption inFocusDisplayType { get; set; }
 
-    public static UnityBuilder StartInit(string appID, string googleProjectNumber = null)
+    public static UnityBuilder StartInit(string appID)
     {
-        return new UnityBuilder { appID = appID, googleProjectNumber = googleProjectNumber };
+        return new UnityBuilder { appID = appID };
     }
 
     public static void IdsAvailable(IdsAvailableCallback inIdsAvailableDelegate)

@@ -75,7 +75,6 @@ namespace UnityEngine
         internal readonly Dictionary<string, object> Props = new Dictionary<string, object>();
 
         internal void Set(string name, object value) => Props[name] = value;
-        internal T Get<T>(string name) => Props.TryGetValue(name, out object v) && v is T t ? t : default(T);
         internal void CopyFrom(PropertyBag other)
         {
             Props.Clear();
@@ -100,10 +99,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) => _props.Set(name, value);
         public void SetVector(string name, Vector4 value) => _props.Set(name, value);
         public void SetMatrix(string name, Matrix4x4 value) => _props.Set(name, value);
-        public Color GetColor(string name) => _props.Get<Color>(name);
-        public float GetFloat(string name) => _props.Get<float>(name);
-        public Vector4 GetVector(string name) => _props.Get<Vector4>(name);
-        public Matrix4x4 GetMatrix(string name) => _props.Get<Matrix4x4>(name);
     }
 
     public sealed class MaterialPropertyBlock
@@ -113,8 +108,6 @@ namespace UnityEngine
         public bool isEmpty => Bag.Props.Count == 0;
         public void SetColor(string name, Color value) => Bag.Set(name, value);
         public void SetFloat(string name, float value) => Bag.Set(name, value);
-        public Color GetColor(string name) => Bag.Get<Color>(name);
-        public float GetFloat(string name) => Bag.Get<float>(name);
         public void Clear() => Bag.Props.Clear();
     }
 
@@ -134,6 +127,5 @@ namespace UnityEngine
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
-        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

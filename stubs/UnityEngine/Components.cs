@@ -6,22 +6,18 @@ namespace UnityEngine
 {
     public struct AnimatorStateInfo
     {
-        internal string Name;
-        public bool IsName(string name) => Name == name;
     }
 
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, object> _params = new Dictionary<string, object>();
-        private string _state = "";
 
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
         public void SetBool(string name, bool value) => _params[name] = value;
-        public void SetInteger(string name, int value) => _params[name] = value;
         public void SetFloat(string name, float value) => _params[name] = value;
-        // With no state machine here, a trigger stays set until reset.
+        // With no state machine here, a trigger stays set.
         // The clips are not here: the end event of the clip a trigger starts ("On<Trigger>Complete" on this object or
         // a parent) comes a short while later.
         public void SetTrigger(string name)
@@ -35,14 +31,7 @@ namespace UnityEngine
                         return;
                     }
         }
-        public void ResetTrigger(string name) => _params[name] = false;
-        public bool GetBool(string name) => Get<bool>(name);
-        public int GetInteger(string name) => Get<int>(name);
-        public float GetFloat(string name) => Get<float>(name);
-        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) => _state = stateName;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { Name = _state };
-
-        private T Get<T>(string name) => _params.TryGetValue(name, out object v) && v is T t ? t : default(T);
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) { }
     }
 
     public class AudioListener : Behaviour
@@ -61,12 +50,10 @@ namespace UnityEngine
         public bool ignoreListenerVolume { get; set; }
         // True from Play until Stop (nothing plays here, so a clip never ends by itself).
         public bool isPlaying { get; private set; }
-        // The last clip given to PlayOneShot (the stand-in's record).
-        public AudioClip lastOneShot { get; private set; }
 
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) => lastOneShot = clip;
+        public void PlayOneShot(AudioClip clip, float volumeScale = 1f) { }
     }
 
     public sealed class ParticleSystem : Component

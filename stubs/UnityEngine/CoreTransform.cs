@@ -19,7 +19,6 @@ namespace UnityEngine
         public Transform parent => m_Parent;
         public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-        internal Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
 
         public Vector3 position
         {

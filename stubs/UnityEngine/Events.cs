@@ -15,7 +15,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => _calls.Add(call);
         // As in Unity, every registration of the same target and method goes.
         public void RemoveListener(UnityAction call) => _calls.RemoveAll(c => c == call);
-        public void RemoveAllListeners() => _calls.Clear();
 
         // Listeners added or removed while invoking take effect from the next Invoke.
         public void Invoke()

@@ -132,7 +132,6 @@ namespace UnityEngine.Purchasing
         public bool availableToPurchase { get; internal set; } = true;
         public string transactionID { get; internal set; }
         public string receipt { get; internal set; }
-        public bool hasReceipt => !string.IsNullOrEmpty(receipt);
     }
 
     public class ProductCollection
@@ -141,7 +140,6 @@ namespace UnityEngine.Purchasing
 
         public Product[] all { get; }
         public Product WithID(string id) => all.FirstOrDefault(p => p.definition.id == id);
-        public Product WithStoreSpecificID(string id) => all.FirstOrDefault(p => p.definition.storeSpecificId == id);
     }
 
     public class PurchaseEventArgs

@@ -13,7 +13,6 @@ namespace UnityEngine.StandIn
     {
         // Every Debug.LogError / Debug.LogException message since the last Reset.
         public static readonly List<string> Errors = new List<string>();
-        public static int FrameCount => s_Frame;
         public static bool QuitRequested { get; internal set; }
 
         private sealed class InvokeEntry

@@ -117,10 +117,8 @@ namespace UnityEngine.UI
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
 
         public FitMode horizontalFit { get; set; }
-        public FitMode verticalFit { get; set; }
 
         public virtual void SetLayoutHorizontal() => Fit(0, horizontalFit);
-        public virtual void SetLayoutVertical() => Fit(1, verticalFit);
 
         // Unconstrained leaves the size alone; otherwise the rect takes the min size (0: nothing here sets a minimum) or the preferred size.
         private void Fit(int axis, FitMode fit)

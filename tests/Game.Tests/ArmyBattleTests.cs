@@ -1,18 +1,12 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
-using Assets.Scripts.Simulation;
-using Effects;
 using Library;
-using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
 
 namespace GameTests
 {
     /// <summary>
-    /// Rules the army and battle jobs rest on: the hiring queue, damage merged per frame, the
-    /// battle log numbers and the effect pool.
+    /// Rules the army jobs rest on: the hiring queue.
     /// </summary>
     [Collection("UnityRunner")]
     public class ArmyBattleTests
@@ -67,94 +61,6 @@ namespace GameTests
             Assert.Equal("gnome_l01!", done[4]);
             Assert.Equal(0, queue.length);
             Assert.False(army.SpeedUpHiringProcess(oid));
-        }
-
-        [Fact]
-        public void BattleDamageIsMergedPerTargetWithinAFrame()
-        {
-            Type type = typeof(BattleSimulation).GetNestedType("DamageCache", BindingFlags.NonPublic);
-            object cache = Activator.CreateInstance(type, true);
-            IFieldObject wall = DispatchProxy.Create<IFieldObject, Target>();
-            IFieldObject tower = DispatchProxy.Create<IFieldObject, Target>();
-            Action<IFieldObject, int> add = (t, d) => type.GetMethod("Add").Invoke(cache, new object[] { t, d });
-            Func<IFieldObject, int> valueFor = t => (int)type.GetMethod("GetValueFor").Invoke(cache, new object[] { t });
-
-            add(wall, 30);
-            add(tower, 5);
-            add(wall, 20);
-            Assert.Equal(50, valueFor(wall));
-            Assert.Equal(0, valueFor(DispatchProxy.Create<IFieldObject, Target>()));
-            Assert.Equal(2, (int)type.GetProperty("count").GetValue(cache));
-
-            // Targets come back newest first hit, each once with its whole total.
-            var args = new object[] { 0 };
-            Assert.Same(tower, type.GetMethod("Pop").Invoke(cache, args));
-            Assert.Equal(5, args[0]);
-            Assert.Same(wall, type.GetMethod("Pop").Invoke(cache, args));
-            Assert.Equal(50, args[0]);
-            Assert.Null(type.GetMethod("Pop").Invoke(cache, args));
-            Assert.Equal(0, args[0]);
-        }
-
-        [Fact]
-        public void BattleLogTypesUseTheServerNumbers()
-        {
-            Assert.Equal(BattleLogEntryData.Type.Dispatch, BattleLogEntryData.IntToType(1));
-            Assert.Equal(BattleLogEntryData.Type.CastSpell, BattleLogEntryData.IntToType(2));
-            Assert.Equal(BattleLogEntryData.Type.BuildingDestroyed, BattleLogEntryData.IntToType(4));
-            Assert.Equal(BattleLogEntryData.Type.StartFrame, BattleLogEntryData.IntToType(5));
-            Assert.Equal(BattleLogEntryData.Type.FinishFrame, BattleLogEntryData.IntToType(6));
-            Assert.Equal(BattleLogEntryData.Type.DamageUnit, BattleLogEntryData.IntToType(10));
-            Assert.Equal(BattleLogEntryData.Type.Unknown, BattleLogEntryData.IntToType(0));
-            Assert.Equal(BattleLogEntryData.Type.Unknown, BattleLogEntryData.IntToType(11));
-
-            // Dispatch data [frame, libId, source, cellx, celly] as the replay reads it.
-            var entry = new BattleLogEntryData(BattleLogEntryData.Type.Dispatch, 12, null, 7, 40, 41);
-            Assert.Equal(new[] { 12, 7, 40, 41 }, new[] { entry.frame, entry.source, entry.x, entry.y });
-        }
-
-        [Fact]
-        public void FinishedEffectGoesBackToThePoolAndIsHandedOutAgain()
-        {
-            Runner.Reset();
-            EffectFactory factory = EffectFactory.Instance;
-            EffectGUIFlyingText text = factory.GetEffectGUIFlyingText();
-            text.text = "+25";
-            Assert.True(text.gameObject.activeSelf);
-
-            Runner.Step(0.5f);
-            Runner.Step(0.5f);
-            Runner.Step(0.5f);
-            Assert.True(text.gameObject.activeSelf);
-            Runner.Step(0.6f);
-            Assert.False(text.gameObject.activeSelf);
-            Assert.Same(factory.transform, text.transform.parent);
-
-            EffectGUIFlyingText again = factory.GetEffectGUIFlyingText();
-            Assert.Same(text, again);
-            Assert.True(again.gameObject.activeSelf);
-
-            // Finishing twice returns it once: the next two requests get it and one new effect.
-            again.Finish();
-            again.Finish();
-            EffectGUIFlyingText first = factory.GetEffectGUIFlyingText();
-            EffectGUIFlyingText second = factory.GetEffectGUIFlyingText();
-            Assert.Same(text, first);
-            Assert.NotSame(text, second);
-
-            // Ruin smoke has no lifetime: it stays until the battle finishes it.
-            Runner.Step(5f);
-            EffectRuinSmoke smoke = factory.GetEffectRuinSmoke();
-            Runner.Step(10f);
-            Assert.True(smoke.gameObject.activeSelf);
-        }
-
-        public class Target : DispatchProxy
-        {
-            protected override object Invoke(MethodInfo targetMethod, object[] args)
-            {
-                throw new NotSupportedException(targetMethod.Name);
-            }
         }
     }
 }

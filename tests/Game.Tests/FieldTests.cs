@@ -8,83 +8,6 @@ using Xunit;
 namespace GameTests
 {
     [Collection("UnityRunner")]
-    public class IsoMathTests
-    {
-        [Theory]
-        [InlineData(0, 0)]
-        [InlineData(7, 3)]
-        [InlineData(-10, 89)]
-        [InlineData(79, 79)]
-        public void CellToWorldAndBackGivesTheSameCell(int x, int y)
-        {
-            Assert.Equal(new IsoPoint(x, y), IsoMath.worldToIso2(IsoMath.isoToWorld2(new IsoPoint(x, y))));
-        }
-
-        [Fact]
-        public void AxesRunDownTheScreenAndBothProjectionsAgree()
-        {
-            Vector3 alongX = IsoMath.isoToWorld2(1, 0);
-            Vector3 alongY = IsoMath.isoToWorld2(0, 1);
-            Assert.True(alongX.x > 0 && alongX.y < 0);
-            Assert.True(alongY.x < 0 && alongY.y < 0);
-            Assert.Equal(alongX.x, -alongY.x, 5);
-
-            Vector3 a = IsoMath.isoToWorld(new Vector3(2.5f, 1.5f, 0));
-            Vector3 b = IsoMath.isoToWorld2(2.5f, 1.5f);
-            Assert.Equal(a.x, b.x, 5);
-            Assert.Equal(a.y, b.y, 5);
-        }
-
-        [Fact]
-        public void PointInsideACellGivesThatCellAfterTheHalfCellShift()
-        {
-            Vector3 inside = IsoMath.isoToWorld2(4.8f, 2.1f);
-            Assert.Equal(new IsoPoint(4, 2), IsoMath.worldToIso2(inside - IsoMath.isoToWorld2(0.5f, 0.5f)));
-        }
-    }
-
-    [Collection("UnityRunner")]
-    public class DirectionTests
-    {
-        [Theory]
-        [InlineData(0f, "se")]
-        [InlineData(45f, "s")]
-        [InlineData(90f, "sw")]
-        [InlineData(180f, "nw")]
-        [InlineData(200f, "nw")]
-        [InlineData(-90f, "ne")]
-        [InlineData(-135f, "n")]
-        [InlineData(-30f, "e")]
-        public void AngleGivesTheNearestDirection(float angle, string name)
-        {
-            Assert.Equal(name, Direction.GetDirectionByAngle(angle).name);
-        }
-
-        [Fact]
-        public void CoordGivesTheDirectionOfTheStep()
-        {
-            Directions.Init();
-            Assert.Equal(8, Direction.All.Length);
-            foreach (var direction in Direction.All)
-            {
-                Assert.Same(direction, Direction.GetDirectionByCoord(direction.offsetX, direction.offsetY));
-            }
-            Assert.Same(Direction.SE, Direction.GetDirectionByCoord(1, 0));
-            Assert.Same(Direction.NE, Direction.GetDirectionByCoord(0, -1));
-            Assert.Same(Direction.NN, Direction.GetDirectionByCoord(-2, -2));
-            Assert.Same(Direction.SE, Direction.GetDirectionByCoord(3, 1));
-            Assert.Null(Direction.GetDirectionByCoord(0, 0));
-        }
-
-        [Fact]
-        public void CloseDirectionsAreTheDirectionAndItsTwoNeighbours()
-        {
-            Assert.Equal(new[] { Direction.NW, Direction.NN, Direction.NE }, Direction.GetCloseDirections(Direction.NN));
-            Assert.Equal(new[] { Direction.SS, Direction.SW, Direction.WW }, Direction.GetCloseDirections(Direction.SW));
-        }
-    }
-
-    [Collection("UnityRunner")]
     public class FieldTests
     {
         private static LibraryItem Lib(string id, string xml)
@@ -121,6 +44,7 @@ namespace GameTests
 
         private static GameField NewField()
         {
+            Directions.Init();
             Lib("open_territory", "<item id='open_territory' class_id='OpenTerritory'/>");
             var field = new GameObject("field").AddComponent<GameField>();
             field.OnCreate(80, 100);

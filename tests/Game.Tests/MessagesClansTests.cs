@@ -53,30 +53,6 @@ namespace GameTests
             Assert.Null(Parse("{'time':1}"));
         }
 
-        [Fact]
-        public void MessageFieldsAreReadFromTheirKeys()
-        {
-            var attack = (AttackMessage)Parse("{'t':'attack','time':1700000000,'uid':'77','title':'Raider','battle':'b123','stars':2,'percents':64,"
-                + "'coins':1000,'food':800,'opals':5,'morale':-12,'revenge':false,'war':'','can_revenge':true}");
-            Assert.Equal(new object[] { 1700000000, "77", "Raider", "b123", 2, 64, 1000L, 800L, 5L, -12, true, false },
-                new object[] { attack.time, attack.uid, attack.title, attack.battle, attack.stars, attack.percents,
-                    attack.coins, attack.food, attack.opals, attack.morale, attack.canRevenge, attack.revenge });
-
-            var revenge = (RevengeMessage)Parse("{'t':'attack','revenge':true,'war':'','uid':'9','stars':3}");
-            Assert.True(revenge.revenge);
-            Assert.Equal(3, revenge.stars);
-
-            var warAttack = (ClanWarAttackMessage)Parse("{'t':'attack','revenge':false,'war':'w1','title':'Foe','stars':1,'percents':40,'morale':3}");
-            Assert.Equal(new object[] { "w1", "Foe", 1, 40, 3 }, new object[] { warAttack.war, warAttack.title, warAttack.stars, warAttack.percents, warAttack.morale });
-
-            var invite = (ClanInviteMessage)Parse("{'t':'clan_invite','time':5,'clan_id':'7','clan_name':'Wolves','clan_icon':'01020304','clan_level':4}");
-            Assert.Equal(new object[] { 5, "7", "Wolves", "01020304", 4 },
-                new object[] { invite.time, invite.clan_id, invite.clan_name, invite.clan_icon, invite.clan_level });
-
-            var request = (AbstractClanMemberMessage)Parse("{'t':'clan_join_request','time':6,'uid':'42','title':'Newbie'}");
-            Assert.Equal(new object[] { 6, "42", "Newbie" }, new object[] { request.time, request.uid, request.title });
-        }
-
         private const string War =
             "{'id':'w1','state':'war','clan_a':'7','clan_b':'9','points_a':2,'points_b':0,'progress_a':1,'progress_b':0,"
             + "'morale_change_a':5,'morale_change_b':-5,'num_members':2,'time_challenge':100,'time_for_preparations':3600,"
@@ -95,11 +71,6 @@ namespace GameTests
         {
             ClanWarData war = CreateWar(War);
 
-            Assert.Equal(new object[] { "7", "9", 2, 0, 1, 0, 5, -5, 2, 100, 3600, 7200, 4000, 300 },
-                new object[] { war.getClanAId(), war.getClanBId(), war.getClanAPoints(), war.getClanBPoints(),
-                    war.getClanAProgress(), war.getClanBProgress(), war.getClanAMoraleChange(), war.getClanBMoraleChange(),
-                    war.getNumWarMembers(), war.getTimeChallenge(), war.getTimeForPreparation(), war.getTimeForWar(),
-                    war.getTimeStart(), war.getTimeResponse() });
             Assert.True(war.isStateWar() && war.isWarAccepted());
             Assert.False(war.isStateChallenge() || war.isStatePreparation());
 

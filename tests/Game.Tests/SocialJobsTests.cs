@@ -64,7 +64,7 @@ namespace GameTests
             {
                 Environment.SetEnvironmentVariable("UNITY_WWW_HOST", Boot.Server.BaseUrl);
                 GlobalParams.URL_CHAT = Boot.Server.ChatUrl;
-                new GameObject("Game").AddComponent<Game>();
+                Program.NewGame();
                 DevelopmentStartScreen screen = null;
                 Assert.True(Runner.RunUntil(() => (screen = Field<DevelopmentStartScreen>(GameGUI.instance, "_startGameScreen")) != null, 20f));
                 bool home = false;

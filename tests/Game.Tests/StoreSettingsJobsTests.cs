@@ -322,7 +322,7 @@ namespace GameTests
             {
                 System.Environment.SetEnvironmentVariable("UNITY_WWW_HOST", Boot.Server.BaseUrl);
                 GlobalParams.URL_CHAT = Boot.Server.ChatUrl;
-                new GameObject("Game").AddComponent<Game>();
+                Program.NewGame();
                 Loader.DevelopmentStartScreen screen = null;
                 Assert.True(Runner.RunUntil(() => GameGUI.Instance != null && (screen = Field<Loader.DevelopmentStartScreen>(GameGUI.Instance, "_startGameScreen")) != null, 20f), "no start screen");
                 Runner.RunFrames(10);

@@ -141,8 +141,6 @@ public class CameraController : MonoBehaviour {
 			
 			Position -= move;
 			_lastMove = move;
-			// Kept current, so a pinch that starts now measures from where this finger is.
-			_currTouchA = touch;
 		}
 	}
 

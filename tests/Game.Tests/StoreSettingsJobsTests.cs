@@ -172,7 +172,7 @@ namespace GameTests
                 Assert.Equal(new[] { real - 220, real - 220 }, new[] { Amount("real"), Boot.Player.Real });
 
                 GameplayGUIHome hud = Field<GameplayGUIContainer>(GameGUI.Instance, "_gameplayGUIContainer").Home;
-                Assert.False(Wait(50f, () => hud.DiscountRibbonRealVisible), "the sale started early");
+                Assert.False(Wait(55f - Time.time, () => hud.DiscountRibbonRealVisible), "the sale started early");
                 Assert.True(Wait(20f, () => hud.DiscountRibbonRealVisible), "the sale did not start");
                 Assert.Equal(20, Game.instance.Discounts.GetActiveDiscountByClass("real").DiscountSize);
                 // During the rubies sale real_100 grants 120 + 20% of 100, as its row shows.
@@ -186,7 +186,7 @@ namespace GameTests
                 Assert.True(Runner.RunUntil(() => Amount("real") == real + 140, 10f), "no sale rubies");
                 Assert.Equal(real + 140, Boot.Player.Real);
 
-                Assert.False(Wait(100f, () => !hud.DiscountRibbonRealVisible), "the sale ended early");
+                Assert.False(Wait(175f - Time.time, () => !hud.DiscountRibbonRealVisible), "the sale ended early");
                 Assert.True(Wait(30f, () => !hud.DiscountRibbonRealVisible), "the sale did not end");
                 Assert.Null(Game.instance.Discounts.GetActiveDiscountByClass("real"));
             }

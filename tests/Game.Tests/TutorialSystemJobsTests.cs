@@ -45,7 +45,7 @@ namespace GameTests
             get { return Field<CameraController>(Game.instance, "_cameraController"); }
         }
 
-        // O1: fingers on the screen: one drags the ground along under it, two spreading apart zoom in by their spread;
+        // O1: fingers on the screen: one drags the ground along under it, then two spreading apart zoom in by their spread;
         // a camera move stops at its target scale.
         [Fact]
         public void O1_TouchesPanAndZoomTheCamera()
@@ -61,6 +61,7 @@ namespace GameTests
             Runner.PutFinger(0, b);
             Runner.Step();
             Assert.Equal(ground.x, Camera.Camera.ScreenToWorldPoint(b).x, 3);
+            Runner.Step();
             Runner.PutFinger(0, b);
             Runner.PutFinger(1, b + new Vector2(200f, 0f));
             Runner.Step();

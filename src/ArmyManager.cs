@@ -343,7 +343,10 @@ public class ArmyManager : Singleton<ArmyManager>, IArmyManager, IArmyController
             LibraryItem libraryItem = nextInQueue;
             if(libraryItem != null)
             {
+                bool firstAfterLoad = _idxInQueue == 0 && _countInQueue == 0;
                 Start(libraryItem);
+                if (firstAfterLoad)
+                    OnLoaded(_queueOnStart.time);
 
                 ++_countInQueue;
                 if (_queueOnStart.amounts[_idxInQueue] <= _countInQueue)

@@ -275,7 +275,7 @@ namespace Assets.Scripts.Simulation
           /// <summary>
           /// Matches on unit id and target building oid, then checks the library ids and iso
           /// positions. The matched record is consumed so the same event cannot match it twice.
-          /// This reads unit.target.building without a null check.
+          /// A unit without a target matches no record.
           /// </summary>
           public void OnUnitGo(BaseUnit unit)
           {
@@ -287,7 +287,7 @@ namespace Assets.Scripts.Simulation
                 {
                    // Both ids must match for a record to count as this event; when they match, the
                    // remaining fields decide between a silent pass and a sync error.
-                   if (entryUnitGo.unitOid == unit.id && entryUnitGo.targetOid == unit.target.building.oid)
+                   if (unit.target != null && entryUnitGo.unitOid == unit.id && entryUnitGo.targetOid == unit.target.building.oid)
                    {
                        if (entryUnitGo.unitLid != unit.libraryItem.id ||
                            entryUnitGo.unitX != unit.positionIso.x || entryUnitGo.unitY != unit.positionIso.y ||

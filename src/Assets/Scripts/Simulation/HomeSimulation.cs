@@ -124,6 +124,9 @@ namespace Assets.Scripts.Simulation {
 			_touched = false;
 			_movingObject = false;
 			_movingObjectCannotPlace = false;
+			_touchedObject = null;
+			_selectedObject = null;
+			_preBuilding = null;
 
 			_castleLevel = 0;
 			_barracksLevel = 0;
@@ -221,11 +224,14 @@ namespace Assets.Scripts.Simulation {
 					if (value.libraryItem.type == LibraryItem.Type.Production) {
 						_productionBuildingsOnStart.Add (b);
 					}
-					// Only Idle and Destroyed count as finished; construction states are kept for
-					// workers.
+					// Idle, Destroyed and upgrading buildings count as finished; construction states
+					// are kept for workers.
 					if (value.state == BuildingState.Building || value.state == BuildingState.Upgrading ||
 						value.state == BuildingState.BuildingSpeedup || value.state == BuildingState.UpgradingSpeedup) {
 						_buildingsUnderConstructionOnStart.Add (b);
+						if (value.state == BuildingState.Upgrading || value.state == BuildingState.UpgradingSpeedup) {
+							++ _numOfFinishedBuildings;
+						}
 					} else if (value.state == BuildingState.Idle || value.state == BuildingState.Destroyed) {
 						++ _numOfFinishedBuildings;
 					}

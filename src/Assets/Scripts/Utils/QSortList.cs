@@ -73,6 +73,7 @@ namespace Assets.Scripts.Utils
 
         private void Partition(int lo, int hi)
         {
+            start:
             var len = hi - lo + 1;
 
             // Ranges of 2 or 3 are sorted by direct compares; a range of 1 needs nothing and falls
@@ -168,10 +169,9 @@ namespace Assets.Scripts.Utils
                     if (i < hi)
                     {
                         lo = i;
-                        // Call in tail position followed by return, so each step replaces the
+                        // Jumps back to the start, so each step replaces the
                         // previous one rather than nesting work.
-                        Partition(lo, hi);
-                        return;
+                        goto start;
                     }
                 }
                 else
@@ -186,8 +186,7 @@ namespace Assets.Scripts.Utils
                     if (lo + 1 < j)
                     {
                         hi = j - 1;
-                        Partition(lo, hi);
-                        return;
+                        goto start;
                     }
                 }
             }
@@ -198,8 +197,7 @@ namespace Assets.Scripts.Utils
             {
                 lo = _stk[_stkptr].lo;
                 hi = _stk[_stkptr].hi;
-                Partition(lo, hi);
-                return;
+                goto start;
             }
         }
 

@@ -89,13 +89,12 @@ public class AttackPanel : AbstractWindow
         // Time left is war length minus elapsed, e.g. length 3600 with 600 elapsed gives 3000.
         long time_left = _currentClanWar.getTimeForWar() - (Game.time.GetUnixTimeInt32() - Singleton<ClansManager>.Instance.GetCurrentClanWar().getTimeStart());
         _timeLeft.text = Game.time.getBeautifulTimeString((int)time_left);
-        // Time left is larger than the war length only when elapsed is negative; this then marks
-        // the war finished and shows the window again.
-        if (time_left > Singleton<ClansManager>.Instance.GetCurrentClanWar().getTimeForWar())
+        // Once time left runs out this marks the war finished and sets the window up again without it.
+        if (time_left <= 0)
         {
             _clanAttackEnabled = false;
             Singleton<ClansManager>.Instance.ClanWarFinished();
-            OnShow();
+            Initialize(_tutorialMissionReq);
         }
     }
 

@@ -211,7 +211,8 @@ public class AudioManager : Singleton<AudioManager>
 		CancelInvoke();
 		if (_crossFading)
 		{
-			return;
+			StopAllCoroutines();
+			_crossFading = false;
 		}
 		
 		_lastClipLength = (clip != null ? clip.length : 0);		
@@ -264,6 +265,7 @@ public class AudioManager : Singleton<AudioManager>
 		_activeMusic = _inactiveMusic;
 		_inactiveMusic = temp;
 		_inactiveMusic.Stop();
+		_activeMusic.volume = _musicVolume;
 		
 		_crossFading = false;
 	}	
@@ -276,8 +278,13 @@ public class AudioManager : Singleton<AudioManager>
 		}
 		
 		_currentPlayList = "home";			
+		PlayHomeMusicLoop();
+	}
+	
+	private void PlayHomeMusicLoop()
+	{
 		PlayMainMusic();		
-		Invoke("PlayHomeMusicRepeatedly" , _lastClipLength);
+		Invoke("PlayHomeMusicLoop" , _lastClipLength);
 	}
 	
 	public  void PlayMainMusic()
@@ -308,8 +315,13 @@ public class AudioManager : Singleton<AudioManager>
 		}
 		
 		_currentPlayList = "PlayMainClanwarMusic";			
+		PlayHomeClanwarMusicLoop();
+	}
+	
+	private void PlayHomeClanwarMusicLoop()
+	{
 		PlayMainClanwarMusic();
-		Invoke("PlayHomeClanwarMusicRepeatedly" , _lastClipLength);
+		Invoke("PlayHomeClanwarMusicLoop" , _lastClipLength);
 	}
 	
 	void PlayMainClanwarMusic()
@@ -325,8 +337,13 @@ public class AudioManager : Singleton<AudioManager>
 		}
 		
 		_currentPlayList = "FightMusic";			
+		PlayFightMusicLoop();
+	}
+	
+	private void PlayFightMusicLoop()
+	{
 		PlayFightMusic();
-		Invoke("PlayFightMusicRepeatedly" , _lastClipLength);
+		Invoke("PlayFightMusicLoop" , _lastClipLength);
 	}
 	
 	void PlayFightMusic()
@@ -342,8 +359,13 @@ public class AudioManager : Singleton<AudioManager>
 		}
 		
 		_currentPlayList = "challenge";			
+		PlayChallengeMusicLoop();
+	}
+	
+	private void PlayChallengeMusicLoop()
+	{
 		PlayChallengeMusic();
-		Invoke("PlayChallengeMusicRepeatedly" , _lastClipLength);
+		Invoke("PlayChallengeMusicLoop" , _lastClipLength);
 	}
 	
 	void PlayChallengeMusic()
@@ -360,8 +382,13 @@ public class AudioManager : Singleton<AudioManager>
 		}
 		
 		_currentPlayList = "ClanWarFightMusic";			
+		PlayClanWarFightMusicLoop();
+	}
+	
+	private void PlayClanWarFightMusicLoop()
+	{
 		PlayClanWarFightMusic();
-		Invoke("PlayClanWarFightMusicRepeatedly" , _lastClipLength);
+		Invoke("PlayClanWarFightMusicLoop" , _lastClipLength);
 	}
 	
 	void PlayClanWarFightMusic()

@@ -415,14 +415,15 @@ public class BaseBuilding : FieldObject
 
     /// <summary>
     /// Tears down and rebuilds the visuals for a state change. The first block releases the old
-    /// sprite and crane whenever the building switches between its finished look and its
-    /// in-progress look.
+    /// sprite and crane whenever the building switches between its finished look, its ruins and
+    /// its in-progress look.
     /// </summary>
     protected virtual void RefreshVisualState(BuildingState oldState) 
     {
         // Выключить готовое здание, создание или улучшение:
         if (((oldState == BuildingState.Idle || oldState == BuildingState.Destroyed) && 
             (_state == BuildingState.Building || _state == BuildingState.Upgrading || _state == BuildingState.Destroyed)) ||
+            (oldState == BuildingState.Destroyed && _state == BuildingState.Idle) ||
             ((oldState == BuildingState.Building || oldState == BuildingState.BuildingSpeedup || oldState == BuildingState.Upgrading || oldState == BuildingState.UpgradingSpeedup) && 
             (_state == BuildingState.Idle || _state == BuildingState.Destroyed)))
         {
@@ -441,13 +442,18 @@ public class BaseBuilding : FieldObject
 
                 _colorChanger.visualObjectB = null;
             }
+
+            if (oldState == BuildingState.Destroyed) 
+            {
+                // Ruins drew at a fixed order; the position-based one comes back.
+                OnRefreshPosition();
+            }
         }
 
         // Включить готовое здание:
-        if (_state == BuildingState.Idle || _state == BuildingState.Destroyed) 
+        if (_state == BuildingState.Idle) 
         {
-            // Ruins first pass through this block as well: the normal sprite is created, and then
-            // released again by the Destroyed branch below.
+            // Ruins do not pass through this block; the Destroyed branch below creates them.
             if (_visualObject == null) 
             {
                 _visualObject = GameFactory.Instance.PopVisualObject(_libraryItem);

@@ -71,7 +71,7 @@ public class BaseShot : EffectFactoryItem {
             _targetReached = true;
         }
 
-        if (_targetReached){
+        if (_targetReached && !_isDead){
             OnTargetReached();
             Kill();
         }

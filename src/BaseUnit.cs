@@ -292,6 +292,8 @@ public class BaseUnit : FieldObject
             _corpseRenderer.gameObject.SetActive(false);
         }
 
+        AddShadow();
+
         _extraOffsetIso = Vector2.zero;
         _extraOffset = Vector3.zero;
         _randomOffset = Vector3.zero;

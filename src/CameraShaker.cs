@@ -58,13 +58,12 @@ public class CameraShaker : MonoBehaviour
     }
 
     /// <summary>
-    /// strength is unused; shake starts at deltaTime × 0.5, so this call moves the camera very
-    /// little.
+    /// Starts a shake of the given strength lasting 0.5 seconds.
     /// </summary>
     public void Shake (float strength)
     {
         duration = 0.5f;
-        shake = Time.deltaTime * duration;
+        shake = strength;
     }
 
     public void Shake (float strength, float duration)

@@ -27,6 +27,7 @@ public class ClanChatPane : ClanPanelPane
 
     private WebSocket webSocket;
     private List<JsonData> messageQueue;
+    private volatile bool connectionFailed;
 
     public ClanChatPane()
         : base()
@@ -112,7 +113,7 @@ public class ClanChatPane : ClanPanelPane
     private void OnWebSocketError(object sender, WebSocketSharp.ErrorEventArgs e)
     {
         Debug.Log("clan chat " + e.Message);
-        GameGUI.instance.MessageBox(Strings.Get("WARNING_CHAT_CONNECTION_FAIL"), null);
+        connectionFailed = true;
         clearWebSocket();
     }
 
@@ -130,9 +131,12 @@ public class ClanChatPane : ClanPanelPane
         // ignored.
         if (anaData.IsArray)
         {
-            for (int i = 0; i < anaData.Count; i++)
+            lock (messageQueue)
             {
-                messageQueue.Add(anaData[i]);
+                for (int i = 0; i < anaData.Count; i++)
+                {
+                    messageQueue.Add(anaData[i]);
+                }
             }
         }
     }
@@ -162,10 +166,18 @@ public class ClanChatPane : ClanPanelPane
     private void Update()
     {
         // Drains the queue on the main thread, because Unity objects can only be created there.
-        while (messageQueue.Count > 0)
+        if (connectionFailed)
         {
-            NewMessage(messageQueue[0]);
-            messageQueue.RemoveAt(0);
+            connectionFailed = false;
+            GameGUI.instance.MessageBox(Strings.Get("WARNING_CHAT_CONNECTION_FAIL"), null);
+        }
+        lock (messageQueue)
+        {
+            while (messageQueue.Count > 0)
+            {
+                NewMessage(messageQueue[0]);
+                messageQueue.RemoveAt(0);
+            }
         }
     }
 }

@@ -39,8 +39,8 @@ public class ClanListEntry : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call creates another sign instance and adds another click listener, so a reused row
-    /// gets one more of each every time.
+    /// Each call creates another sign instance, so a reused row gets one more sign every time.
+    /// The click listener is registered only once.
     /// </summary>
     public void OnCreate(Clan clan,ClanPanel clanPanel) 
     {
@@ -60,6 +60,7 @@ public class ClanListEntry : MonoBehaviour
         _membersLVL.text = clan.members_total_level.ToString();
 
         var button = GetComponent<Button>();
+        button.onClick.RemoveListener(handlerClick);
         button.onClick.AddListener(handlerClick);
     }
 

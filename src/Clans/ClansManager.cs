@@ -304,17 +304,17 @@ namespace Clans
 		public void updateClanWarData ()
 		{
 			if (_clanWarId != null) {
+				// The wait overlay is shown only while a request is pending.
+				GameGUI.instance.isPleaseWaitShown = true;
 				Game.network.SendPacket (new ClanWarDetails (_clanWarId), handlerWarDetails);
 			}
-			// The wait overlay is shown even when no request is sent (null war id), and then
-			// nothing here clears it.
-			GameGUI.instance.isPleaseWaitShown = true;
 		}
 
 		void handlerWarDetails (GameNetworkPacket packet, JsonData response)
 		{
 			if (response.Keys.Contains ("data")) {
 				_clanWar = ClanWarData.createFromObject (response ["data"]);
+				GameGUI.instance.isPleaseWaitShown = false;
 				if (GameGUI.instance.ClansPanel != null) {
 					GameGUI.instance.ClansPanel.WarDataUpdated (_clanWar);
 				}

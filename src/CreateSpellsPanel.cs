@@ -367,7 +367,8 @@ public class CreateSpellsPanel : AbstractWindow
         if (Process == _army.upgradingSpellProcess)
         {
             // Upgrade progress shows the stored speedup time and cost, which are captured by
-            // StoreSpeedupCostAndTime in Refresh.
+            // StoreSpeedupCostAndTime on each progress event.
+            Process.StoreSpeedupCostAndTime();
             _textTimerValue.text = TimeUtil.SecondsLeftToHuman4(Process.StoredSpeedupTimeLeft);
             _finishUpgradeSpellButton.UpdatePriceValue(0, Process.StoredSpeedupCost);
         }

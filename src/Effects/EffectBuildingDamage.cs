@@ -57,7 +57,10 @@ namespace Effects
         private IEnumerator OnUpdate ()
         {
             float ratio = 0;
-            Vector3 vec = Vector3.zero;
+            // OnShow runs before the controller places the chip, so the origin is read once placed.
+            yield return null;
+            _origin = _transform.position;
+            Vector3 vec = _origin;
             while (++_frames <= _duration) {
                 ratio = _frames / _duration;
 

@@ -10,8 +10,8 @@ public class ExtensionCost
     /// </summary>
     public static long GoldPriceFor(int numExtension)
     {
-        // Values at or beyond the list length cost nothing instead of throwing.
-        if (numExtension >= GOLD_PRICE.Count)
+        // Values beyond the list length cost nothing instead of throwing.
+        if (numExtension > GOLD_PRICE.Count)
         {
             return 0;
         }

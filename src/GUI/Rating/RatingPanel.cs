@@ -49,7 +49,11 @@ namespace Gui.Rating
 		
 		int playerRank;
 		
+		int playerScore;
+		
 		int clanRank;
+		
+		int clanScore;
 		
 		private Cache<RatingUserEntry> userListCache;
 		
@@ -61,6 +65,8 @@ namespace Gui.Rating
 			// again from fresh server data.
 			usersRatingData = new List<UserListData>();
 			clansRatingData = new List<ClanListData>();
+			while(_usersPane.OnScrollLeft()) {}
+			while(_clansPane.OnScrollLeft()) {}
 			
 			foreach(RatingPanelTab tab in _tabs)
 			{
@@ -134,6 +140,9 @@ namespace Gui.Rating
 					Singleton<GameNetwork>.Instance.SendPacket(
 						new GetRatings(_usersPane.Page, handlerUserRatingsReceived));
 				}
+				else if(!_usersPane.IsLoading) {
+					_usersPane.fillWithUsers(usersRatingData, userListCache, playerRank, playerScore);
+				}
 				currentPane = _usersPane;
 			}
 			else {
@@ -146,6 +155,9 @@ namespace Gui.Rating
 					Singleton<GameNetwork>.Instance.SendPacket(
 						new GetClansRating(_clansPane.Page, handlerClansRatingReceived));
 				}
+				else if(!_clansPane.IsLoading) {
+					_clansPane.fillWithClans(clansRatingData, clanListCache, clanRank, clanScore);
+				}
 				currentPane = _clansPane;
 			}
 		}
@@ -157,6 +169,7 @@ namespace Gui.Rating
 			clansRatingData.AddRange(clansData);
 			_clansPane.fillWithClans(clansRatingData, clanListCache, myRank, myScore);
 			clanRank = myRank;
+			clanScore = myScore;
 		}
 		
 		void handlerUserRatingsReceived(List<UserListData> usersData, int myRank, int myScore) {
@@ -165,6 +178,7 @@ namespace Gui.Rating
 			usersRatingData.AddRange(usersData);
 			_usersPane.fillWithUsers(usersRatingData, userListCache, myRank, myScore);
 			playerRank = myRank;
+			playerScore = myScore;
 		}
 	}
 }

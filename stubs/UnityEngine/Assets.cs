@@ -1,4 +1,4 @@
-// Stand-in for Unity's asset types (Texture, Texture2D, Sprite, TextAsset, AudioClip, Material, MaterialPropertyBlock, Mesh,
+// Stand-in for Unity's asset types (Texture, Texture2D, RenderTexture and Graphics.Blit, Sprite, TextAsset, AudioClip, Material, MaterialPropertyBlock, Mesh,
 // RuntimeAnimatorController, ScriptableObject/StateMachineBehaviour). Each has a public parameterless constructor for blank placeholders.
 using System.Collections.Generic;
 using System.Text;
@@ -17,10 +17,28 @@ namespace UnityEngine
     {
         public Texture2D() { }
         public Texture2D(int width, int height) { _width = width; _height = height; }
+        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
 
         // No pixels are kept here: resizing changes the size only.
         public bool Resize(int width, int height) { _width = width; _height = height; return true; }
         public void Apply() { }
+        // Reads from RenderTexture.active; with no pixels kept there is nothing to copy.
+        public void ReadPixels(Rect source, int destX, int destY) { }
+    }
+
+    public enum TextureFormat { RGBA32 = 4 }
+
+    public class RenderTexture : Texture
+    {
+        public static RenderTexture active { get; set; }
+        public static RenderTexture GetTemporary(int width, int height) { return new RenderTexture { _width = width, _height = height }; }
+        public static void ReleaseTemporary(RenderTexture temp) { }
+    }
+
+    public static class Graphics
+    {
+        // Draws source into dest; no pixels are kept, so nothing changes.
+        public static void Blit(Texture source, RenderTexture dest) { }
     }
 
     public class Sprite : Object

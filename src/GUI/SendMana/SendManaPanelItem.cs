@@ -59,11 +59,26 @@ namespace Gui.SendMana
 			// not kept.
 			if (texture.width > AVA_SIZE || texture.height > AVA_SIZE)
 			{
-				texture.Resize(100, 100);
-				texture.Apply();
+				Texture2D scaled = ScaleTexture(texture, AVA_SIZE, AVA_SIZE);
+				Destroy(texture);
+				texture = scaled;
 			}
 			this._image.sprite = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
 			yield break;
+		}
+
+		private static Texture2D ScaleTexture(Texture2D source, int width, int height)
+		{
+			RenderTexture rt = RenderTexture.GetTemporary(width, height);
+			RenderTexture previous = RenderTexture.active;
+			Graphics.Blit(source, rt);
+			RenderTexture.active = rt;
+			Texture2D result = new Texture2D(width, height, TextureFormat.RGBA32, false);
+			result.ReadPixels(new Rect(0f, 0f, (float)width, (float)height), 0, 0);
+			result.Apply();
+			RenderTexture.active = previous;
+			RenderTexture.ReleaseTemporary(rt);
+			return result;
 		}
 	}
 }

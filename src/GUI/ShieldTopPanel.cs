@@ -57,7 +57,7 @@ namespace GUI
                 {
                     // Only one timer runs at a time; it reads _shieldData on every tick, so a new
                     // value is picked up without a restart.
-                    if (_coroutine == null)
+                    if (_coroutine == null && _shieldData.finishTime >= Game.time.GetUnixTimeInt32())
                         _coroutine = StartCoroutine(OnTimerTick());
                 }
                 else

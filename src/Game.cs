@@ -88,17 +88,17 @@ public class Game : Singleton<Game>
             {
                 // Resuming more than 300 seconds after the last pause reloads the whole game
                 // through Restart; a shorter pause keeps the current session.
-                if(Time.time - _timeLastGameLoad > 300)
+                if(Time.realtimeSinceStartup - _timeLastGameLoad > 300)
                 {
                     Restart();
                 }
             }
             else
             {
-                // Time.time is recorded only on pause, so the resume check measures time spent in
-                // the background. It starts at 0, so it stays 0 until the first pause after
-                // startup.
-                _timeLastGameLoad = Time.time;
+                // Time.realtimeSinceStartup is recorded only on pause, so the resume check
+                // measures time spent in the background. It starts at 0, so it stays 0 until the
+                // first pause after startup.
+                _timeLastGameLoad = Time.realtimeSinceStartup;
             }
         }
     }

@@ -217,18 +217,22 @@ public class GameFactory : Singleton<GameFactory>
 	}
 	
 	/// <summary>
-	/// The pool key is the cell count, not width and height. For example, sizes 2x3 and 3x2 with
-	/// offset 0 both give key 6 and share one pool, even though the grids differ. Offset 1 on 2x2
-	/// gives 4x4, so key 16.
+	/// The pool key combines width and height. For example, sizes 2x3 and 3x2 with offset 0 get
+	/// separate pools. Offset 1 on 2x2 gives a 4x4 grid.
 	/// </summary>
 	public GridGraphic PopGridGraphic( LibraryItem libraryItem )
 	{
 		int offset = libraryItem.gridOffsetIn;
 		int gridWidth = libraryItem.building.sizeX + offset * 2;
 		int gridHeight = libraryItem.building.sizeY + offset * 2;
-		int id = gridWidth * gridHeight;
+		int id = gridKey( gridWidth, gridHeight );
 		
 		return popGridGraphicWithId( id, gridWidth, gridHeight );
+	}
+	
+	private static int gridKey( int width, int height )
+	{
+		return ( width << 16 ) | height;
 	}
 	
 	private GridGraphic popGridGraphicWithId( int id, int width, int height )
@@ -254,7 +258,7 @@ public class GameFactory : Singleton<GameFactory>
 	
 	public void PushGridGraphic( GridGraphic grid )
 	{
-		int id = grid.width * grid.height;
+		int id = gridKey( grid.width, grid.height );
 		pushGridGraphicWithId( grid, id );
 	}
 	
@@ -278,7 +282,7 @@ public class GameFactory : Singleton<GameFactory>
 	
 	/// <summary>
 	/// The fence-row grid is 1x1 but is pooled under key 99, which keeps it apart from ordinary 1x1
-	/// grids (key 1).
+	/// grids.
 	/// </summary>
 	public GridGraphic GetGridGraphicFenceRow() {
 		return popGridGraphicWithId( 99, 1, 1 );

@@ -112,6 +112,11 @@ public class GameNetworkRequest
 			Debug.LogError(e.Message);
 			Debug.LogError(_www.text);
 		}
+		catch (KeyNotFoundException e)
+		{
+			Debug.LogError(e.Message);
+			Debug.LogError(_www.text);
+		}
 		
 		if (responseJson != null && responseJson.IsArray)
 		{

@@ -103,6 +103,7 @@ public class GameplayGUIAttackArmyPanel : MonoBehaviour
                 AddToCache(_items[i]);
             }
 
+            selectedItemIdx = -1;
             _items = null;
 
             _isShowed = false;

@@ -151,11 +151,11 @@ public class GlobalParams
         }
         else if (resourceValue < 1500000)
         {
-            return Mathf.FloorToInt((0.0002f * resourceValue + 40) / 1.5f);
+            return Mathf.FloorToInt((0.0002f * resourceValue + 64) / 1.5f);
         }
         else
         {
-            return Mathf.FloorToInt((0.00002f * resourceValue + 233) / 1.5f);
+            return Mathf.FloorToInt((0.00002f * resourceValue + 334) / 1.5f);
         }
     }
 

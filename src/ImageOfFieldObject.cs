@@ -117,15 +117,17 @@ public class ImageOfFieldObject : MonoBehaviour
                                 image.sprite = SpritesStorage.instance.GetSprite(layer.assetId);
                             }
                             image.SetNativeSize();
+                            image.gameObject.SetActive(image.sprite != null);
+                            Vector2 pivot = image.sprite != null ? image.sprite.pivot : Vector2.zero;
                             
                             imageTransform = image.transform as RectTransform;
                             
                             pos = imageTransform.anchoredPosition;
-                            pos.x = layer.x + _libraryItem.originX - image.sprite.pivot.x + width;
+                            pos.x = layer.x + _libraryItem.originX - pivot.x + width;
                             // Layer y is measured from the top of the main image, so it is
                             // subtracted from the main height and the sprite pivot is removed to
                             // place it by its corner.
-                            pos.y = mainImgHeight - (layer.y + _libraryItem.originY) - image.sprite.pivot.y;
+                            pos.y = mainImgHeight - (layer.y + _libraryItem.originY) - pivot.y;
                             imageTransform.anchoredPosition = pos;
                         }
                         else

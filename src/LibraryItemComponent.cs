@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// Base for parsed sub-blocks of an item, with attribute helpers that never throw.
@@ -26,9 +27,9 @@ public class LibraryItemComponent
 
 	protected float GetFloatFromAttributes(XmlAttributeCollection attributes, string name, float defaultValue){
 		float value = 0f;
-		// Parses with the current culture, so the decimal separator depends on the machine's
+		// Parses with the invariant culture, so the decimal separator does not depend on the machine's
 		// locale.
-		if (attributes [name] != null && float.TryParse (attributes[name].Value, out value)) {
+		if (attributes [name] != null && float.TryParse (attributes[name].Value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value)) {
 			return value;
 		}
 		return defaultValue;

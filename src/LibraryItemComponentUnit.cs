@@ -110,9 +110,10 @@ public class LibraryItemComponentUnit : LibraryItemComponentFramesets
 
 						SpriteSequence firstSprites = SpritesStorage.instance.GetSpriteSeq (libraryItem.id + SP2 + firstFramesetId);
 
-						// Only logged; the next line still dereferences the null.
+						// Logged, and no sequence is returned.
 						if(firstSprites == null){
 							Debug.LogError (libraryItem.id);
+							return null;
 						}
 
 						Sprite firstFrame = firstSprites.GetSpriteByIndex (0);

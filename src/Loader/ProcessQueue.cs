@@ -16,6 +16,7 @@ public class ProcessQueue : MonoBehaviour
 {
 	#region Variables
 	private Queue<ProcessQueueItem> _items;
+	private bool _running;
 	#endregion
 	#region Constructor methods
 	#endregion
@@ -28,6 +29,7 @@ public class ProcessQueue : MonoBehaviour
 	public void Reset()
 	{
 		_items = new Queue<ProcessQueueItem>();
+		_running = false;
 	}
 	
 	public void AddProcess( Process process, Action<Process> onProcessDone )
@@ -37,8 +39,9 @@ public class ProcessQueue : MonoBehaviour
 
 		// Only the first item starts the coroutine. Later items join the running loop, but the
 		// loop does not restart once it has ended.
-		if( _items.Count == 1 )
+		if( _items.Count == 1 && !_running )
 		{
+			_running = true;
 			StartCoroutine( StartImpl() );
 		}
 	}
@@ -80,6 +83,7 @@ public class ProcessQueue : MonoBehaviour
 			yield return ( process.progressCheckDelay > 0.0f ) ? new WaitForSeconds( process.progressCheckDelay ) : null;
 		}
 
+		_running = false;
 		OnDone();
 	}
 

@@ -87,11 +87,12 @@ namespace Loader.Processes
                 string request = string.Join(",", inAppFriendsUids.ToArray());
                 Singleton<GameNetwork>.Instance.SendPacket(new Network.Packets.FriendsGetInfo(request), (packet, response) =>
                 {
-                    // An error response throws inside the network callback, so neither completion
-                    // nor Done runs for this process.
+                    // An error response skips the game data, and completion still runs so the
+                    // process reaches Done.
                     if (response.Keys.Contains("error"))
                     {
-                        throw new Exception((string)response["error"]);
+                        loadCompleteDelegate();
+                        return;
                     }
 
                     if (response.Keys.Contains("data") && response["data"].IsObject)

@@ -118,7 +118,7 @@ namespace Loader.Processes.InitModes
         private void InitGameApi()
         {
             // Only exceptions while building or sending the packet are caught here; exceptions
-            // thrown inside the response callback are not.
+            // thrown inside the response callback are caught within the callback.
             try
             {
                 string uid = _me.uid;
@@ -136,19 +136,27 @@ namespace Loader.Processes.InitModes
 
                 Singleton<GameNetwork>.Instance.SendPacket(packet, (sendedPacked, response) =>
                 {
-                    if (response.Keys.Contains("error"))
+                    try
                     {
-                        // This throw happens inside the response callback, outside this try, so it
-                        // does not reach Error.
-                        throw new Exception((string) response["error"]);
+                        if (response.Keys.Contains("error"))
+                        {
+                            // This throw happens inside the response callback and is caught by the
+                            // try around it, which reports it to Error.
+                            throw new Exception((string) response["error"]);
+                        }
+
+                        InitResponseParser moduleParser = new InitResponseParser();
+
+                        moduleParser.ParseSession(response);
+                        moduleParser.ParseVersion(response);
+                        moduleParser.ParseServerTime(response);
+                        moduleParser.ParseConnectedSocials(response);
                     }
-
-                    InitResponseParser moduleParser = new InitResponseParser();
-
-                    moduleParser.ParseSession(response);
-                    moduleParser.ParseVersion(response);
-                    moduleParser.ParseServerTime(response);
-                    moduleParser.ParseConnectedSocials(response);
+                    catch (Exception exception)
+                    {
+                        Error(exception.Message);
+                        return;
+                    }
                     
                     Complete();
                 });

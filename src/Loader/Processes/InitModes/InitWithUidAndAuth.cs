@@ -34,11 +34,15 @@ namespace Loader.Processes.InitModes
 
                 Singleton<GameNetwork>.Instance.SendPacket(packet, (packetSended, response) =>
                 {
-                    // The callback runs outside the try, so this exception does not reach
-                    // errorDelegate.
+                    // The callback runs outside the try, so the error is reported here
+                    // through errorDelegate.
                     if (response.Keys.Contains("error"))
                     {
-                        throw new Exception((string) response["error"]);
+                        if (errorDelegate != null)
+                        {
+                            errorDelegate((string) response["error"]);
+                        }
+                        return;
                     }
 
                     InitResponseParser moduleParser = new InitResponseParser();

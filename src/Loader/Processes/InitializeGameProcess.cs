@@ -37,8 +37,8 @@ namespace Loader.Processes
 		private void UpdateProgress()
 		{
 			// Weight counts only the children still queued. It shrinks as children finish, so the
-			// ratio is not a fixed fraction of the total weight.
-			_progress = (_completedWeight + (CurrentProcess == null ? 0 : CurrentProcess.Weight*CurrentProcess.Progress))/Weight;
+			// completed and current weights are added back to get the total weight.
+			_progress = (_completedWeight + (CurrentProcess == null ? 0 : CurrentProcess.Weight*CurrentProcess.Progress))/(_completedWeight + (CurrentProcess == null ? 0 : CurrentProcess.Weight) + Weight);
 			if (OnProgressUpdated != null)
 			{
 				OnProgressUpdated(_progress);

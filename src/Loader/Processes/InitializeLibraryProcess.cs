@@ -69,7 +69,20 @@ namespace Loader.Processes
 				if (_www != null && _www.isDone)
 				{
 					_libraryXml = new XmlDocument();
-					_libraryXml.LoadXml(_www.text);
+					try
+					{
+						if (!string.IsNullOrEmpty(_www.error))
+							throw new XmlException(_www.error);
+						_libraryXml.LoadXml(_www.text);
+					}
+					catch (XmlException)
+					{
+						_hasError = true;
+						_www.Dispose();
+						_www = null;
+						Error();
+						return;
+					}
 					_www.Dispose();
 					_www = null;
 					_state = state.preparing_library;

@@ -67,6 +67,15 @@ namespace Loader.Processes
 			// missions.
 			if (_www != null && _www.isDone)
 			{
+				if (!string.IsNullOrEmpty(_www.error))
+				{
+					Debug.LogError(this + ": " + _www.error);
+					_www.Dispose();
+					_www = null;
+					Error();
+					return;
+				}
+
 				_xml = new XmlDocument();
 				// A malformed download throws here from the update call rather than going through
 				// Error.
@@ -76,9 +85,9 @@ namespace Loader.Processes
 			}
 			else if (_xml != null)
 			{
-				// These arrays are declared outside the mission loop, so a mission without its own
-				// requirements, bonus or switch_cost block reuses the arrays of the mission before
-				// it.
+				// These arrays are declared outside the mission loop and cleared for each mission, so
+				// a mission without its own requirements or bonus block gets an empty one, and without
+				// a switch_cost block gets null.
 				MissionRequirement[] requirements = null;
 				Price[] bonus = null;
 				Price[] switch_cost = null;
@@ -91,6 +100,9 @@ namespace Loader.Processes
 
 				foreach(XmlNode mission in missionsInfo)
 				{
+					requirements = new MissionRequirement[0];
+					bonus = new Price[0];
+					switch_cost = null;
 					// Missing attributes come back as empty strings, never null, so later Equals
 					// calls do not throw.
 					string id = GetValueFromXmlAttributesCollectionByName("id", mission.Attributes);

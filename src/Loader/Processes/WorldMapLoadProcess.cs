@@ -82,8 +82,16 @@ namespace Loader.Processes
                     // With a null resolver, the downloaded XML cannot pull in external entities or
                     // DTDs.
                     _mapXml.XmlResolver = null;
-                    // A failed download is not checked here. Bad or empty text throws from LoadXml
-                    // inside Update.
+                    // A failed download is logged and reported through Error. Bad text from a
+                    // successful download still throws from LoadXml inside Update.
+                    if (!string.IsNullOrEmpty(_www.error))
+                    {
+                        Debug.LogError("Map download failed: " + _www.error);
+                        _www.Dispose();
+                        _www = null;
+                        Error();
+                        return;
+                    }
                     _mapXml.LoadXml(_www.text);
                     _www.Dispose();
                     _www = null;

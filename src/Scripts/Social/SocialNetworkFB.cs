@@ -171,8 +171,7 @@ public class SocialNetworkFB
 	}
 
 	/// <summary>
-	/// Errors here are only flagged; neither delegate is called, so the caller of Init gets no
-	/// answer.
+	/// Errors here are flagged and reported through the error delegate.
 	/// </summary>
 	private void HandlerUserInfoLoaded(IGraphResult result)
 	{
@@ -180,11 +179,13 @@ public class SocialNetworkFB
 		{
 			error = true;
 			Debug.LogError(result.Error);
+			OnInitializeError(result.Error);
 		}
 		else if (result.Cancelled)
 		{
 			error = true;
 			Debug.LogWarning("FB user info loading cancelled");
+			OnInitializeError("FB user info loading cancelled");
 		}
 		else
 		{

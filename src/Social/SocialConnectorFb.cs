@@ -73,9 +73,11 @@ namespace Social
 								() => ConnectImpl(socialUserId, accessToken, 1, complete, error),
 								() => ConnectImpl(socialUserId, accessToken, 2, complete, error),
 								() => {
-									// Cancelling throws from inside a UI callback, so neither
-									// complete nor error is called.
-									throw new Exception("Social account connection cancelled");
+									// Cancelling reports the outcome through error.
+									if (error != null)
+									{
+										error.Invoke("Social account connection cancelled");
+									}
 								});
 						}
 						else if (error != null)

@@ -441,6 +441,7 @@ public class UpgradeUnitScreen : AbstractWindow
             AddInfoRow(Strings.Get("UI_UNITS_WEIGHT"), nextItem.unit.weight.ToString());
 
             _descriptionText.text = nextItem.mostParent.description;
+            _descriptionText.gameObject.SetActive(true);
             // Keeps the description below the gauges and rows that share the container.
             _descriptionText.transform.SetAsLastSibling();
 

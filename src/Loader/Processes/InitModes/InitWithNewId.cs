@@ -27,7 +27,20 @@ namespace Loader.Processes.InitModes
                 {
                     InitResponseParser moduleParser = new InitResponseParser();
 
-                    moduleParser.CheckResponse(response);
+                    // The callback runs outside the try, so an error response is reported here
+                    // through errorDelegate.
+                    try
+                    {
+                        moduleParser.CheckResponse(response);
+                    }
+                    catch (Exception exception)
+                    {
+                        if (errorDelegate != null)
+                        {
+                            errorDelegate(exception.Message);
+                        }
+                        return;
+                    }
 
                     moduleParser.ParseSession(response);
                     moduleParser.ParseVersion(response);

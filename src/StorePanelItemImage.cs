@@ -105,13 +105,15 @@ public class StorePanelItemImage : MonoBehaviour
                             }
 
                             imageImage.SetNativeSize();
+                            imageObject.SetActive(imageImage.sprite != null);
+                            Vector2 pivot = imageImage.sprite != null ? imageImage.sprite.pivot : Vector2.zero;
 
                             _layers.Add(imageImage);
 
                             // A layer's x and y are relative to the building origin and measured
                             // downward; subtracting the pivot aligns the sprite's pivot point with
                             // that spot.
-                            imageTransform.anchoredPosition = new Vector2(item.x + _libraryItem.originX - imageImage.sprite.pivot.x + posX, parentHeight - (item.y + _libraryItem.originY) - imageImage.sprite.pivot.y);
+                            imageTransform.anchoredPosition = new Vector2(item.x + _libraryItem.originX - pivot.x + posX, parentHeight - (item.y + _libraryItem.originY) - pivot.y);
 
                             ++i;
                         }

@@ -190,7 +190,7 @@ namespace GameServer
                 case "buy_extension":
                 {
                     int n = p.Objects.Values.Count(o => Item(o.LibId).IsTerritory) + 1;
-                    p.Add("coins", n < TerritoryPrice.Length ? -TerritoryPrice[n - 1] : 0);
+                    p.Add("coins", n <= TerritoryPrice.Length ? -TerritoryPrice[n - 1] : 0);
                     p.Objects[I(k, "oid")] = new PlacedObject { LibId = "open_territory", X = I(k, "x"), Y = I(k, "y"), State = BuildingState.Idle, Time = optime };
                     return Obj();
                 }

@@ -104,7 +104,8 @@ namespace GameTests
         {
             HomeSimulation home = Boot.Home();
 
-            StartUpgrade(home, "elf_l01");
+            UpgradeUnitScreen screen = StartUpgrade(home, "elf_l01");
+            Assert.True(Field<Text>(screen, "_descriptionText").gameObject.activeSelf);
             Assert.Equal("elf_l02", (string)Sent("upgrade_unit")["libid"]);
             Assert.Equal(new long[] { 8000 - 2000, 8000 - 2000 }, Both("coins"));
 
@@ -152,6 +153,31 @@ namespace GameTests
         }
 
         [Fact]
+        public void A5_ResearchGoesOnAfterAReload()
+        {
+            int now = Boot.Server.World.Now;
+            System.Func<int> clock = Boot.Server.World.Clock;
+            lock (Boot.Server.Lock) Boot.Server.World.Clock = () => now + (int)Time.time; // the server's clock keeps up with the frames' game time
+            try
+            {
+                HomeSimulation home = Boot.Home();
+                OpenFireball(home).HandlerCreateSpell();
+                Sent("spell_create");
+
+                // Half way through the game reloads; the research goes on from where it was.
+                Runner.Step(300f);
+                home = Reload();
+                Runner.Step(301f);
+                Sent("spell_create_complete", 5f);
+                Assert.Equal(1, home.army.GetAmountOfSpell(LibraryContainer.instance.GetItemById("fireball_l01")));
+            }
+            finally
+            {
+                lock (Boot.Server.Lock) Boot.Server.World.Clock = clock;
+            }
+        }
+
+        [Fact]
         public void A6_UpgradeASpell()
         {
             HomeSimulation home = Boot.Home();
@@ -175,6 +201,10 @@ namespace GameTests
             CreateSpellsPanel panel = OpenFireball(home);
             panel.HandlerUpgradeSpell();
             Runner.RunFrames(2);
+            // Ten minutes on, the time left shown has gone down with it.
+            Runner.Step(600f);
+            Runner.RunFrames(2);
+            Assert.Equal(TimeUtil.SecondsLeftToHuman4(home.army.upgradingSpellProcess.timeLeft), Field<Text>(panel, "_textTimerValue").text);
             panel.HandlerUpgradeSpellSpeedup();
             long paid = long.Parse(Sent("spell_upgrade_speedup")["real"].ToString());
 

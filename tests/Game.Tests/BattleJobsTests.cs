@@ -114,6 +114,8 @@ namespace GameTests
             var units = Field<System.Collections.Generic.List<BaseUnit>>(battle, "_allUnits");
             Assert.True(Runner.RunUntil(() => battle.numOfBuildings < battle.numOfBuildingsMax && units.Any(u => u.hp < u.hpMax), 30f), "no building fell or no tower shot");
             Assert.True(battle.allBuildingsHealth < health);
+            BaseBuilding fallen = Field<System.Collections.Generic.List<BaseBuilding>>(battle, "_fieldObjects").First(b => b.GetState() == BuildingState.Destroyed);
+            Assert.Equal("ruins_3x3", Field<VisualObject>(fallen, "_visualObject").libraryItem.id);
         }
 
         // Waits for the finish panel and taps OK on the result shown; runs until home again.

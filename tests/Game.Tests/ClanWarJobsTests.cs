@@ -164,6 +164,8 @@ namespace GameTests
             GameServer.PlayerState rival;
             GameServer.WarState war = Accepted(out rival);
             Assert.Null(GameGUI.instance.ClansPanel);
+            // The war details came with the clan window closed: the wait they raised is over.
+            Assert.True(Runner.RunUntil(() => !GameGUI.instance.isPleaseWaitShown, 10f), "still waiting");
             lock (Boot.Server.Lock) war.TimeStart -= 3600;
             Polled("clan_war_details");
             RivalAttacks(rival);

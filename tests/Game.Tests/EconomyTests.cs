@@ -49,6 +49,13 @@ namespace GameTests
         }
 
         [Fact]
+        public void ResourcePricesInRubiesDoNotDropAtTheBandEdges()
+        {
+            Assert.Equal(62, GlobalParams.getResourcePriceInReal(150000));
+            Assert.Equal(242, GlobalParams.getResourcePriceInReal(1500000));
+        }
+
+        [Fact]
         public void ExperiencePastAThresholdRaisesTheLevelOnce()
         {
             Runner.Reset();

@@ -58,6 +58,19 @@ namespace GameTests
             Assert.Equal(GameServer.BuildingState.Building, Boot.Player.Objects[Oid(Last("build"))].State);
         }
 
+        [Fact]
+        public void H1_BuildAfterAReloadDuringPlacement()
+        {
+            HomeSimulation home = Boot.Home();
+            GUIEventAggregator.ClickStoreItem.Push(new GameEventArgs<LibraryItem>(Library.LibraryContainer.instance.GetItemById("farm_l01")));
+            Runner.RunFrames(2);
+            home = Reload();
+            int farms = home.field.CountOfBuildingsById("farm_l01");
+            Build(home, "farm_l01");
+            Assert.Equal(farms + 1, home.field.CountOfBuildingsById("farm_l01"));
+            Assert.True(Received("build"));
+        }
+
         // Places the store's pick and confirms it with the bottom menu's OK (the path H1 shows).
         private static BaseBuilding Build(HomeSimulation home, string libId)
         {

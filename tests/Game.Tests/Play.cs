@@ -65,6 +65,16 @@ namespace GameTests
             Field<Button>(owner, button).onClick.Invoke();
         }
 
+        // Restarts the game, as a reload does, and runs until the home village is back.
+        public static HomeSimulation Reload()
+        {
+            int homes = 0;
+            Game.instance.Simulator.AfterSimulationStart += s => homes += s is HomeSimulation ? 1 : 0;
+            Game.instance.Restart();
+            Assert.True(Runner.RunUntil(() => homes == 1, 60f), "no home after the reload");
+            return (HomeSimulation)Boot.Simulation;
+        }
+
         // Runs frames until the server stand-in got a packet of the method (that matches) from the signed-in player.
         public static bool Received(string method, Func<JsonData, bool> match = null)
         {

@@ -96,6 +96,19 @@ namespace GameTests
             Assert.Equal(new object[] { Boot.Server.Player("1").Title, "Old Guard" }, new object[] { one.title, one.clanTitle });
         }
 
+        // F4: an error answer to friends_get_info (a friend's clan is gone) still ends the load, with the friends listed.
+        [Fact]
+        public void F4_FriendsInfoErrorStillLoadsTheGame()
+        {
+            lock (Boot.Server.Lock) Boot.Server.Player("1").ClanId = "gone";
+            try
+            {
+                BootDev();
+            }
+            finally { lock (Boot.Server.Lock) Boot.Server.Player("1").ClanId = "7"; }
+            Assert.Equal(6, Singleton<Social.SocialManager>.Instance.friendsList.GetInAppFriends().Count);
+        }
+
         [Fact]
         public void F1_SendManaProposalSendsFreeManaToInAppFriends()
         {

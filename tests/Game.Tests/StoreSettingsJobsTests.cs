@@ -281,6 +281,29 @@ namespace GameTests
             }
         }
 
+        // "Cancel" in the confirm box after ERR101 ends the wait and moves no link.
+        [Fact]
+        public void ST3_CancelTheAccountSwitch()
+        {
+            Boot.Home();
+            SettingsPanel settings = OpenSettings();
+            PlayerState other;
+            lock (Boot.Server.Lock) (other = Boot.Server.World.NewPlayer()).FbUid = "fb-" + Boot.Player.Id;
+            Facebook.Unity.FB.LogInNextAs = other.FbUid;
+            try
+            {
+                settings.FacebookConnect();
+                Sent("connect_to_fb");
+                Field<GUI.ConfirmAccountConnection>(GameGUI.Instance, "_confirmAccountConnection").HandlerCancelClicked();
+                Assert.False(GameGUI.Instance.isPleaseWaitShown);
+                Assert.Equal("fb-" + Boot.Player.Id, other.FbUid);
+            }
+            finally
+            {
+                Facebook.Unity.FB.LogOut();
+            }
+        }
+
         [Fact]
         public void ST4_DisconnectFacebookLinkedOnTheServer()
         {

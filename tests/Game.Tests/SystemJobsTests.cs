@@ -36,6 +36,26 @@ namespace GameTests
             Assert.Equal(me.Id, Boot.Player.Id);
         }
 
+        // O5: a failed library download ends the load with the load error (the preloader hides) instead of hanging.
+        [Fact]
+        public void O5_FailedContentDownloadEndsTheLoad()
+        {
+            Boot.Home();
+            var preloader = Field<PreloaderGUI>(Game.instance, "_preloaderGUI");
+            int homes = 0;
+            Game.instance.Simulator.AfterSimulationStart += s => homes += s is HomeSimulation ? 1 : 0;
+            string library = System.IO.Path.Combine(Boot.Server.World.Content.Dir, "library.xml");
+            System.IO.File.Move(library, library + ".off");
+            try
+            {
+                Game.instance.Restart();
+                Assert.True(Runner.RunUntil(() => preloader.gameObject.activeSelf, 20f), "no new load");
+                Assert.True(Runner.RunUntil(() => !preloader.gameObject.activeSelf, 20f), "the load hangs");
+            }
+            finally { System.IO.File.Move(library + ".off", library); }
+            Assert.Equal(0, homes);
+        }
+
         // O8: the start and a paid purchase reach AppsFlyer, AppMetrica and Unity Analytics.
         [Fact]
         public void O8_StartAndPurchaseAreTracked()

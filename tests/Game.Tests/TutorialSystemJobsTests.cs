@@ -122,6 +122,39 @@ namespace GameTests
             Assert.DoesNotContain(Boot.Server.ReceivedOf("set_title"), r => r.PlayerId == Boot.Player.Id && (string)r.Packet["title"] == "Later");
         }
 
+        // O4: an answer without the "response" field also ends in the critical error box.
+        [Fact]
+        public void O4_AnswerWithoutResponseEndsInCriticalError()
+        {
+            Boot.Home();
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            System.Threading.Tasks.Task.Run(() =>
+            {
+                var ctx = listener.GetContext();
+                byte[] body = System.Text.Encoding.UTF8.GetBytes("{\"error\":\"maintenance\"}");
+                ctx.Response.OutputStream.Write(body, 0, body.Length);
+                ctx.Response.Close();
+            });
+            string host = Environment.GetEnvironmentVariable("UNITY_WWW_HOST");
+            Environment.SetEnvironmentVariable("UNITY_WWW_HOST", "http://127.0.0.1:" + port);
+            try
+            {
+                Game.controller.OnVillageRename("Offline");
+                Assert.True(Runner.RunUntil(() => Field<bool>(Game.network, "_criticalErrorFlag"), 10f));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("UNITY_WWW_HOST", host);
+                listener.Close();
+            }
+        }
+
         // O6: a shield the server holds shows on the top panel after a reload and goes when its time is over.
         [Fact]
         public void O6_ShieldRunsOutOnTime()

@@ -40,7 +40,7 @@ public class Game : Singleton<Game>
     public IAnalyticsController Analytics { get; private set; }
     public IDiscountsController Discounts { get; private set; }
     public ProposalsManager Proposals { get; private set; }
-    public string tmp { get; private set; }
+    public string battleLogText { get; private set; }
 
     [SerializeField]
     private PreloaderGUI _preloaderGUI;
@@ -172,7 +172,7 @@ public class Game : Singleton<Game>
         };
 
         var battleLog = Resources.Load<TextAsset>("battlelog");
-        tmp = battleLog != null ? battleLog.text : string.Empty;
+        battleLogText = battleLog != null ? battleLog.text : string.Empty;
 
         var languageDetector = new LanguageDetector();
         GlobalParams.LANGUAGE = languageDetector.Detect();

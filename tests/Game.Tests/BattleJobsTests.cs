@@ -288,7 +288,7 @@ namespace GameTests
         public void O9_ABattleThatDiffersFromTheRecordedLogIsReported()
         {
             Boot.Home();
-            typeof(Game).GetProperty("tmp").SetValue(Game.instance, "1,go,999,elf_l01,0,0,1,castle_l01,0,0");
+            typeof(Game).GetProperty("battleLogText").SetValue(Game.instance, "1,go,999,elf_l01,0,0,1,castle_l01,0,0");
             StartRaid();
             Runner.RunFrames(2);
             Select("gnome_l01");

@@ -1219,7 +1219,7 @@ namespace Assets.Scripts.Simulation
 
 
       /// <summary>
-      /// Only the first call does anything. The log checker is set up only when Game.instance.tmp
+      /// Only the first call does anything. The log checker is set up only when Game.instance.battleLogText
       /// holds text.
       /// </summary>
       public void BattleStart(int frame)
@@ -1233,9 +1233,9 @@ namespace Assets.Scripts.Simulation
             {
                (building as BuildingTower).Activate();
             }
-            if (!string.IsNullOrEmpty(Game.instance.tmp))
+            if (!string.IsNullOrEmpty(Game.instance.battleLogText))
             {
-               _logChecker = new LogChecker(Game.instance.tmp, _frame);
+               _logChecker = new LogChecker(Game.instance.battleLogText, _frame);
             }
          }
       }

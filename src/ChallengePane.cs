@@ -67,8 +67,8 @@ public class ChallengePane : ClanPanelPane
         _myClan = myClan;
         _selectedMembers = new List<ClanMember>();
         // Starts both time choices at their minimum; the setters only accept in-range values.
-        t1 = 1;
-        t2 = 1;
+        prepareTime = GlobalParams.DEFAULT_CLANWAR_PREP_TIME;
+        warTime = GlobalParams.DEFAULT_CLANWAR_ACTIVE_TIME;
     }
 
     public override void initialize(ClanPanel cp)
@@ -96,22 +96,22 @@ public class ChallengePane : ClanPanelPane
      */
     private void handlerWarPlus()
     {
-        t2 = t2 + 1;
+        warTime = warTime + 1;
     }
 
     private void handlerWarMinus()
     {
-        t2 = t2 - 1;
+        warTime = warTime - 1;
     }
 
     private void handlerPrepPlus()
     {
-        t1 = t1 + 1;
+        prepareTime = prepareTime + 1;
     }
 
     private void handlerPrepMinus()
     {
-        t1 = t1 - 1;
+        prepareTime = prepareTime - 1;
     }
 
     /*
@@ -243,7 +243,7 @@ public class ChallengePane : ClanPanelPane
         // explains which bound was missed.
         if ((_selectedMembers.Count > 0) && (_selectedMembers.Count <= _maxMembersInChallenge))
         {
-            Singleton<ClansManager>.Instance.sendChallenge(_enemyClan, _selectedMembers, t1, t2);
+            Singleton<ClansManager>.Instance.sendChallenge(_enemyClan, _selectedMembers, prepareTime, warTime);
 
         }
         else if (_selectedMembers.Count > _maxMembersInChallenge)
@@ -286,20 +286,20 @@ public class ChallengePane : ClanPanelPane
         }
     }
 
-    private int t1
+    private int prepareTime
     {
         // Reads the current value back from the label, so the label text must always hold an
         // integer.
         get { return int.Parse(_t1.text); }
         // Values outside 1..2 are ignored, so plus and minus clicks stop at the limits instead of
         // wrapping.
-        set { if ((value >= 1) && (value <= 2)) { _t1.text = value.ToString(); } }
+        set { if ((value >= 1) && (value <= GlobalParams.MAX_CLANWAR_PREP_TIME)) { _t1.text = value.ToString(); } }
     }
 
-    private int t2
+    private int warTime
     {
         get { return int.Parse(_t2.text); }
         // War time is kept within 1..24; out-of-range values leave the text unchanged.
-        set { if ((value >= 1) && (value <= 24)) { _t2.text = value.ToString(); } }
+        set { if ((value >= 1) && (value <= GlobalParams.MAX_CLANWAR_ACTIVE_TIME)) { _t2.text = value.ToString(); } }
     }
 }

@@ -197,7 +197,7 @@ public class ClanChooseSignPane : ClanPanelPane
     /// </summary>
     private void handlerBackInc()
     {
-        if (backIndex < 7)
+        if (backIndex < ClanSign.NumBackgrounds)
         {
             backIndex++;
         }
@@ -215,7 +215,7 @@ public class ClanChooseSignPane : ClanPanelPane
         }
         else
         {
-            backIndex = 7;
+            backIndex = ClanSign.NumBackgrounds;
         }
     }
 
@@ -224,7 +224,7 @@ public class ClanChooseSignPane : ClanPanelPane
     /// </summary>
     private void handlerFrontInc()
     {
-        if (frontIndex < 40)
+        if (frontIndex < ClanSign.NumForegrounds)
         {
             frontIndex++;
         }
@@ -242,7 +242,7 @@ public class ClanChooseSignPane : ClanPanelPane
         }
         else
         {
-            frontIndex = 40;
+            frontIndex = ClanSign.NumForegrounds;
         }
     }
 

@@ -101,8 +101,7 @@ public class ClanCreatePane : ClanPanelPane
 
         _btnSelectClanSign.onClick.AddListener(HandlerClanSignSelectClick);
 
-		// The displayed creation price is a fixed number, not read from any config.
-		_clanCreatePrice.text = 60000L.ToString();
+		_clanCreatePrice.text = GlobalParams.CLAN_CREATE_PRICE.ToString();
 
         // Pushing the fields back through the properties writes their starting values into the
         // labels.

@@ -187,7 +187,7 @@ public class Game : Singleton<Game>
         }
         GlobalParams.FILEPATH_PREFIX = prefix;
 
-        Application.targetFrameRate = 60;
+        Application.targetFrameRate = GlobalParams.APPLICATION_FPS;
 
         Directions.Init();
 
@@ -436,7 +436,7 @@ public class Game : Singleton<Game>
             _inventory.GetItemById("morale").value = playerData.profile.morale;
             _inventory.GetItemById("mana").value = playerData.profile.mana;
             // Mana is capped at 50 no matter what the profile sends.
-            _inventory.GetItemById("mana").limit = 50;
+            _inventory.GetItemById("mana").limit = GlobalParams.MANA_LIMIT;
             _inventory.GetItemById("level").value = playerData.profile.level;
             _inventory.GetItemById("xp").value = playerData.profile.xp;
 

@@ -22,7 +22,7 @@ namespace Clans
 		/// Price of creating a clan. It is checked without being taken when the create request is
 		/// sent, and withdrawn only once the server returns a clan id.
 		/// </summary>
-		private static readonly Price CreatePrice = new Price ("coins", 60000);
+		private static readonly Price CreatePrice = new Price ("coins", GlobalParams.CLAN_CREATE_PRICE);
 
 		readonly List<string> _clanUnlockedIcons = new List<string>();
 		/// <summary>

@@ -304,7 +304,7 @@ public class PlayerDataLoadProcess : Process
 		LibraryContainer library = LibraryContainer.instance;
 		
 		// 10000 is a floor: MaxObjectId is the larger of 10000 and the highest object id seen.
-		MaxObjectId = 10000;
+		MaxObjectId = GlobalParams.MAX_SYSTEM_OID;
 		
 		if( objectsData.IsObject )
 		{

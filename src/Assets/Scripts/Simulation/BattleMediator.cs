@@ -33,7 +33,7 @@ namespace Assets.Scripts.Simulation {
 
 			// Loot caps are a quarter of the defender's stock, truncated: 1000 coins give 250, and
 			// 3 opals give 0.
-			_statistics = new BattleStatistics((long) (coinsMaxStolen * 0.25f), (long) (foodMaxStolen * 0.25f), (long) (opalsMaxStolen * 0.25f), reducedMorale, defenseMorale, true);
+			_statistics = new BattleStatistics((long) (coinsMaxStolen * GlobalParams.LOOTING_MULTIPLIER), (long) (foodMaxStolen * GlobalParams.LOOTING_MULTIPLIER), (long) (opalsMaxStolen * GlobalParams.LOOTING_MULTIPLIER), reducedMorale, defenseMorale, true);
 		}
 
 		protected override void OnBattleFinished() {

@@ -20,7 +20,7 @@ namespace Assets.Scripts.Simulation {
 			var defenseMorale = def.morale;
 
 			// Each resource cap is a quarter of the defender's stock, truncated toward zero.
-			_statistics = new BattleStatistics((long) (reducedCoins * 0.25f), (long) (reducedFood * 0.25f), (long) (reducedOpals * 0.25f), reducedMorale, defenseMorale, true);
+			_statistics = new BattleStatistics((long) (reducedCoins * GlobalParams.LOOTING_MULTIPLIER), (long) (reducedFood * GlobalParams.LOOTING_MULTIPLIER), (long) (reducedOpals * GlobalParams.LOOTING_MULTIPLIER), reducedMorale, defenseMorale, true);
 
 			// The log is created only here, so subclasses that touch _log have to call
 			// base.InitStatistics first.

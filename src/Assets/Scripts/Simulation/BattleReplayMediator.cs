@@ -113,7 +113,7 @@ namespace Assets.Scripts.Simulation
 			ProfileData profileAttacker = _data.profileAttacker;
 
 			// Initializing statistics for this level, calculating 25% of defender loot only for replays
-			_statistics = new BattleStatistics ( (long)(profileDefender.coins * 0.25f), (long)(profileDefender.food * 0.25f), (long)(profileDefender.opals * 0.25f), profileAttacker.morale, profileDefender.morale, false );
+			_statistics = new BattleStatistics ( (long)(profileDefender.coins * GlobalParams.LOOTING_MULTIPLIER), (long)(profileDefender.food * GlobalParams.LOOTING_MULTIPLIER), (long)(profileDefender.opals * GlobalParams.LOOTING_MULTIPLIER), profileAttacker.morale, profileDefender.morale, false );
 			_statistics.CalcProgress ( 0f, 0f, 0f, 0f, true, 0f );
 		}
 

@@ -875,7 +875,7 @@ namespace Assets.Scripts.Simulation
          go.transform.SetParent(gameObject.transform);
          _field = go.AddComponent<SpectatorGameField>() as SpectatorGameField;
          // Sizes the spectator field to 80 by 100.
-         _field.OnCreate(80, 100);
+         _field.OnCreate(GlobalParams.GAME_FIELD_SIZE_IN_ISO, 100);
 
          _allUnits = new List<BaseUnit>();
          _unitsInAction = new List<BaseUnit>();

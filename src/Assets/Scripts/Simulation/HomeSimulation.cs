@@ -132,7 +132,7 @@ namespace Assets.Scripts.Simulation {
 			_barracksLevel = 0;
 
 			// Resets the oid base; SetData raises it to the loaded maximum.
-			_lastOid	= 10000;
+			_lastOid	= GlobalParams.MAX_SYSTEM_OID;
 
 			RemoveAllUnits ();
 
@@ -172,7 +172,7 @@ namespace Assets.Scripts.Simulation {
 			go.transform.SetParent (gameObject.transform);// this's neccesary for setting up the right scaling
 			_field = go.AddComponent<GameField> ();
 			// The 80 matches the NPC spawn range 0..79 in findPositionForNPCUnit.
-			_field.OnCreate (80, 200);
+			_field.OnCreate (GlobalParams.GAME_FIELD_SIZE_IN_ISO, 200);
 		}
 
 		private void InitializeWorkers() {
@@ -210,7 +210,7 @@ namespace Assets.Scripts.Simulation {
 			_data = data;
 			// Oids for new objects are taken above max(10000, maxOid), so they never collide with
 			// server objects.
-			_lastOid = Mathf.Max (10000, _data.maxOid);
+			_lastOid = Mathf.Max (GlobalParams.MAX_SYSTEM_OID, _data.maxOid);
 			// Territory entries only open land; every other entry becomes a building. Production
 			// and under-construction buildings are listed for the mediator, and a castle moves the
 			// camera start onto it.

@@ -23,7 +23,7 @@ namespace Assets.Scripts.Simulation
             var go = new GameObject("GameField");
             go.transform.SetParent(gameObject.transform);
             _field = go.AddComponent<GameField>();
-            _field.OnCreate(80, 200);
+            _field.OnCreate(GlobalParams.GAME_FIELD_SIZE_IN_ISO, 200);
             _objects = new ObjectData[0];
             _cameraStartPosition = new Vector3(0, 0, GlobalParams.CAMERA_POSITION_Z);
         }

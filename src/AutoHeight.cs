@@ -21,7 +21,7 @@ public class AutoHeight : MonoBehaviour
     public void OnGUI()
     {
         var delta = rt.sizeDelta;
-        var cont = (RectTransform)varCont.GetComponent<RectTransform>();
+        var cont = varCont.GetComponent<RectTransform>();
         // Height grows with how far down the content sits plus its own height plus a fixed border,
         // recomputed on every OnGUI call so the panel follows content changes.
         delta.y = -cont.transform.localPosition.y + cont.sizeDelta.y + BORDER_ELEMENT_HEIGHT;

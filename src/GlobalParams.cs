@@ -162,8 +162,7 @@ public class GlobalParams
     public static long getOpalsPriceInReal(long amount)
     {
         // Price is one unit per 60 started. For example, 61 gives 2, and 0 gives 0.
-        long price = (long)Mathf.Ceil(amount / 60f);
-        return price;
+        return (long)Mathf.Ceil(amount / 60f);
     }
 
     public static long GetHireUnitSpeedupCost(int timeLeft)

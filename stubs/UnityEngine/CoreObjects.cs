@@ -283,7 +283,7 @@ namespace UnityEngine
                 pairs.Add(new KeyValuePair<Component, Component>(c, copy));
             }
             foreach (Transform child in src.transform.m_Children)
-                ((GameObject)Shell(child.m_GameObject, map, pairs)).transform.Attach(go.transform);
+                Shell(child.m_GameObject, map, pairs).transform.Attach(go.transform);
             return go;
         }
 

@@ -359,7 +359,7 @@ namespace GameTests
             GameServer.PlayerState member = NewMember(clan.id);
             MyClanPane mine = ShowClan(OpenClans(), clan.name);
             Func<UserListEntry> row = () => Field<Cache<UserListEntry>>(mine, "_listCache").ActiveItems.Single(r => r.ClanMember.id == member.Id);
-            var menu = (Func<UserPopupMenu>)(() => Field<UserPopupMenu>(GameGUI.instance, "_userPopupMenu"));
+            Func<UserPopupMenu> menu = () => Field<UserPopupMenu>(GameGUI.instance, "_userPopupMenu");
 
             Click(row(), "_button");
             Click(menu(), "_btnRole");

@@ -63,7 +63,7 @@ namespace Gui.SendMana
 				Destroy(texture);
 				texture = scaled;
 			}
-			this._image.sprite = Sprite.Create(texture, new Rect(0f, 0f, (float)texture.width, (float)texture.height), new Vector2(0.5f, 0.5f));
+			this._image.sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 			yield break;
 		}
 
@@ -74,7 +74,7 @@ namespace Gui.SendMana
 			Graphics.Blit(source, rt);
 			RenderTexture.active = rt;
 			Texture2D result = new Texture2D(width, height, TextureFormat.RGBA32, false);
-			result.ReadPixels(new Rect(0f, 0f, (float)width, (float)height), 0, 0);
+			result.ReadPixels(new Rect(0f, 0f, width, height), 0, 0);
 			result.Apply();
 			RenderTexture.active = previous;
 			RenderTexture.ReleaseTemporary(rt);

@@ -70,8 +70,7 @@ namespace Loader.Processes
 			{
 				// Only children still waiting in the queue are summed; the current and finished
 				// children are not included.
-				float weight = _processes.Sum(process => process.Weight);
-				return weight;
+				return _processes.Sum(process => process.Weight);
 			}
 		}
 

@@ -873,7 +873,7 @@ namespace Assets.Scripts.Simulation
 
          GameObject go = new GameObject("GameField");
          go.transform.SetParent(gameObject.transform);
-         _field = go.AddComponent<SpectatorGameField>() as SpectatorGameField;
+         _field = go.AddComponent<SpectatorGameField>();
          // Sizes the spectator field to 80 by 100.
          _field.OnCreate(GlobalParams.GAME_FIELD_SIZE_IN_ISO, 100);
 

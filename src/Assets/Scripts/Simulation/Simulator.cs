@@ -121,7 +121,7 @@ namespace Assets.Scripts.Simulation
             }
 
             // init home simulation data
-            var smdata = _cache.GetSimulation<HomeSimulation>() as HomeSimulation;
+            var smdata = _cache.GetSimulation<HomeSimulation>();
             smdata.SetData(data);
             _army = smdata.army;
             // Captures the starting zoom so the first return home restores it. StopSimulation

@@ -69,17 +69,17 @@ namespace GameServer
             return target == null ? Obj("result", "victim_not_found") : RivalReply(p, Players[target], "war", w.Id);
         }
 
-        private JsonData BattleFinish(PlayerState p, JsonData k, int optime)
+        private JsonData BattleFinish(PlayerState p, JsonData packet, int optime)
         {
             Battle b = EnsureBattle(p);
-            long coins = L(k, "coins"), food = L(k, "food"), opals = L(k, "opals"), moraleOpp = L(k, "morale_opp");
-            int stars = I(k, "stars"), percents = I(k, "percents");
+            long coins = L(packet, "coins"), food = L(packet, "food"), opals = L(packet, "opals"), moraleOpp = L(packet, "morale_opp");
+            int stars = I(packet, "stars"), percents = I(packet, "percents");
             p.Add("coins", coins);
             p.Add("food", food);
             p.Add("opals", opals);
-            p.Add("morale", L(k, "morale"));
+            p.Add("morale", L(packet, "morale"));
             int last = b.Log.Max(e => (int)e["data"][0]);
-            b.Log.Add(Obj("type", LogFinishFrame, "data", Arr(new JsonData(Math.Max(Math.Max(I(k, "frame"), last), 1)))));
+            b.Log.Add(Obj("type", LogFinishFrame, "data", Arr(new JsonData(Math.Max(Math.Max(I(packet, "frame"), last), 1)))));
             b.Finished = true;
             p.CurrentBattle = null;
             Battles[b.Id] = b;

@@ -9,39 +9,39 @@ namespace GameServer
 {
     public sealed partial class World
     {
-        private JsonData ClanDispatch(PlayerState p, string method, JsonData k, int now)
+        private JsonData ClanDispatch(PlayerState p, string method, JsonData packet, int now)
         {
             ClanState mine = p.ClanId == null ? null : Clans[p.ClanId];
             bool chief = mine != null && (p.ClanRole == "leader" || p.ClanRole == "coleader");
             ClanState c;
             PlayerState m;
             WarState w;
-            Players.TryGetValue(S(k, "member"), out m);
-            Clans.TryGetValue(S(k, "clan"), out c);
-            Wars.TryGetValue(S(k, "war"), out w);
+            Players.TryGetValue(S(packet, "member"), out m);
+            Clans.TryGetValue(S(packet, "clan"), out c);
+            Wars.TryGetValue(S(packet, "war"), out w);
             switch (method)
             {
                 case "clan_create":
                 {
-                    string name = S(k, "name").Trim();
+                    string name = S(packet, "name").Trim();
                     if (mine != null) return Result("already_in_clan");
                     if (name.Length == 0) return Result("bad_name");
                     if (Clans.Values.Any(x => string.Equals(x.Name, name, StringComparison.OrdinalIgnoreCase))) return Result("name_taken");
                     if (p.Coins < ClanCreateCoins) return Result("not_enough_coins");
                     p.Add("coins", -ClanCreateCoins);
                     c = new ClanState { Id = (_nextClan++).ToString(), Owner = p.Id };
-                    Apply(c, k);
+                    Apply(c, packet);
                     Clans[c.Id] = c;
                     Join(p, c, "leader", now);
                     return Obj("result", "ok", "clan_id", c.Id);
                 }
                 case "clan_update":
                     if (mine == null || mine.Owner != p.Id) return Result("not_allowed");
-                    Apply(mine, k);
+                    Apply(mine, packet);
                     return Result("ok");
                 case "clan_search":
                 {
-                    string name = S(k, "name").Trim();
+                    string name = S(packet, "name").Trim();
                     IEnumerable<ClanState> found = Clans.Values.Where(x => name.Length > 0
                         ? x.Name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0
                         : x != mine && x.Type != "closed" && x.Members.Count < MaxClanMembers);
@@ -77,7 +77,7 @@ namespace GameServer
                     return Result("ok");
                 case "clan_member_set_role":
                 {
-                    string role = S(k, "role");
+                    string role = S(packet, "role");
                     if (mine == null || mine.Owner != p.Id || m == null || m == p || m.ClanId != mine.Id) return Result("not_allowed");
                     if (role != "leader" && role != "coleader" && role != "member") return Result("bad_role");
                     if (role == "leader")
@@ -90,7 +90,7 @@ namespace GameServer
                     return Result("ok");
                 }
                 case "clan_unlock_icon":
-                    if (!p.UnlockedIcons.Contains(S(k, "icon"))) p.UnlockedIcons.Add(S(k, "icon"));
+                    if (!p.UnlockedIcons.Contains(S(packet, "icon"))) p.UnlockedIcons.Add(S(packet, "icon"));
                     return Obj();
                 case "clan_leave":
                     if (mine == null) return Result("not_in_clan");
@@ -110,8 +110,8 @@ namespace GameServer
                     w = new WarState
                     {
                         Id = "w" + _nextWar++, ClanA = mine.Id, ClanB = c.Id, TimeChallenge = now,
-                        TimeForPreparations = I(k, "time_for_preparations") * 3600, TimeForWar = I(k, "time_for_war") * 3600,
-                        MembersA = S(k, "members").Split('|').Where(mine.Members.Contains).ToList()
+                        TimeForPreparations = I(packet, "time_for_preparations") * 3600, TimeForWar = I(packet, "time_for_war") * 3600,
+                        MembersA = S(packet, "members").Split('|').Where(mine.Members.Contains).ToList()
                     };
                     Wars[w.Id] = w;
                     foreach (PlayerState chiefOf in Chiefs(c))
@@ -130,7 +130,7 @@ namespace GameServer
                         foreach (string id in Clans[w.ClanA].Members) Post(Players[id], "clan", ClanMessage("clan_war_challenge_rejected", mine, p, "war", w.Id));
                         return Result("ok");
                     }
-                    w.MembersB = S(k, "members").Split('|').Where(mine.Members.Contains).ToList();
+                    w.MembersB = S(packet, "members").Split('|').Where(mine.Members.Contains).ToList();
                     w.Accepted = true;
                     w.TimeStart = now;
                     foreach (string id in Clans[w.ClanA].Members.Concat(mine.Members))
@@ -171,14 +171,14 @@ namespace GameServer
             return c.Members.Select(id => Players[id]).Where(x => x.ClanRole == "leader" || x.ClanRole == "coleader").ToList();
         }
 
-        private static void Apply(ClanState c, JsonData k)
+        private static void Apply(ClanState c, JsonData packet)
         {
-            c.Name = S(k, "name").Trim();
-            c.Type = S(k, "type") == "closed" ? "closed" : "open";
-            if (S(k, "icon").Length > 0) c.Icon = S(k, "icon");
-            c.Description = S(k, "description");
-            c.MinLevel = I(k, "min_level");
-            c.MinMorale = I(k, "min_morale");
+            c.Name = S(packet, "name").Trim();
+            c.Type = S(packet, "type") == "closed" ? "closed" : "open";
+            if (S(packet, "icon").Length > 0) c.Icon = S(packet, "icon");
+            c.Description = S(packet, "description");
+            c.MinLevel = I(packet, "min_level");
+            c.MinMorale = I(packet, "min_morale");
         }
 
         private static void Join(PlayerState p, ClanState c, string role, int now)

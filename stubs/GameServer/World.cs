@@ -143,42 +143,42 @@ namespace GameServer
             return Dispatch(p, method, packet);
         }
 
-        public JsonData Dispatch(PlayerState p, string method, JsonData k)
+        public JsonData Dispatch(PlayerState p, string method, JsonData packet)
         {
             int now = Now;
-            int optime = k.Keys.Contains("optime") ? I(k, "optime") : now;
+            int optime = packet.Keys.Contains("optime") ? I(packet, "optime") : now;
             switch (method)
             {
                 case "load": return Load(p);
-                case "friends_get_info": return FriendsInfo(S(k, "uids"));
+                case "friends_get_info": return FriendsInfo(S(packet, "uids"));
                 case "get_new_messages": return NewMessages(p);
                 case "mark_message_group_readed":
                 {
-                    string g = S(k, "group");
+                    string g = S(packet, "group");
                     int unread;
                     p.Unread.TryGetValue(g, out unread);
-                    p.Unread[g] = Math.Max(0, unread - I(k, "count"));
+                    p.Unread[g] = Math.Max(0, unread - I(packet, "count"));
                     return Obj();
                 }
-                case "set_tag": p.Tag = S(k, "value"); return Obj();
-                case "set_title": return SetTitle(p, S(k, "title"));
+                case "set_tag": p.Tag = S(packet, "value"); return Obj();
+                case "set_title": return SetTitle(p, S(packet, "title"));
                 case "mission_start":
-                    if (!IsComplete(p, S(k, "mid"))) p.Missions[S(k, "mid")] = "active|" + optime + "|0|";
+                    if (!IsComplete(p, S(packet, "mid"))) p.Missions[S(packet, "mid")] = "active|" + optime + "|0|";
                     return Obj();
                 case "mission_progress":
                 {
-                    string mid = S(k, "mid");
+                    string mid = S(packet, "mid");
                     if (!IsComplete(p, mid))
                     {
                         string cur;
                         string[] f = (p.Missions.TryGetValue(mid, out cur) ? cur : "active|" + optime + "|0|").Split('|');
-                        p.Missions[mid] = "active|" + f[1] + "|" + f[2] + "|" + S(k, "mprogress");
+                        p.Missions[mid] = "active|" + f[1] + "|" + f[2] + "|" + S(packet, "mprogress");
                     }
                     return Obj();
                 }
                 case "mission_complete":
                 {
-                    string mid = S(k, "mid");
+                    string mid = S(packet, "mid");
                     List<Price> bonus;
                     if (!IsComplete(p, mid) && Content.MissionBonus.TryGetValue(mid, out bonus))
                     {
@@ -191,43 +191,43 @@ namespace GameServer
                 {
                     int n = p.Objects.Values.Count(o => Item(o.LibId).IsTerritory) + 1;
                     p.Add("coins", n <= TerritoryPrice.Length ? -TerritoryPrice[n - 1] : 0);
-                    p.Objects[I(k, "oid")] = new PlacedObject { LibId = "open_territory", X = I(k, "x"), Y = I(k, "y"), State = BuildingState.Idle, Time = optime };
+                    p.Objects[I(packet, "oid")] = new PlacedObject { LibId = "open_territory", X = I(packet, "x"), Y = I(packet, "y"), State = BuildingState.Idle, Time = optime };
                     return Obj();
                 }
                 case "build":
                 {
-                    LibItem it = Need(S(k, "libid"));
+                    LibItem it = Need(S(packet, "libid"));
                     p.Pay(it.Build);
-                    p.Objects[I(k, "oid")] = new PlacedObject { LibId = it.Id, X = I(k, "x"), Y = I(k, "y"), State = I(k, "state"), Time = optime };
+                    p.Objects[I(packet, "oid")] = new PlacedObject { LibId = it.Id, X = I(packet, "x"), Y = I(packet, "y"), State = I(packet, "state"), Time = optime };
                     return Obj();
                 }
                 case "upgrade":
                 {
-                    PlacedObject o = Placed(p, I(k, "oid"));
-                    List<Price> build = Need(S(k, "libid")).Build;
+                    PlacedObject o = Placed(p, I(packet, "oid"));
+                    List<Price> build = Need(S(packet, "libid")).Build;
                     // As the client charges: the workers' sale it names takes its size off a single price.
-                    int sale = build.Count == 1 ? Sale(optime, d => d[0] == S(k, "discount") && d[3].StartsWith("worker")) : 0;
+                    int sale = build.Count == 1 ? Sale(optime, d => d[0] == S(packet, "discount") && d[3].StartsWith("worker")) : 0;
                     p.Pay(build.Select(b => P(b.Resource, b.Amount - sale)));
                     o.Remain = Produced(o, optime);
-                    o.State = I(k, "state");
+                    o.State = I(packet, "state");
                     o.Time = optime;
                     return Obj();
                 }
                 case "build_finish":
                 {
-                    PlacedObject o = Placed(p, I(k, "oid"));
-                    LibItem it = Need(S(k, "libid"));
+                    PlacedObject o = Placed(p, I(packet, "oid"));
+                    LibItem it = Need(S(packet, "libid"));
                     o.LibId = it.Id;
-                    o.State = I(k, "state");
+                    o.State = I(packet, "state");
                     o.Time = optime;
                     if (it.Class != "fence" && it.Build.Count > 0) p.Add("xp", (long)Math.Round(it.Build[0].Amount * 0.01 / 1.5, MidpointRounding.AwayFromZero));
                     return Obj();
                 }
                 case "collect":
                 {
-                    PlacedObject o = Placed(p, I(k, "oid"));
+                    PlacedObject o = Placed(p, I(packet, "oid"));
                     LibItem it = Item(o.LibId);
-                    long collected = L(k, "collected");
+                    long collected = L(packet, "collected");
                     if (!string.IsNullOrEmpty(it.Product)) p.Add(it.Product, collected);
                     o.Remain = Math.Max(0, Produced(o, optime) - collected);
                     o.Time = optime;
@@ -235,30 +235,30 @@ namespace GameServer
                 }
                 case "move":
                 {
-                    PlacedObject o = Placed(p, I(k, "oid"));
-                    o.X = I(k, "x");
-                    o.Y = I(k, "y");
+                    PlacedObject o = Placed(p, I(packet, "oid"));
+                    o.X = I(packet, "x");
+                    o.Y = I(packet, "y");
                     return Obj();
                 }
                 case "hire_unit":
                 case "spell_create":
                 {
-                    LibItem it = Need(S(k, "libid"));
-                    int count = Math.Max(1, I(k, "count"));
+                    LibItem it = Need(S(packet, "libid"));
+                    int count = Math.Max(1, I(packet, "count"));
                     if (it.IsMagic) p.Pay(it.Produce.Take(1), count);
                     else p.Pay(it.Train, count);
-                    Enqueue(p, I(k, method == "hire_unit" ? "barrack" : "mage_house"), it.Id, count, optime);
+                    Enqueue(p, I(packet, method == "hire_unit" ? "barrack" : "mage_house"), it.Id, count, optime);
                     return Obj();
                 }
                 case "hire_complete":
                 case "spell_create_complete":
-                    Dequeue(p, I(k, method == "hire_complete" ? "barrack" : "mage_house"), S(k, "libid"), optime);
+                    Dequeue(p, I(packet, method == "hire_complete" ? "barrack" : "mage_house"), S(packet, "libid"), optime);
                     return Obj();
                 case "speedup_units":
                 {
-                    p.Add("real", -L(k, "real"));
+                    p.Add("real", -L(packet, "real"));
                     ProductionQueue q;
-                    int oid = I(k, "barrack");
+                    int oid = I(packet, "barrack");
                     if (p.Queues.TryGetValue(oid, out q))
                     {
                         foreach (var e in q.Order) AddUnits(p, e.Key, e.Value);
@@ -267,34 +267,34 @@ namespace GameServer
                     return Obj();
                 }
                 case "upgrade_unit":
-                    p.Pay(Need(S(k, "libid")).Upgrade.Take(1));
-                    p.UnitUpgrade = S(k, "libid") + "|" + optime;
+                    p.Pay(Need(S(packet, "libid")).Upgrade.Take(1));
+                    p.UnitUpgrade = S(packet, "libid") + "|" + optime;
                     return Obj();
                 case "spell_upgrade":
-                    p.Pay(Need(S(k, "libid")).MagicUpgrade.Take(1));
-                    p.SpellUpgrade = S(k, "libid") + "|" + optime;
+                    p.Pay(Need(S(packet, "libid")).MagicUpgrade.Take(1));
+                    p.SpellUpgrade = S(packet, "libid") + "|" + optime;
                     return Obj();
                 case "upgrade_unit_complete":
                 case "spell_upgrade_complete":
                 {
-                    LibItem it = Need(S(k, "libid"));
+                    LibItem it = Need(S(packet, "libid"));
                     p.UnitsLevel[it.RootItem.Id] = it.Id;
                     if (method == "upgrade_unit_complete") p.UnitUpgrade = string.Empty;
                     else p.SpellUpgrade = string.Empty;
                     return Obj();
                 }
                 case "upgrade_unit_speedup":
-                    p.Add("real", -L(k, "real"));
+                    p.Add("real", -L(packet, "real"));
                     if (p.UnitUpgrade.Split('|').Length == 2) p.UnitUpgrade += "|1";
                     return Obj();
                 case "spell_upgrade_speedup":
-                    p.Add("real", -L(k, "real"));
+                    p.Add("real", -L(packet, "real"));
                     if (p.SpellUpgrade.Split('|').Length == 2) p.SpellUpgrade += "|1";
                     return Obj();
                 case "speedup_build":
                 {
-                    PlacedObject o = Placed(p, I(k, "oid"));
-                    p.Add("real", -L(k, "real"));
+                    PlacedObject o = Placed(p, I(packet, "oid"));
+                    p.Add("real", -L(packet, "real"));
                     if (o.State == BuildingState.Building) o.State = BuildingState.BuildingSpeedup;
                     else if (o.State == BuildingState.Upgrading) o.State = BuildingState.UpgradingSpeedup;
                     o.Time = optime;
@@ -303,18 +303,18 @@ namespace GameServer
                 case "buy_shield":
                 {
                     int[] shield;
-                    if (!Shields.TryGetValue(I(k, "shield"), out shield)) throw new ArgumentException("unknown shield " + S(k, "shield"));
+                    if (!Shields.TryGetValue(I(packet, "shield"), out shield)) throw new ArgumentException("unknown shield " + S(packet, "shield"));
                     p.Add("real", -shield[1]);
-                    p.ShieldId = I(k, "shield");
+                    p.ShieldId = I(packet, "shield");
                     p.ShieldEnd = optime + shield[0];
                     return Obj();
                 }
                 case "buy_resources":
-                    p.Add("real", -L(k, "price"));
-                    p.Add(S(k, "libid"), L(k, "cnt"));
+                    p.Add("real", -L(packet, "price"));
+                    p.Add(S(packet, "libid"), L(packet, "cnt"));
                     return Obj();
                 case "level_up":
-                    p.Level = Math.Max(p.Level, I(k, "newlevel"));
+                    p.Level = Math.Max(p.Level, I(packet, "newlevel"));
                     return Obj();
                 case "battle_start":
                     EnsureBattle(p).Started = true;
@@ -324,16 +324,16 @@ namespace GameServer
                 {
                     Battle b = EnsureBattle(p);
                     b.Log.Add(Obj("type", method == "dispatch_unit" ? 1 : 2, "data",
-                        Arr(new JsonData(I(k, "frame")), new JsonData(S(k, "libid")), new JsonData(I(k, "source")), new JsonData(I(k, "cellx")), new JsonData(I(k, "celly")))));
-                    Consume(p, S(k, "libid"));
+                        Arr(new JsonData(I(packet, "frame")), new JsonData(S(packet, "libid")), new JsonData(I(packet, "source")), new JsonData(I(packet, "cellx")), new JsonData(I(packet, "celly")))));
+                    Consume(p, S(packet, "libid"));
                     return Obj();
                 }
-                case "battle_finish": return BattleFinish(p, k, optime);
+                case "battle_finish": return BattleFinish(p, packet, optime);
                 case "get_random_rival": return RandomRival(p);
                 case "clan_war_get_rival": return WarRival(p);
                 case "revenge":
                 {
-                    string victim = S(k, "victim");
+                    string victim = S(packet, "victim");
                     string entry = p.RevengeList.FirstOrDefault(r => r.Split('|')[0] == victim);
                     PlayerState d;
                     if (entry == null || !Players.TryGetValue(victim, out d)) return Obj("result", "victim_not_found");
@@ -342,7 +342,7 @@ namespace GameServer
                 }
                 case "get_map_location":
                 {
-                    string locid = S(k, "locid");
+                    string locid = S(packet, "locid");
                     MapLocation loc = Content.Locations.FirstOrDefault(l => l.Id == locid);
                     JsonData objects = Villages.Location(loc, now);
                     var defender = Obj("id", "loc" + locid, "title", loc == null ? locid : loc.Title, "level", loc == null ? 1 : loc.Index);
@@ -353,16 +353,16 @@ namespace GameServer
                     StartBattle(p, "pve", null, objects, defender).LocationId = locid;
                     return Obj("result", "ok", "data", Obj("objects", objects));
                 }
-                case "load_battle_log": return BattleLog(S(k, "battleid"));
+                case "load_battle_log": return BattleLog(S(packet, "battleid"));
                 case "get_friend_profile":
                 {
                     PlayerState d;
-                    if (!Players.TryGetValue(S(k, "member"), out d)) return Obj("result", "not_found");
+                    if (!Players.TryGetValue(S(packet, "member"), out d)) return Obj("result", "not_found");
                     return Obj("result", "ok", "objects", ObjectsJson(d));
                 }
                 case "take_mana_gift":
                 {
-                    JsonData gift = p.Messages.FirstOrDefault(m => S(m, "t") == "mana_gift" && S(m, "uid") == S(k, "uid") && S(m, "time") == S(k, "time"));
+                    JsonData gift = p.Messages.FirstOrDefault(m => S(m, "t") == "mana_gift" && S(m, "uid") == S(packet, "uid") && S(m, "time") == S(packet, "time"));
                     if (gift != null)
                     {
                         p.Messages.Remove(gift);
@@ -372,7 +372,7 @@ namespace GameServer
                     return Obj();
                 }
                 case "friends_send_mana":
-                    foreach (string uid in S(k, "uids").Split(','))
+                    foreach (string uid in S(packet, "uids").Split(','))
                     {
                         PlayerState f;
                         if (uid != p.Id && Players.TryGetValue(uid, out f)) Post(f, "common", Obj("t", "mana_gift", "type", "mana_gift", "uid", p.Id, "title", p.Title));
@@ -382,49 +382,49 @@ namespace GameServer
                 case "get_ratings":
                 {
                     List<PlayerState> all = Players.Values.OrderByDescending(x => x.Morale).ThenByDescending(x => x.Level).ThenBy(x => x.Id).ToList();
-                    int n = Math.Max(1, I(k, "items_per_page"));
-                    var rows = all.Skip(I(k, "page") * n).Take(n).Select(x => Obj("uid", x.Id, "title", x.Title, "score", x.Morale, "level", x.Level));
+                    int n = Math.Max(1, I(packet, "items_per_page"));
+                    var rows = all.Skip(I(packet, "page") * n).Take(n).Select(x => Obj("uid", x.Id, "title", x.Title, "score", x.Morale, "level", x.Level));
                     return Obj("data", Arr(rows.ToArray()), "rank", all.IndexOf(p) + 1, "score", (int)p.Morale);
                 }
                 case "get_clans_rating":
                 {
                     List<ClanState> all = Clans.Values.OrderByDescending(c => ClanMorale(c)).ThenBy(c => c.Id).ToList();
-                    int n = Math.Max(1, I(k, "items_per_page"));
-                    var rows = all.Skip(I(k, "page") * n).Take(n).Select(c => Obj("id", c.Id, "name", c.Name, "score", ClanMorale(c), "level", c.Level,
+                    int n = Math.Max(1, I(packet, "items_per_page"));
+                    var rows = all.Skip(I(packet, "page") * n).Take(n).Select(c => Obj("id", c.Id, "name", c.Name, "score", ClanMorale(c), "level", c.Level,
                         "members_total_morale", ClanMorale(c), "members_total_level", c.Members.Sum(m => Players[m].Level),
                         "members_count", c.Members.Count, "max_members", MaxClanMembers));
                     ClanState mine = p.ClanId == null ? null : Clans[p.ClanId];
                     return Obj("data", Arr(rows.ToArray()), "rank", mine == null ? 101 : all.IndexOf(mine) + 1, "score", mine == null ? 0 : ClanMorale(mine));
                 }
-                case "process_purchase": return ProcessPurchase(p, S(k, "receipt"), Sale(now, d => d[3] == "real_" + S(k, "discount")));
+                case "process_purchase": return ProcessPurchase(p, S(packet, "receipt"), Sale(now, d => d[3] == "real_" + S(packet, "discount")));
                 case "connect_to_fb":
                 {
-                    string uid = S(k, "uid");
+                    string uid = S(packet, "uid");
                     PlayerState other = Players.Values.FirstOrDefault(x => x.FbUid == uid && x != p);
-                    if (other != null && I(k, "confirm") == 0) return Obj("result", "ERR101");
-                    if (other != null && I(k, "confirm") == 2) return Obj("result", "ok");
+                    if (other != null && I(packet, "confirm") == 0) return Obj("result", "ERR101");
+                    if (other != null && I(packet, "confirm") == 2) return Obj("result", "ok");
                     if (other != null) other.FbUid = null;
                     p.FbUid = uid;
                     return Obj("result", "ok");
                 }
                 case "disconnect_from_fb":
-                    if (p.FbUid == S(k, "uid")) p.FbUid = null;
+                    if (p.FbUid == S(packet, "uid")) p.FbUid = null;
                     return Obj("result", "ok");
                 case "tournament_participate":
-                    if (S(k, "id") != TournamentId || Content.TournamentMissions.Count == 0) return Obj("result", "no_tournament");
+                    if (S(packet, "id") != TournamentId || Content.TournamentMissions.Count == 0) return Obj("result", "no_tournament");
                     p.Tournaments.Add(TournamentId);
                     return Obj("result", "ok");
             }
-            JsonData clanReply = ClanDispatch(p, method, k, now);
+            JsonData clanReply = ClanDispatch(p, method, packet, now);
             if (clanReply != null) return clanReply;
             throw new ArgumentException("unknown method " + method);
         }
 
-        private JsonData Init(JsonData k)
+        private JsonData Init(JsonData packet)
         {
-            string uid = S(k, "uid");
+            string uid = S(packet, "uid");
             PlayerState p;
-            if (S(k, "fb_token").Length > 0)
+            if (S(packet, "fb_token").Length > 0)
             {
                 p = Players.Values.FirstOrDefault(x => x.FbUid == uid);
                 if (p == null)
@@ -433,7 +433,7 @@ namespace GameServer
                     p.FbUid = uid;
                 }
             }
-            else if (!(uid.Length > 0 && Players.TryGetValue(uid, out p) && p.Auth == S(k, "auth")))
+            else if (!(uid.Length > 0 && Players.TryGetValue(uid, out p) && p.Auth == S(packet, "auth")))
             {
                 p = NewPlayer();
             }

@@ -126,16 +126,16 @@ public class ClanChatPane : ClanPanelPane
 
     private void OnWebSocketMessage(object sender, MessageEventArgs e)
     {
-        JsonData anaData = JsonMapper.ToObject(e.Data);
+        JsonData messages = JsonMapper.ToObject(e.Data);
         // Only an array payload is used; each element becomes one message and other shapes are
         // ignored.
-        if (anaData.IsArray)
+        if (messages.IsArray)
         {
             lock (messageQueue)
             {
-                for (int i = 0; i < anaData.Count; i++)
+                for (int i = 0; i < messages.Count; i++)
                 {
-                    messageQueue.Add(anaData[i]);
+                    messageQueue.Add(messages[i]);
                 }
             }
         }

@@ -14,7 +14,7 @@ using static GameTests.Play;
 namespace GameTests
 {
     /// <summary>
-    /// Clan jobs (jobs.md §7) run from the home village as the player runs them: the clan window, finding,
+    /// Clan jobs run from the home village as the player runs them: the clan window, finding,
     /// viewing, joining, creating, editing, leaving, managing members, visiting, the chat and clan wars.
     /// </summary>
     [Collection("UnityRunner")]

@@ -15,7 +15,7 @@ using static GameTests.ClanJobsTests;
 namespace GameTests
 {
     /// <summary>
-    /// Clan war jobs (jobs.md §7, C13-C15) run from the home village: challenging a clan, answering a challenge,
+    /// Clan war jobs (C13-C15) run from the home village: challenging a clan, answering a challenge,
     /// following the war and seeing its result.
     /// </summary>
     [Collection("UnityRunner")]

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace GameTests
 {
-    // Rules of first-commit helpers that the jobs' timers and sorting rest on.
+    // Rules of the game's helpers that the jobs' timers and sorting rest on.
     public class RulesTests
     {
         [Fact]

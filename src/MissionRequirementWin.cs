@@ -16,7 +16,7 @@ public class MissionRequirementWin : MissionRequirement
     {
         if (type.Equals(TYPE_STR))
         {
-            stars = (int)count;
+            stars = int.Parse(value);
         }
         else if (type.Equals(MissionRequirementWin.TYPE_STR_2))
         {

@@ -15,7 +15,7 @@ public class MissionRequirementWinInARow : MissionRequirement
     {
         if (type.Equals(TYPE_STR_2))
         {
-            stars = (int)count;
+            stars = int.Parse(value);
         }
         else if (type.Equals(MissionRequirementWinInARow.TYPE_STR_3))
         {

@@ -128,5 +128,23 @@ namespace GameTests
             Assert.Contains("t1", Boot.Player.Tournaments);
             Assert.Equal("Tournament: raider", Field<Text>((TournamentPanel)Windows.ActiveWindow, "_textMissionTitle").text);
         }
+
+        // Win quests with stars take the stars from the requirement's value, not from its progress.
+        [Fact]
+        public void WinWithStarsCountsOnlyBattlesWithEnoughStars()
+        {
+            var statistics = new BattleStatistics(0, 0, 0, 0, 0, false);
+            var analyzer = new BattleAnalyzer(null, statistics, null);
+            var win = new MissionRequirementWin(new MissionRequirement.Attrs("7", "f1", "winWithStars", "3", "2", ""));
+            var inARow = new MissionRequirementWinInARow(new MissionRequirement.Attrs("7", "f2", "winInARowWithStars", "3", "2", ""));
+
+            statistics.CalcProgress(0, 0, 0, 0.7f, true, 0);
+            Assert.False(win.onPVPBattleFinished(analyzer));
+            Assert.False(inARow.OnPVPBattleFinished(analyzer));
+
+            statistics.CalcProgress(0, 0, 0, 1f, false, 0);
+            Assert.True(win.onPVPBattleFinished(analyzer));
+            Assert.True(inARow.OnPVPBattleFinished(analyzer));
+        }
     }
 }

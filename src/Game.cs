@@ -396,7 +396,8 @@ public class Game : Singleton<Game>
 
     /// <summary>
     /// On load error the preloader is hidden. A retry happens only when Facebook is connected: it
-    /// disconnects first, then clears the process queue and restarts.
+    /// disconnects first, then clears the process queue and restarts. Otherwise the critical error
+    /// box is shown.
     /// </summary>
     void GameLoader_OnLoadError()
     {
@@ -410,6 +411,10 @@ public class Game : Singleton<Game>
                 Restart();
             },
             (string message) => Debug.LogError("fb_disconnect: " + message));
+        }
+        else
+        {
+            _gameGUI.CriticalErrorMessage("GAME LOADING ERROR");
         }
     }
 

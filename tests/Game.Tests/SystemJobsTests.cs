@@ -36,7 +36,7 @@ namespace GameTests
             Assert.Equal(me.Id, Boot.Player.Id);
         }
 
-        // O5: a failed library download ends the load with the load error (the preloader hides) instead of hanging.
+        // O5: a failed library download ends the load with the load error (the preloader hides, the error box shows) instead of hanging.
         [Fact]
         public void O5_FailedContentDownloadEndsTheLoad()
         {
@@ -54,6 +54,7 @@ namespace GameTests
             }
             finally { System.IO.File.Move(library + ".off", library); }
             Assert.Equal(0, homes);
+            Assert.True(Field<MessageBox>(GameGUI.instance, "_messageBox").gameObject.activeSelf, "no error box");
         }
 
         // O8: the start and a paid purchase reach AppsFlyer, AppMetrica and Unity Analytics.

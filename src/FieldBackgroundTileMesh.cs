@@ -52,12 +52,12 @@ public class FieldBackgroundTileMesh : FieldBackgroundTile
         InitializeMeshData();
 
         _mesh = gameObject.AddComponent<MeshFilter>().mesh;
-        gameObject.AddComponent<MeshCollider>();
 
         _mesh.vertices = _vertices;
         _mesh.uv = _uvs;
         _mesh.colors = _colors;
         _mesh.triangles = _triangles;
+        gameObject.AddComponent<MeshCollider>();
     }
 
     public override Color Tint
